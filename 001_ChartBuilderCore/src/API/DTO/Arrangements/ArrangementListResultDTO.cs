@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace ChartBuilder.Core.API.DTO.Arrangements
+{
+  public class ArrangementListResultDTO : ApiResultDTO
+  {
+    public ICollection<ArrangementListItemDTO> Arrangements { get; set; } = new List<ArrangementListItemDTO>();
+  }
+}

@@ -1,0 +1,9 @@
+namespace ChartBuilder.Core.API.DTO
+{
+    public class SubscriptionInfoRequestDTO
+    {
+        public SubscriptionInfoRequestDTO()
+        {
+        }
+    }
+}

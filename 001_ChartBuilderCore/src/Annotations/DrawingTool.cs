@@ -1,0 +1,11 @@
+namespace ChartBuilder.Core.Annotations
+{
+    public enum DrawingTool
+    {
+        Pen,
+        Highlighter,
+        Eraser,
+        TextEntry
+    }
+
+}

@@ -1,0 +1,9 @@
+using ChartBuilder.Core.Domain;
+using ChartBuilder.Core.Interfaces;
+
+namespace ChartBuilder.Core.Data.Blobs
+{
+    public class ChartAttributeSettingsBlob : IdentityBlob<int, ChartAttributeSettings>
+    {
+    }
+}

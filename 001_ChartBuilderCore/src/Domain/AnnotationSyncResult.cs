@@ -1,0 +1,8 @@
+namespace ChartBuilder.Core.Domain
+{
+    public class AnnotationSyncResult
+    {
+        public ChartAnnotation Annotation { get; set; }
+        public bool DeletedInCloud { get; set; }
+    }
+}

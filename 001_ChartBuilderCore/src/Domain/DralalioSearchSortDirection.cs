@@ -1,0 +1,8 @@
+namespace ChartBuilder.Core.Domain
+{
+    public enum DralalioSearchSortDirection
+    {
+        Ascending = 1,
+        Descending = 2
+    }
+}

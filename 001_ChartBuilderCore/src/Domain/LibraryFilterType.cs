@@ -1,0 +1,9 @@
+namespace ChartBuilder.Core.Domain
+{
+    public enum LibraryFilterType
+    {
+        All = 1,
+        Purchased = 2,
+        Cloud = 3
+    }
+}

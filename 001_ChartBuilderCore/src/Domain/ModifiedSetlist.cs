@@ -1,0 +1,10 @@
+namespace ChartBuilder.Core.Domain
+{
+    public class ModifiedSetlist : Setlist
+    {
+        protected override void OnCastAsSetlistLite(SetlistLite setlistLite)
+        {
+            setlistLite.HasLocalChanges = true;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using ChartBuilder.Core.Enum;
+
+namespace ChartBuilder.Core.Domain
+{
+    public class Theme : Subcategory
+    {
+        public Theme()
+        {
+            SubcategoryType = SubcategoryType.Themes;
+        }
+    }
+}

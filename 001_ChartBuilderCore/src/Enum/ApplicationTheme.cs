@@ -1,0 +1,9 @@
+namespace ChartBuilder.Core.Enum
+{
+	public enum ApplicationTheme
+	{
+		Light,
+		Dark,
+		System
+	}
+}

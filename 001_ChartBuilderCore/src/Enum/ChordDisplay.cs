@@ -1,0 +1,12 @@
+using System;
+
+namespace ChartBuilder.Core.Enum
+{
+    public enum ChordDisplay
+    {
+        Chords,
+        Numerals,
+        Numbers,
+        DoReMi
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace ChartBuilder.Core.Enum
+{
+    public enum CornerPlacement
+    {
+        TopLeft,
+        TopRight,        
+        BottomLeft,        
+        BottomRight        
+    }
+}

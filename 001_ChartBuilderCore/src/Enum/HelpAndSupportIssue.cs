@@ -1,0 +1,8 @@
+namespace ChartBuilder.Core.Enum
+{
+    public enum HelpAndSupportIssue
+    {
+        General,
+        SuggestChartChange,
+    }
+}

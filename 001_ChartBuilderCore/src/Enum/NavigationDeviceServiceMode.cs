@@ -1,0 +1,10 @@
+using System;
+
+namespace ChartBuilder.Core.Enum
+{
+    public enum NavigationDeviceServiceMode
+    {
+        ChartNavigation,
+        DeviceKeyMapping
+    }
+}

@@ -1,0 +1,9 @@
+namespace ChartBuilder.Core.Enum
+{
+    public enum SectionType
+    {
+        Top,
+        Complete,
+        Bottom
+    }
+}

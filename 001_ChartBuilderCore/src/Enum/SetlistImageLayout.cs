@@ -1,0 +1,11 @@
+using System;
+
+namespace ChartBuilder.Core.Enum
+{
+    public enum SetlistImageLayout
+    {
+        Default,
+        FourImages,
+        FirstImage
+    }
+}

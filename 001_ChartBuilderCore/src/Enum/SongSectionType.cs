@@ -1,0 +1,10 @@
+using System;
+
+namespace ChartBuilder.Core.Enum
+{
+    public enum SongSectionType
+    {
+        Condensed,
+        Full
+    }
+}

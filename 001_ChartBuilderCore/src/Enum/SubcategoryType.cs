@@ -1,0 +1,14 @@
+namespace ChartBuilder.Core.Enum
+{
+    public enum SubcategoryType
+    {
+        Albums,
+        Artists,
+        Genres,
+        Songs,
+        Themes,
+        CloudCharts,
+        PurchasedCharts,
+        Library
+    }
+}

@@ -1,0 +1,9 @@
+namespace ChartBuilder.Core.Enum
+{
+    public enum SubscriptionState
+    {
+        None = 0,
+        Active = 1,
+        Expired = 2
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+namespace ChartBuilder.Core.Exceptions
+{
+    public class RehearsalMixFileException : Exception
+    {
+        public RehearsalMixFileException(Exception innerException) : base("Error loading file in RMix", innerException) { }
+    }
+}

@@ -1,0 +1,12 @@
+using ChartBuilder.Core.Enum;
+
+namespace ChartBuilder.Core.Interfaces
+{
+    public interface IEnvironmentService
+    {
+        string GetLocalFolderPath();
+        ApplicationTheme GetOperatingSystemTheme();
+        string GetResourceFolderPath();
+        string GetDeviceID();
+    }
+}

@@ -1,0 +1,9 @@
+namespace ChartBuilder.Core.Interfaces
+{
+    public interface IFactory<T>
+    {
+        T Create();
+
+
+    }
+}

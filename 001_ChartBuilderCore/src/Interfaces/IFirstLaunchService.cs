@@ -1,0 +1,9 @@
+namespace ChartBuilder.Core.Interfaces
+{
+    public interface IFirstLaunchService
+    {
+        bool IsFirstTimeLaunchingApp();
+        bool ShouldShowFirstLaunchExperience();
+        void SetLaunchFlag(string flagKey, bool value);
+    }
+}

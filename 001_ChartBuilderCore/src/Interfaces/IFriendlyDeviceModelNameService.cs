@@ -1,0 +1,7 @@
+namespace ChartBuilder.Core.Interfaces
+{
+    public interface IFriendlyDeviceModelNameService
+    {
+        string ToFriendlyName(string modelName);
+    }
+}

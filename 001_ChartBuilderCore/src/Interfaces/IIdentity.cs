@@ -1,0 +1,7 @@
+namespace ChartBuilder.Core.Interfaces
+{
+    public interface IIdentity<T>
+    {
+        T ID { get; }
+    }
+}

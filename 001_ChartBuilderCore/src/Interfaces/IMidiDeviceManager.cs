@@ -1,0 +1,8 @@
+namespace ChartBuilder.Core.Interfaces
+{
+	public interface IMidiDeviceManager : IThirdPartyNavigationDeviceManager
+	{
+		void ConnectToDevices();
+		void DisconnectDevices();
+	}
+}

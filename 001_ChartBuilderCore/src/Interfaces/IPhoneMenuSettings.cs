@@ -1,0 +1,7 @@
+namespace ChartBuilder.Core.Interfaces
+{
+	public interface IPhoneMenuSettings
+	{
+		float LoginViewTopPadding { get; }
+	}
+}

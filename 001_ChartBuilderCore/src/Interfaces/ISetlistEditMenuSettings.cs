@@ -1,0 +1,8 @@
+namespace ChartBuilder.Core.Interfaces
+{
+    public interface ISetlistEditMenuSettings
+    {
+        float MenuItemHeight { get; }
+        float MenuTopPadding { get; }
+    }
+}

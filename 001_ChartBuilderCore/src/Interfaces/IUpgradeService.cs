@@ -1,0 +1,10 @@
+using System.Threading.Tasks;
+
+namespace ChartBuilder.Core.Interfaces
+{
+    public interface IUpgradeService
+    {
+        Task PurgeLocalStorageOnUpgradeAsync();
+        Task QueryStoreForAppVersionInfoAsync();
+    }
+}

@@ -1,0 +1,8 @@
+using ChartBuilder.Core.Domain.Arrangements;
+
+namespace ChartBuilder.Core.LogicResults
+{
+    public class ArrangementDetailResult : LogicResult<Arrangement>
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Plugin.InAppBilling;
+
+namespace ChartBuilder.Core.LogicResults
+{
+    public class BillingPurchaseCheckResult : LogicResult<bool>
+    {
+    }
+}

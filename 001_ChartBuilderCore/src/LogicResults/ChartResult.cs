@@ -1,0 +1,7 @@
+namespace ChartBuilder.Core.LogicResults
+{
+    public class ChartResult : LogicResult<Domain.Chart>
+    {
+        public bool NotFoundOffline { get; set; }
+    }
+}

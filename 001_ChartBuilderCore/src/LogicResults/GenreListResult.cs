@@ -1,0 +1,8 @@
+using ChartBuilder.Core.Domain;
+
+namespace ChartBuilder.Core.LogicResults
+{
+    public class GenreListResult : PagedListResult<Genre>
+    {
+    }
+}

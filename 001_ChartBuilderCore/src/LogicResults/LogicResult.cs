@@ -1,0 +1,7 @@
+namespace ChartBuilder.Core.LogicResults
+{
+    public class LogicResult<T> : LogicResultBase
+    {
+        public T Payload { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace ChartBuilder.Core.LogicResults
+{
+    public enum LogicResultType
+    {
+        Failed = 0,
+        Success = 1,
+    }
+}

@@ -1,0 +1,13 @@
+using ChartBuilder.Core.Services;
+using System.Collections.Generic;
+
+namespace ChartBuilder.Core.LogicResults
+{
+    public class PlaybackSyncDevicesResult : LogicResult<List<PlaybackDevice>>
+    {
+        public PlaybackSyncDevicesResult()
+        {
+            Payload = new List<PlaybackDevice>();
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace ChartBuilder.Core.Messages
+{
+    public class ApplicationInitializedMessage
+    {
+    }
+}

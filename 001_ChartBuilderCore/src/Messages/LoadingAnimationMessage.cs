@@ -1,0 +1,21 @@
+namespace ChartBuilder.Core.Messages
+{
+    using System;
+
+    public class LoadingAnimationMessage
+    {
+        public LoadingAnimationMessage(bool show, string headerMessage = "", string message = "", float currentProgress = 0, float totalCount = 0)
+        {
+            Show = show;
+            HeaderMessage = headerMessage;
+            Message = message;
+
+            TotalProgress = Math.Abs(totalCount) < 0.00001 ? 0 : currentProgress / totalCount;
+        }
+
+        public bool Show { get; }
+        public string HeaderMessage { get; }
+        public string Message { get; }
+        public float TotalProgress { get; }
+    }
+}

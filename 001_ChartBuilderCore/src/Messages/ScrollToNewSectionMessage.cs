@@ -1,0 +1,12 @@
+namespace ChartBuilder.Core.Messages
+{
+    public class ScrollToNewSectionMessage
+    {
+        public ScrollToNewSectionMessage(bool scrollForward)
+        {
+            ScrollForward = scrollForward;
+        }
+
+        public bool ScrollForward { get; }
+    }
+}

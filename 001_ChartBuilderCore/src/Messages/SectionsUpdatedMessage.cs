@@ -1,0 +1,9 @@
+namespace ChartBuilder.Core.Messages
+{
+    public class SectionsUpdatedMessage
+    {
+        public SectionsUpdatedMessage()
+        {
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace ChartBuilder.Core.Messages
+{
+	public enum SetListPageAction
+	{
+		PreviousChart,
+		NextChart
+	}
+}

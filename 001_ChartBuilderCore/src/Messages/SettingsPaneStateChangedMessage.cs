@@ -1,0 +1,12 @@
+namespace ChartBuilder.Core.Messages
+{
+    public class SettingsPaneStateChangedMessage
+    {
+        public SettingsPaneStateChangedMessage(bool isOpened)
+        {
+            IsOpened = isOpened;
+        }
+
+        public bool IsOpened { get; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace ChartBuilder.Core.Messages
+{
+    public class SidebarOpenStateChangedMessage
+    {
+        public SidebarOpenStateChangedMessage(bool isOpen)
+        {
+            IsOpen = isOpen;
+        }
+
+        public bool IsOpen { get; }
+    }
+}

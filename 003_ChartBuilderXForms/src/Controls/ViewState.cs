@@ -1,0 +1,11 @@
+/*
+ * Two view states: Normal and Expanded.
+ */
+namespace ChartBuilder.XForms.Controls
+{
+    public enum ViewState
+    {
+        Normal,
+        Expanded
+    }
+}

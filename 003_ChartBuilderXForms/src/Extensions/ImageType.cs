@@ -1,0 +1,12 @@
+/*
+ * Image kinds: Svg, Png and Lottie animations.
+ */
+namespace ChartBuilder.XForms.Extensions
+{
+    public enum ImageType
+    {
+        Svg,
+        Png,
+        Lottie
+    }
+}

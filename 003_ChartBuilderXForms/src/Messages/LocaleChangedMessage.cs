@@ -1,0 +1,7 @@
+namespace ChartBuilder.XForms.Messages
+{
+    public class LocaleChangedMessage
+    {
+        public LocaleChangedMessage() { }
+    }
+}

@@ -1,0 +1,92 @@
+namespace ChartBuilder.XForms.Pages
+{
+    using Xamarin.Forms;
+
+    using ChartBuilder.XForms.ViewModels;
+
+    public partial class PlaybackSyncPage : MvvmContentPage
+    {
+        private void BuildLayout()
+        {
+            var offlineLabel = new Label();
+            offlineLabel.SetBinding(VisualElement.IsVisibleProperty, nameof(PlaybackSyncViewModel.IsOffline));
+
+            var connectionLayout = new StackLayout();
+            connectionLayout.SetBinding(VisualElement.IsVisibleProperty, "SyncService.IsConnected");
+
+            var noDevicesLayout = new StackLayout();
+            noDevicesLayout.SetBinding(VisualElement.IsVisibleProperty, nameof(PlaybackSyncViewModel.HasDevices));
+            var noDevicesHelpButton = new Button();
+            noDevicesHelpButton.SetBinding(Button.CommandProperty, nameof(PlaybackSyncViewModel.OpenHowToConnectCommand));
+            noDevicesLayout.Children.Add(noDevicesHelpButton);
+
+            var devicesLayout = new StackLayout();
+            devicesLayout.SetBinding(VisualElement.IsVisibleProperty, nameof(PlaybackSyncViewModel.HasDevices));
+            var devicesHelpButton = new Button();
+            devicesHelpButton.SetBinding(Button.CommandProperty, nameof(PlaybackSyncViewModel.OpenHowToConnectCommand));
+            var devicesHeader = new Label();
+            devicesHeader.SetBinding(VisualElement.IsVisibleProperty, "SyncService.IsConnected");
+            var devicesList = new CollectionView();
+            devicesList.SetBinding(VisualElement.IsVisibleProperty, "SyncService.IsConnected");
+            devicesList.SetBinding(ItemsView.ItemsSourceProperty, nameof(PlaybackSyncViewModel.PlaybackDevices));
+            devicesLayout.Children.Add(devicesHelpButton);
+            devicesLayout.Children.Add(devicesHeader);
+            devicesLayout.Children.Add(devicesList);
+
+            connectionLayout.Children.Add(noDevicesLayout);
+            connectionLayout.Children.Add(devicesLayout);
+
+            var connectedLayout = new StackLayout();
+            connectedLayout.SetBinding(VisualElement.IsVisibleProperty, "SyncService.IsConnected");
+            var disconnectButton = new Button();
+            disconnectButton.SetBinding(Button.CommandProperty, nameof(PlaybackSyncViewModel.DisconnectFromPlaybackDeviceCommand));
+            disconnectButton.SetBinding(VisualElement.IsVisibleProperty, "SyncService.IsConnected");
+
+            var setlistLayout = new StackLayout();
+            setlistLayout.SetBinding(VisualElement.IsVisibleProperty, nameof(PlaybackSyncViewModel.HasDevices));
+            var setlistInfoLayout = new StackLayout();
+            setlistInfoLayout.SetBinding(VisualElement.IsVisibleProperty, "SyncService.IsConnected");
+            var setlistNameLabel = new Label();
+            setlistNameLabel.SetBinding(Label.TextProperty, "SyncService.ConnectedDevice.SetlistName");
+            var setlistDateLabel = new Label();
+            setlistDateLabel.SetBinding(Label.TextProperty, "SyncService.ConnectedDevice.SetlistDate");
+            setlistInfoLayout.Children.Add(setlistNameLabel);
+            setlistInfoLayout.Children.Add(setlistDateLabel);
+            setlistLayout.Children.Add(setlistInfoLayout);
+
+            connectedLayout.Children.Add(disconnectButton);
+            connectedLayout.Children.Add(setlistLayout);
+
+            var contentLayout = new StackLayout();
+            contentLayout.Children.Add(offlineLabel);
+            contentLayout.Children.Add(connectionLayout);
+            contentLayout.Children.Add(connectedLayout);
+
+            var refreshView = new RefreshView { Content = new ScrollView { Content = contentLayout } };
+            refreshView.SetBinding(RefreshView.CommandProperty, nameof(PlaybackSyncViewModel.RefreshDevicesCommand));
+            refreshView.SetBinding(RefreshView.IsRefreshingProperty, nameof(PlaybackSyncViewModel.IsBusy));
+
+            var openSetlistButton = new Button();
+            openSetlistButton.SetBinding(VisualElement.IsVisibleProperty, "SyncService.IsConnected");
+            openSetlistButton.SetBinding(Button.CommandProperty, nameof(PlaybackSyncViewModel.OpenSetlistCommand));
+
+            var openSetlistIndicator = new ActivityIndicator();
+            openSetlistIndicator.SetBinding(ActivityIndicator.IsRunningProperty, nameof(PlaybackSyncViewModel.IsBusy));
+
+            var busyLayout = new StackLayout();
+            busyLayout.SetBinding(VisualElement.IsVisibleProperty, "SyncService.IsConnected");
+            var busyIndicator = new ActivityIndicator();
+            busyIndicator.SetBinding(VisualElement.IsVisibleProperty, nameof(PlaybackSyncViewModel.IsBusy));
+            busyIndicator.SetBinding(ActivityIndicator.IsRunningProperty, nameof(PlaybackSyncViewModel.IsBusy));
+            busyLayout.Children.Add(busyIndicator);
+
+            var pageLayout = new StackLayout();
+            pageLayout.Children.Add(refreshView);
+            pageLayout.Children.Add(openSetlistButton);
+            pageLayout.Children.Add(openSetlistIndicator);
+            pageLayout.Children.Add(busyLayout);
+
+            Content = pageLayout;
+        }
+    }
+}

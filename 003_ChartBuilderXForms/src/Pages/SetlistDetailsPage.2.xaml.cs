@@ -1,0 +1,6 @@
+namespace ChartBuilder.XForms.Pages
+{
+    public partial class SetlistDetailsPage : MvvmContentPage
+    {
+    }
+}

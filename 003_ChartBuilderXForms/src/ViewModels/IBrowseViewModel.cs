@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+namespace ChartBuilder.XForms.ViewModels
+{
+    public interface IBrowseViewModel : IViewModel
+    {
+        Task SearchAsync(string searchText);
+
+        bool OverrideInitializeCheck { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace ChartBuilder.XForms.ViewModels
+{
+    public interface IChartPreferencesViewModel : IViewModel
+    {
+        bool IsActivePagePdf { get; set; }
+
+        void SaveSettings();
+    }
+}

@@ -1,0 +1,11 @@
+namespace ChartBuilder.XForms.ViewModels
+{
+    public interface IPdfViewModel
+    {
+        string ImagePath { get; }
+
+        bool IsDarkMode { get; }
+
+        void SetTheme();
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace ChartBuilder.XForms.ViewModels
+{
+    public interface IPlaybackSyncViewModel : IViewModel
+    {
+        event Action OpenWelcomeRequested;
+    }
+}

@@ -1,0 +1,7 @@
+namespace ChartBuilder.XForms.ViewModels
+{
+    public interface ISetlistsViewModel : IViewModel
+    {
+        int MaxTeamMembers { get; set; }
+    }
+}

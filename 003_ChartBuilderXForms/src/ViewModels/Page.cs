@@ -1,0 +1,24 @@
+/*
+ * Holds the text, foreground image and background image of one onboarding page; ImageSize is
+ * computed on every read rather than stored.
+ */
+using FFImageLoading.Forms;
+using SkiaSharp;
+using SkiaSharp.Views.Forms;
+using Xamarin.Forms;
+
+namespace ChartBuilder.XForms.ViewModels
+{
+    public partial class Page
+    {
+        public string HeaderText { get; set; }
+
+        public string DetailText { get; set; }
+
+        public string ImageSource { get; set; }
+
+        public double ImageSize => ResolveImageSize();
+
+        public string BackgroundImageSource { get; set; }
+    }
+}

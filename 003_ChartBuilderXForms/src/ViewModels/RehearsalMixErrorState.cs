@@ -1,0 +1,10 @@
+namespace ChartBuilder.XForms.ViewModels
+{
+    public enum RehearsalMixErrorState
+    {
+        None,
+        Offline,
+        DownloadFailed,
+        PlayFailed
+    }
+}

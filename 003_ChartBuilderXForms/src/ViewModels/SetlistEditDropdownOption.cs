@@ -1,0 +1,22 @@
+using ChartBuilder.XForms.ViewModels.Base;
+using ChartBuilder.XForms.ViewModels.SelectionOptions;
+using System;
+
+namespace ChartBuilder.XForms.ViewModels
+{
+    public class SetlistEditDropdownOption : SelectableOption
+    {
+        public SetlistEditAction Action
+        {
+            get => action;
+            set
+            {
+                if (action == value) return;
+                action = value;
+                OnPropertyChanged(nameof(Action));
+            }
+        }
+        private SetlistEditAction action;
+
+    }
+}

@@ -1,0 +1,9 @@
+namespace ChartBuilder.XForms.ViewModels
+{
+    public enum SetlistNoteMode
+    {
+        ReadOnly,
+        Save,
+        Update
+    }
+}

@@ -1,0 +1,13 @@
+using Xamarin.Forms.Xaml;
+
+namespace ChartBuilder.XForms.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class AccountMenuItemView : TapCommandContentView
+    {
+        public AccountMenuItemView()
+        {
+            InitializeComponent();
+        }
+    }
+}

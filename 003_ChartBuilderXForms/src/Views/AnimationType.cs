@@ -1,0 +1,8 @@
+namespace ChartBuilder.XForms.Views
+{
+    public enum AnimationType
+    {
+        Translation,
+        Scale
+    }
+}

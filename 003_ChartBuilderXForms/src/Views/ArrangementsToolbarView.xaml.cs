@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ChartBuilder.XForms.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ArrangementsToolbarView : Grid
+	{
+		public ArrangementsToolbarView() => InitializeComponent();
+	}
+}

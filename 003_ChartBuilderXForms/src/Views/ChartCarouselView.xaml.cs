@@ -1,0 +1,12 @@
+using PanCardView;
+
+namespace ChartBuilder.XForms.Views
+{
+    public partial class ChartCarouselView : CarouselView
+    {
+        public ChartCarouselView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using ChartBuilder.XForms.Controls;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ChartBuilder.XForms.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class DropDownMessageView : Grid
+    {
+        public DropDownMessageView()
+        {
+            InitializeComponent();
+        }
+    }
+}

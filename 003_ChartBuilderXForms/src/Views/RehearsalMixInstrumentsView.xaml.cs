@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ChartBuilder.XForms.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class RehearsalMixInstrumentsView : StackLayout
+    {
+        public RehearsalMixInstrumentsView()
+        {
+            InitializeComponent();
+        }
+    }
+}

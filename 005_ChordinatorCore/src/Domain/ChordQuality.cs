@@ -1,0 +1,8 @@
+namespace Chordinator.Core.Domain
+{
+    public class ChordQuality
+    {
+        public string Quality { get; set; }
+        public string Extension { get; set; }
+    }
+}

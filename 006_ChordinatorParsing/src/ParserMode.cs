@@ -1,0 +1,8 @@
+namespace Chordinator.Parsing
+{
+    public enum ParserMode
+    {
+        Relaxed,
+        Strict
+    }
+}
