@@ -32,6 +32,12 @@ namespace ChartBuilder.Core
             [CallerMemberName] string propertyName = "") =>
             SimpleIoc.Default.GetInstance<ILogManager>().GetLog(filePath, propertyName);
 
+        public static ILogger Logger<T>([CallerMemberName] string propertyName = "") =>
+            SimpleIoc.Default.GetInstance<ILogManager>().GetLog(typeof(T).Name, propertyName);
+
+        public static ILogger Logger(object caller, [CallerMemberName] string propertyName = "") =>
+            SimpleIoc.Default.GetInstance<ILogManager>().GetLog(caller?.GetType().Name ?? "", propertyName);
+
         public static bool NotifyUserOnApiFailure { get; set; } = true;
         private static readonly object _syncLock = new object();
         private static Setlist _currentSetlist;

@@ -28,7 +28,7 @@ namespace ChartBuilder.Core.API
                 Platform = App.Platform.DevicePlatform
             };
 
-            return await _apiProcessor.PostAsync<AuthenticationResultDTO, object>(ApiResourceString.Authenticate, authorization: authorization);
+            return await _apiProcessor.PostAsync<AuthenticationResultDTO, object>(ApiResourceString.Authenticate, null, authorization);
         }
 
         public async Task<AuthenticationResultDTO> SelectOrganizationAsync(int organizationID)
@@ -43,14 +43,14 @@ namespace ChartBuilder.Core.API
 
         public async Task<AuthenticationResultDTO> CreateNewOrganizationAsync()
         {
-            return await _apiProcessor.PostAsync<AuthenticationResultDTO, object>(ApiResourceString.Promote, authenticate: true);
+            return await _apiProcessor.PostAsync<AuthenticationResultDTO, object>(ApiResourceString.Promote, null, true);
         }
 
         public async Task LogoutAsync()
         {
             try
             {
-                var result = await _apiProcessor.PostAsync<ApiResultDTO, object>(ApiResourceString.Logout, authenticate: true);
+                var result = await _apiProcessor.PostAsync<ApiResultDTO, object>(ApiResourceString.Logout, null, true);
 
                 if (result.Type != ApiResultType.Authenticated)
                 {
@@ -66,7 +66,7 @@ namespace ChartBuilder.Core.API
 
         public async Task<KeyListResultDTO> GetKeyListAsync()
         {
-            var result = await _apiProcessor.PostAsync<KeyListResultDTO, object>(ApiResourceString.KeyList);
+            var result = await _apiProcessor.PostAsync<KeyListResultDTO, object>(ApiResourceString.KeyList, null);
             App.Logger().Trace($"Fetched {result.Keys.Count} keys from API");
 
             return result;
@@ -74,7 +74,7 @@ namespace ChartBuilder.Core.API
 
         public async Task<CapoListResultDTO> GetCapoListAsync()
         {
-            var result = await _apiProcessor.PostAsync<CapoListResultDTO, object>(ApiResourceString.CapoList);
+            var result = await _apiProcessor.PostAsync<CapoListResultDTO, object>(ApiResourceString.CapoList, null);
 
             if (result.Type == ApiResultType.Authenticated)
             {
@@ -170,7 +170,7 @@ namespace ChartBuilder.Core.API
 
         public async Task<ServiceTypeListResultDTO> GetServiceTypeListAsync()
         {
-            var result = await _apiProcessor.PostAsync<ServiceTypeListResultDTO, object>(ApiResourceString.ServiceTypeList, authenticate: true);
+            var result = await _apiProcessor.PostAsync<ServiceTypeListResultDTO, object>(ApiResourceString.ServiceTypeList, null, true);
             App.Logger().Trace($"Fetched {result.ServiceTypes.Count} service types from API");
 
             return result;
@@ -178,7 +178,7 @@ namespace ChartBuilder.Core.API
 
         public async Task<PurchasedChartListResultDTO> GetPurchasedChartListAsync()
         {
-            var result = await _apiProcessor.PostAsync<PurchasedChartListResultDTO, object>(ApiResourceString.PurchasedChartList, authenticate: true);
+            var result = await _apiProcessor.PostAsync<PurchasedChartListResultDTO, object>(ApiResourceString.PurchasedChartList, null, true);
             App.Logger().Trace($"Fetched {result.Charts.Count} purchased charts from API");
 
             return result;
@@ -197,7 +197,7 @@ namespace ChartBuilder.Core.API
                 Sos = helpRequest
             };
 
-            var result = await _apiProcessor.PostAsync<ApiResultDTO, HelpRequestDTO>(ApiResourceString.Sos, request, authenticate: string.IsNullOrWhiteSpace(emailAddress));
+            var result = await _apiProcessor.PostAsync<ApiResultDTO, HelpRequestDTO>(ApiResourceString.Sos, request, useAuthToken: string.IsNullOrWhiteSpace(emailAddress));
             App.Logger().Trace("Sent help to the API");
 
             return result;

@@ -1,7 +1,5 @@
 using System.Threading.Tasks;
 using ChartBuilder.Core.API.DTO;
-using ChartBuilder.Core.API.DTO.Setlists;
-using ChartBuilder.Core.API.DTO.Songs;
 using ChartBuilder.Core.Domain;
 using ChartBuilder.Core.Utility;
 using Newtonsoft.Json;

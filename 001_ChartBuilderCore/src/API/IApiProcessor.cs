@@ -4,9 +4,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using ChartBuilder.Core.API.DTO;
 using Newtonsoft.Json;
-using ChartBuilder.Core.API.DTO.Songs;
-using ChartBuilder.Core.API.DTO.Setlists;
-using ChartBuilder.Core.API.DTO.Algorithm;
 using ChartBuilder.Core.Utility;
 using Microsoft.AppCenter.Crashes;
 

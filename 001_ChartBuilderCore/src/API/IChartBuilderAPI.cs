@@ -2,20 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using ChartBuilder.Core.API.DTO;
-using ChartBuilder.Core.API.DTO.Setlists;
 using ChartBuilder.Core.Utility;
 using ChartBuilder.Core.Domain;
-using ChartBuilder.Core.Extensions;
-using ChartBuilder.Core.Chart.Schema;
-using ChartBuilder.Core.Chart.Layout;
-using Chordinator.Core.Formatting;
-using Chordinator.Core.Rendering;
-using ChartBuilder.Core.Chart.Rendering;
-using ChartBuilder.Core.API.DTO.Songs;
 using ChartBuilder.Core.Enum;
 using ChartBuilder.Core.API.DTO.Arrangements;
-using ChartBuilder.Core.API.DTO.Algorithm;
-using ChartBuilder.Core.Config;
 
 namespace ChartBuilder.Core.API
 {

@@ -40,7 +40,7 @@ namespace ChartBuilder.Core.Analytics
       new ChartPreviewEvent(source).Track();
     }
 
-    public static void TrackSongsBrowse(SongsBrowseSource source, string searchText)
+    public static void TrackSongsBrowse(SongsBrowseSource source, string searchText = null)
     {
       new SongsBrowseEvent(source, searchText).Track();
     }

@@ -37,7 +37,7 @@ namespace ChartBuilder.Core.Analytics
     {
       Dictionary<string, string> props = new Dictionary<string, string>();
 
-      if (Source == ChartPreviewSource.Chart)
+      if (Source == ChartPreviewSource.NotSet)
       {
         props.Add("ContentType", ContentType.ToString());
         props.Add("IsPlaceholder", IsPlaceholder.ToString());

@@ -88,7 +88,8 @@ namespace ChartBuilder.Core.Analytics
         Genres,
         Themes,
         Library,
-        Cloud
+        Cloud,
+        SetlistBuilder
     }
 }
 

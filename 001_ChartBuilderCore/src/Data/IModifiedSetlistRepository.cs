@@ -7,7 +7,7 @@ namespace ChartBuilder.Core.Data
 {
     public interface IModifiedSetlistRepository : IRepository<ModifiedSetlist>
     {
-        Task<List<int>> GetIDsAsync(ContextType context);
-        Task<int> GetUniqueSetlistSongIDAsync(ContextType context);
+        Task<List<int>> GetIDsAsync(ContextType context = ContextType.Account);
+        Task<int> GetUniqueSetlistSongIDAsync(ContextType context = ContextType.Account);
     }
 }

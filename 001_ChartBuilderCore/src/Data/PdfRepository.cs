@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Chordinator.Core.Enums;
 using ChartBuilder.Core.Data.Blobs;
 using ChartBuilder.Core.Domain;
 using ChartBuilder.Core.Enum;

@@ -1,4 +1,3 @@
-using Chordinator.Core.Extensions;
 using ChartBuilder.Core.Data.Blobs;
 using ChartBuilder.Core.Domain;
 using ChartBuilder.Core.Enum;

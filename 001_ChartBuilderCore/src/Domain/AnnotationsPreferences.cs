@@ -1,5 +1,4 @@
 using ChartBuilder.Core.Annotations;
-using ChartBuilder.Core.Annotations.Shapes;
 using System.Collections.Generic;
 
 namespace ChartBuilder.Core.Domain

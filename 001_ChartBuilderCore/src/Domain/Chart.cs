@@ -208,7 +208,7 @@ namespace ChartBuilder.Core.Domain
         /// </summary>
         public bool CanUserChangeLanguage(bool isAdmin, bool isInSetlist)
         {
-            bool isChart = ChartType == ChartContentType.Chart && !IsPlaceholder && Languages?.Count > 1;
+            bool isChart = ChartType == ChartContentType.DralalioChart && !IsPlaceholder && Languages?.Count > 1;
             // Reduces to isAdmin || !isInSetlist: only non-admins inside a setlist are blocked.
             bool canAdminChange = isAdmin || (!isAdmin && !isInSetlist);
             bool isDemoSetlist = App.CurrentSetlist?.IsDemoSetlist ?? false;

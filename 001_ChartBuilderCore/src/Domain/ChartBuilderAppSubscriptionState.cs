@@ -57,11 +57,11 @@ namespace ChartBuilder.Core.Domain
         public bool HasActiveCloudSubscription => HasCloud && CloudDateExpiration > DateTime.UtcNow;
         public bool HasActiveChurchStreamingLicenseSubscription => HasChurchStreamingLicense && ChurchStreamLicenseExpiration > DateTime.UtcNow;
         /// <summary>
-        /// Relies on CloudType's declaration order: CLOUDPLUS and any later member qualify. Unlike
+        /// Relies on CloudType's declaration order: CloudProPlus and any later member qualify. Unlike
         /// CanViewCloudPdfs, this does not require an active cloud or app subscription.
         /// </summary>
-        public bool CanSaveNamedArrangements => CloudType >= CloudType.CLOUDPLUS;
-        public bool CanViewCloudPdfs => HasActiveChartBuilderSubscription && HasActiveCloudSubscription && CloudType >= CloudType.CLOUDPLUS;
+        public bool CanSaveNamedArrangements => CloudType >= CloudType.CloudProPlus;
+        public bool CanViewCloudPdfs => HasActiveChartBuilderSubscription && HasActiveCloudSubscription && CloudType >= CloudType.CloudProPlus;
         /// <summary>
         /// Same test as the Active state: app and content together, or individual.
         /// </summary>

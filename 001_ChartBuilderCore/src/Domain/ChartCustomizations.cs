@@ -178,13 +178,13 @@ namespace ChartBuilder.Core.Domain
             {
                 ChartType = new ChartFilterSetting<ChartType> {Type = ChartBuilder.Core.Enum.ChartType.ChordsOverLyrics, Title = AppResources.ChordLyricText, ImageResource = "res:chordsLyric.svg"},
                 ChordDisplay = new ChartFilterSetting<ChordDisplay> {Type = ChartBuilder.Core.Enum.ChordDisplay.Chords, Title = AppResources.ChordsText, ImageResource = "res:chords.svg"},
-                ChartLayout =  device.Idiom != TargetIdiom.Phone ? new ChartFilterSetting<ChartLayout> { Type = ChartBuilder.Core.Enum.ChartLayout.Paging, Title = AppResources.PagingText, ImageResource = "res:paging.svg" } : new ChartFilterSetting<ChartLayout> { Type = ChartBuilder.Core.Enum.ChartLayout.Scrolling, Title = AppResources.ScrollingText, ImageResource = "res:scrolling.svg" },
+                ChartLayout =  device.Idiom != DeviceIdiom.Phone ? new ChartFilterSetting<ChartLayout> { Type = ChartBuilder.Core.Enum.ChartLayout.Paging, Title = AppResources.PagingText, ImageResource = "res:paging.svg" } : new ChartFilterSetting<ChartLayout> { Type = ChartBuilder.Core.Enum.ChartLayout.Scrolling, Title = AppResources.ScrollingText, ImageResource = "res:scrolling.svg" },
                 SongSectionType = new ChartFilterSetting<SongSectionType> {Type = ChartBuilder.Core.Enum.SongSectionType.Full,  Title = AppResources.VerbatimText, ImageResource = "res:full.svg"},
                 IsSongMapEnabled = true,
                 IsMDNotesEnabled = true,
                 IsRehearsalMixPlayerEnabled = true,
                 IsPdfThemeMatchingEnabled = true,
-                IsSectionOutlinesEnabled = device.Idiom != TargetIdiom.Phone,
+                IsSectionOutlinesEnabled = device.Idiom != DeviceIdiom.Phone,
                 ChartFontSize = ChartFontSize.Standard
             };
 

@@ -372,7 +372,7 @@ namespace ChartBuilder.Core.Domain
             var newChord = chord;
             try
             {
-                newChord = Transposer.TransposeChord(chord, chordDisplay.ToChordSystem(), originalKey, newKey, section.Key, ignoreError: true);
+                newChord = Transposer.TransposeChord(chord, chordDisplay.ToChordSystem(), originalKey, newKey, section.Key, failOnError: false);
                 // A result with IsValid false is logged and replaced by a new Chord of the
                 // original text, still flagged invalid, so the block keeps the text that was
                 // written.

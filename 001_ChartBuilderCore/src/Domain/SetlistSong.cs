@@ -333,7 +333,7 @@ namespace ChartBuilder.Core.Domain
         {
             get
             {
-                if (ContentType == ChartContentType.Chart)
+                if (ContentType == ChartContentType.DralalioChart)
                     return ContentID;
 
                 return ChartLanguageID;

@@ -26,7 +26,7 @@ namespace ChartBuilder.Core.Domain
         public decimal Bpm { get; set; }
         public double Duration { get; set; }
 
-        public bool CanAddToSetlist => Status == SongStatus.None || Status == SongStatus.Released;
+        public bool CanAddToSetlist => Status == SongStatus.Production || Status == SongStatus.Released;
 
         /// <summary>
         /// Creates an object that encapsulate all of the metadata associated with a specific instance of this song

@@ -13,6 +13,8 @@ namespace ChartBuilder.Core.Enum
         NoDralalioOrChartPro = 6,
         NoChartBuilder = 7,
         ServerError = 76,
-        FatalError = 77
+        FatalError = 77,
+        RequestLimitExceeded = 78,
+        FailedToExecuteRequest = 79
     }
 }

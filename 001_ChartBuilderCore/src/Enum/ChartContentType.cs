@@ -33,6 +33,21 @@ namespace ChartBuilder.Core.Enum
 
             return default(WelroDexContentType); // default
         }
+
+        /// <summary>
+        /// Converts DTO enum WelroDexContentType to ChartContentType enum
+        /// </summary>
+        public static ChartContentType AsChartContentType(this WelroDexContentType contentType)
+        {
+            switch (contentType)
+            {
+                case WelroDexContentType.CloudUpload: return ChartContentType.CloudChart;
+                case WelroDexContentType.Pad: return ChartContentType.Pad;
+                case WelroDexContentType.Click: return ChartContentType.Click;
+            }
+
+            return ChartContentType.DralalioChart;
+        }
     }
 
 }

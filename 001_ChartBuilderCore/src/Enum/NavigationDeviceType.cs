@@ -7,6 +7,8 @@ namespace ChartBuilder.Core.Enum
         Unknown,
         Keyboard,
         AirDirect,
-        Midi
+        Midi,
+        AirTurn,
+        Clicker
     }
 }

@@ -99,7 +99,7 @@ namespace ChartBuilder.Core.Managers
 
             if (_connecting || State == WebSocketState.Open)
             {
-                result = _connecting ? WebSocketConnectionResult.AlreadyConnecting : WebSocketConnectionResult.AlreadyConnected;
+                result = _connecting ? WebSocketConnectionResult.AlreadyConnecting : WebSocketConnectionResult.AlreadyOpen;
                 App.Logger(this).Warn("Trying to connect to websocket " + ipAddress + ", but connecting[" + _connecting + "] or websocket client is Open. CurrentState[" + State.ToString() + "]");
                 return result;
             }

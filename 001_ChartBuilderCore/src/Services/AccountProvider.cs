@@ -3,8 +3,7 @@ using ChartBuilder.Core.Interfaces;
 using ChartBuilder.Core.Domain;
 using ChartBuilder.Core.Logging;
 using ChartBuilder.Core.Messages;
-using ChartBuilder.Core.Constants;
-using ChartBuilder.Core.Extensions;
+using static ChartBuilder.Core.Constants;
 using ChartBuilder.Core.API;
 using System;
 using System.Collections.Generic;
@@ -179,12 +178,12 @@ namespace ChartBuilder.Core.Services
 
         async Task DeleteAccountAsync()
         {
-            if (await _accountStorageService.ExistsAsync(ChartBuilderConstants.BUNDLE_IDENTIFIER))
+            if (await _accountStorageService.ExistsAsync(AccountStorageKeys.ACCOUNT_SERVICE_ID))
             {
                 App.Logger().Trace("Deleting account information");
                 try
                 {
-                    await _accountStorageService.DeleteAsync(ChartBuilderConstants.BUNDLE_IDENTIFIER);
+                    await _accountStorageService.DeleteAsync(AccountStorageKeys.ACCOUNT_SERVICE_ID);
                 }
                 catch (Exception ex)
                 {
@@ -341,7 +340,7 @@ namespace ChartBuilder.Core.Services
         {
             await LazyInitialize();
 
-            return await _accountStorageService.GetAsync(ChartBuilderConstants.BUNDLE_IDENTIFIER, DeviceIdentifier);
+            return await _accountStorageService.GetAsync(AccountStorageKeys.ACCOUNT_SERVICE_ID, DeviceIdentifier);
         }
     }
 }

@@ -1,5 +1,4 @@
 using ChartBuilder.Core.Enum;
-using ChartBuilder.Core.Helpers;
 using ChartBuilder.Core.Interfaces;
 using System;
 using System.Threading.Tasks;

@@ -3,7 +3,6 @@ using ChartBuilder.Core.Data;
 using ChartBuilder.Core.Enum;
 using System;
 using System.Threading.Tasks;
-using ChartBuilder.Core.Extensions;
 
 namespace ChartBuilder.Core.Services
 {

@@ -50,7 +50,7 @@ namespace ChartBuilder.Core.Services
             if(_accountProvider.CurrentAccount?.SelectedOrganization == null)
                 ChartBuilderEvents.TrackAuthenticationAction(AuthenticationAction.SelectOrganization);
             else
-                ChartBuilderEvents.TrackAuthenticationAction(AuthenticationAction.SwitchOrganization);
+                ChartBuilderEvents.TrackAuthenticationAction(AuthenticationAction.SwitchOrganizations);
 
             if (cachedResult != null)
             {

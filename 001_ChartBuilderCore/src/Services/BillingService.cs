@@ -254,7 +254,7 @@ namespace ChartBuilder.Core.Services
                 contactSupportOption = Resources.AppResources.ContactSupportText;
             }
 
-            var userResponse = await App.UserNotifier.ShowOptionsDialogAsync(message, title, dismissOption, sendReportOption: contactSupportOption);
+            var userResponse = await App.UserNotifier.ShowOptionsDialogAsync(message, title, dismissOption, cancelText: contactSupportOption);
 
             if (userResponse == contactSupportOption)
             {

@@ -30,7 +30,7 @@ namespace ChartBuilder.Core.Services
                 SubscriptionType = subscription
             };
 
-            subscriptionProduct.SubscriptionSource = billingInfo != null ? SubscriptionSource.InAppBilling : SubscriptionSource.WebLink;
+            subscriptionProduct.SubscriptionSource = billingInfo != null ? SubscriptionSource.AppStore : SubscriptionSource.Web;
             subscriptionProduct.PricingWebLink = Constants.WebLinks.ResolveUserSubscriptionWebLink(_accountProvider.CurrentAccount, subscription);
 
             // Set product info

@@ -54,7 +54,7 @@ namespace ChartBuilder.Core.Services
 
                 Analytics.ChartBuilderEvents.TrackSubscriptionPurchase(subscription, currentUserId, false);
                 
-                await _subscriptionStateUpdateService.ProcessSubscriptionStateChangedAsync(refreshFeatures: true);
+                await _subscriptionStateUpdateService.ProcessSubscriptionStateChangedAsync(true);
             }
 
             return result;

@@ -572,7 +572,7 @@ namespace ChartBuilder.Core.Services
                             _accountProvider.CurrentAccount.UpdateSubscription(newState);
                         }
 
-                        await _accountProvider.SaveAsync(_accountProvider.CurrentAccount, updateDAL: false);
+                        await _accountProvider.SaveAsync(_accountProvider.CurrentAccount, notifyAccountChange: false);
 
                     }
                     return true;

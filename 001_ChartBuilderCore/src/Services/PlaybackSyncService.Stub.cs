@@ -324,7 +324,7 @@ namespace ChartBuilder.Core.Services
 
                         SetlistChanged?.Invoke(this, EventArgs.Empty);
 
-                        App.Messenger.Send(new SetlistOpenRequestMessage(syncNewSetlistMessage.SetlistID, syncNewSetlistMessage.SetlistVersion, byPlaybackSync: true));
+                        App.Messenger.Send(new SetlistOpenRequestMessage(syncNewSetlistMessage.SetlistID, syncNewSetlistMessage.SetlistVersion, syncWithPlayback: true));
                     }
 
                     if (_currentPlaybackMessageIndex == _stubMessages.Count - 1 && _testType == SyncTestType.NewSetlist)

@@ -16,7 +16,6 @@ using ChartBuilder.Core.Domain.RehearsalMix;
 using ChartBuilder.Core.Enum;
 using ChartBuilder.Core.Interfaces;
 using ChartBuilder.Core.LogicResults;
-using ChartBuilder.Core.Utility.Extensions;
 using System;
 using System.IO;
 using System.Threading;

@@ -2,9 +2,7 @@ using System.Threading.Tasks;
 
 using ChartBuilder.Core.Data;
 using ChartBuilder.Core.Domain;
-using ChartBuilder.Core.Services.Shared;
 using ChartBuilder.Core.Enum;
-using ChartBuilder.Core.Extensions;
 using ChartBuilder.Core.Messages;
 
 namespace ChartBuilder.Core.Services
@@ -38,7 +36,7 @@ namespace ChartBuilder.Core.Services
             {
                 foreach (var song in setlist.Songs)
                 {
-                    if (song.ContentType == SetlistSongContentType.Song)
+                    if (song.ContentType == ChartContentType.DralalioChart)
                     {
                         bool showPlaceholder = !song.Available | !hasActiveContentSubscription;
                         if (!hasActiveContentSubscription && !song.ShowPlaceholder && song.Available)
@@ -69,7 +67,7 @@ namespace ChartBuilder.Core.Services
                 // C) Charts
                 await _repositoryService.PurgeOfflineCloudChartDataAsync();
             }
-            else if (oldSubscription.CloudType > CloudType.AOD && newSubscription.CloudType <= CloudType.AOD)
+            else if (oldSubscription.CloudType > CloudType.CloudProStandard && newSubscription.CloudType <= CloudType.CloudProStandard)
             {
                 App.Logger().Trace("Cleaning up offline repo data for CLOUD tier changes...");
                 // A) Pdfs

@@ -57,10 +57,10 @@ namespace ChartBuilder.Core.Services
                     bool isInternalUser = account.Properties.ContainsKey("IsInternalUser") && bool.Parse(account.Properties["IsInternalUser"]);
                     bool isRestricted = account.Properties.ContainsKey("IsRestrictedKey") && bool.Parse(account.Properties["IsRestrictedKey"]);
                     bool allowsPinnedSetlist = !account.Properties.ContainsKey("AllowPinnedSetlistKey") || bool.Parse(account.Properties["AllowPinnedSetlistKey"]);
-                    UserRole legacyRoleValue = isAdminkey ? UserRole.ChartBuilderApp : UserRole.User;
+                    UserRole legacyRoleValue = isAdminkey ? UserRole.OrganizationAdmin : UserRole.TeamMember;
 
                     accountToGet = new Account(
-                        id: int.Parse(account.Username),
+                        userID: int.Parse(account.Username),
                         userName: account.Properties.ContainsKey("AccountUserNameKey")
                                 ? account.Properties["AccountUserNameKey"]
                                 : null,
@@ -73,18 +73,18 @@ namespace ChartBuilder.Core.Services
                         siteID: account.Properties.ContainsKey("AccountUserSiteKey")
                                 ? Int32.Parse(account.Properties["AccountUserSiteKey"])
                                 : 1, // This is the default value
-                        org: JsonConvert.DeserializeObject<Organization>(account.Properties["OrganizationKey"]),
+                        organization: JsonConvert.DeserializeObject<Organization>(account.Properties["OrganizationKey"]),
                         avatarUrl: account.Properties["AccountAvatarUrlKey"],
                         token: account.Properties["TokenKey"],
-                        deviceID: deviceID,
-                        ownerUserID: account.Properties.ContainsKey("OrgOwnerUserIDKey")
+                        deviceIdentifier: deviceID,
+                        orgOwnerUserID: account.Properties.ContainsKey("OrgOwnerUserIDKey")
                                    ? Int32.Parse(account.Properties["OrgOwnerUserIDKey"])
                                    : 0,
                         countryID: account.Properties.ContainsKey("CountryIDKey")
                                  ? Int32.Parse(account.Properties["CountryIDKey"])
                                  : 0,
                         isRestricted: isRestricted,
-                        availableOrgs: account.Properties.ContainsKey("AvailableOrganizationsKey")
+                        availableOrganizations: account.Properties.ContainsKey("AvailableOrganizationsKey")
                                      ? JsonConvert.DeserializeObject<Organization[]>(account.Properties["AvailableOrganizationsKey"])
                                      : null,
                         isIndividual: isIndividual,
@@ -93,7 +93,7 @@ namespace ChartBuilder.Core.Services
                         userRole: account.Properties.ContainsKey("UserRoleKey")
                                 ? (UserRole)System.Enum.Parse(typeof(UserRole), account.Properties["UserRoleKey"])
                                 : legacyRoleValue,
-                        allowsViewPinnedSetlists: allowsPinnedSetlist,
+                        allowPinnedSetlist: allowsPinnedSetlist,
                         subscriptionState: account.Properties.ContainsKey("Subscription")
                                          ? JsonConvert.DeserializeObject<ChartBuilderAppSubscriptionState>(account.Properties["Subscription"])
                                          : new ChartBuilderAppSubscriptionState());

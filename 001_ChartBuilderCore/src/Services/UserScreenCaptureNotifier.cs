@@ -19,7 +19,7 @@ namespace ChartBuilder.Core.Services
 
         public async Task NotifyUserOfScreenCaptureAsync(Chart chart, ScreenCaptureType screenCaptureType)
         {
-            if (chart != null && chart.ChartType == ChartType.Music && !chart.IsPlaceholder)
+            if (chart != null && chart.ChartType == ChartContentType.DralalioChart && !chart.IsPlaceholder)
             {
                 if (!_accountProvider.CurrentAccount?.IsInternalUser ?? true)
                 {

@@ -8,7 +8,6 @@ using ChartBuilder.Core.Managers;
 using ChartBuilder.Core.Messages;
 using ChartBuilder.Core.Resources;
 using ChartBuilder.Core.Services;
-using ChartBuilder.Core.Utility.Logging;
 using ChartBuilder.Core.ViewModel;
 
 namespace ChartBuilder.Core.Utility

@@ -5,7 +5,6 @@ using ChartBuilder.Core.Enum;
 using ChartBuilder.Core.Interfaces;
 using ChartBuilder.Core.Managers;
 using ChartBuilder.Core.Services;
-using ChartBuilder.Core.Utility.Network;
 
 namespace ChartBuilder.Core.Utility
 {

@@ -9,20 +9,20 @@ namespace ChartBuilder.Core.Utility
     {
         public static ChordSystem ToChordSystem(this ChordDisplay chordDisplay)
         {
-            // Alphabet is the result both for Alphabet itself and for any display value the switch
+            // Chords is the result both for Alphabet itself and for any display value the switch
             // does not list.
-            var chordSystem = ChordSystem.Alphabet;
+            var chordSystem = ChordSystem.Chords;
 
             switch (chordDisplay)
             {
                 case ChordDisplay.Numerals:
-                    chordSystem = ChordSystem.RomanNumeral;
+                    chordSystem = ChordSystem.Numerals;
                     break;
                 case ChordDisplay.Numbers:
                     chordSystem = ChordSystem.Numbers;
                     break;
                 case ChordDisplay.DoReMi:
-                    chordSystem = ChordSystem.Solfege;
+                    chordSystem = ChordSystem.DoReMi;
                     break;
             }
 

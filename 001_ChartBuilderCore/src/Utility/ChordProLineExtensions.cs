@@ -15,7 +15,7 @@ namespace ChartBuilder.Core.Utility
             {
                 new ChordProBlock
                 {
-                    Chord = new Chord{Root ="ERR"},
+                    Chord = new Chord("ERR"){Root ="ERR"},
                     Lyric = malformedChordPro
                 }
             };

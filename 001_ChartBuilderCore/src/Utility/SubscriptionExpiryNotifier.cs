@@ -1,8 +1,7 @@
 using System;
-using ChartBuilder.Core.Constants;
+using static ChartBuilder.Core.Constants;
 using ChartBuilder.Core.Domain;
 using ChartBuilder.Core.Enum;
-using ChartBuilder.Core.Helpers;
 using ChartBuilder.Core.Interfaces;
 using ChartBuilder.Core.Messages;
 using ChartBuilder.Core.Resources;

@@ -23,12 +23,12 @@ namespace ChartBuilder.Core.ViewModel
         /// <summary>
         /// Flag indicating whether the current user can update setlists
         /// </summary>
-        public bool CanUpdateSetlists => (UserRole & (UserRole.OrganizationAdmin | UserRole.TeamManager)) > 0;
+        public bool CanUpdateSetlists => (UserRole & (UserRole.OrganizationAdmin | UserRole.TeamLeader)) > 0;
 
         /// <summary>
         /// Flag indicating whether the current user can update arrangements
         /// </summary>
-        public bool CanUpdateArrangements => (UserRole & (UserRole.OrganizationAdmin | UserRole.TeamManager)) > 0;
+        public bool CanUpdateArrangements => (UserRole & (UserRole.OrganizationAdmin | UserRole.TeamLeader)) > 0;
 
         /// <summary>
         /// The device we're rendering to

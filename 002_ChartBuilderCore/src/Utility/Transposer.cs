@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Chordinator.Core.Domain;
-using Chordinator.Core.Utility;
 using Chordinator.Parsing;
 namespace ChartBuilder.Core.Utility
 {

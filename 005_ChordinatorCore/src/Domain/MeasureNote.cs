@@ -4,7 +4,10 @@ namespace Chordinator.Core.Domain
     {
         None,
         Leading,
-        Trailing
+        Trailing,
+        Chord,
+        Lyric,
+        WrappedChord
     }
 
     public enum LinkType
@@ -12,7 +15,15 @@ namespace Chordinator.Core.Domain
         None,
         Start,
         Linked,
-        End
+        End,
+        Snug,
+        SnugWrappedChord,
+        WrappedChord,
+        WrappedChordSnug,
+        BlockLinkedBothWays,
+        BlockLinkedLeft,
+        Extended,
+        Hyphenated
     }
 
     public enum RhythmNote

@@ -1,4 +1,3 @@
-using ChartBuilder.Core.Enum.APIMetaData;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

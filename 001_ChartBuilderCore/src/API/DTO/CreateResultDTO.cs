@@ -1,0 +1,11 @@
+namespace ChartBuilder.Core.API.DTO
+{
+    public class CreateResultDTO : ApiResultDTO
+    {
+        public CreateResultDTO()
+        {
+        }
+
+        public int? ID { get; set; }
+    }
+}

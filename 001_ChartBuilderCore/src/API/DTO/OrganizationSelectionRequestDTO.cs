@@ -1,0 +1,11 @@
+namespace ChartBuilder.Core.API.DTO
+{
+    public class OrganizationSelectionRequestDTO
+    {
+        public OrganizationSelectionRequestDTO()
+        {
+        }
+
+        public int CustomerID { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+using ChartBuilder.Core.Domain;
+
+namespace ChartBuilder.Core.Data
+{
+    public interface INavigationDeviceRepository : IRepository<NavigationDevice>
+    {
+    }
+}

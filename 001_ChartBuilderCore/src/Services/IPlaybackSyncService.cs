@@ -1,0 +1,42 @@
+using System;
+using System.ComponentModel;
+using System.Net.WebSockets;
+using System.Threading.Tasks;
+using ChartBuilder.Core.Analytics;
+using ChartBuilder.Core.API;
+using ChartBuilder.Core.API.DTO;
+using ChartBuilder.Core.Domain;
+using ChartBuilder.Core.Enum;
+using ChartBuilder.Core.LogicResults;
+using ChartBuilder.Core.Managers;
+using ChartBuilder.Core.Messages;
+using ChartBuilder.Core.Resources;
+using GalaSoft.MvvmLight.Messaging;
+using Newtonsoft.Json;
+using PropertyChanged;
+using Timer = System.Timers.Timer;
+using System.Collections.Generic;
+
+namespace ChartBuilder.Core.Services
+{
+    public interface IPlaybackSyncService
+    {
+        event EventHandler<EventArgs> ConnectivityChanged;
+        event EventHandler<EventArgs> IsActiveChanged;
+        event EventHandler<EventArgs> SetlistChanged;
+        PlaybackSyncConnectionState ConnectionState { get; }
+        bool IsConnected { get; }
+        bool SilenceUserDialogs { get; set; }
+        bool IsActive { get; }
+        bool IsTryingToReconnect { get; }
+        PlaybackDevice ConnectedDevice { get; }
+        int PlaybackSetlistSongID { get; }
+        int PlaybackSetlistSongSectionID { get; }
+        int PlaybackSongSectionID { get; }
+        Task<LogicResultType> ConnectAsync(PlaybackDevice device = null, ReconnectStrategy reconnectStrategy = null, bool openSetlist = false);
+        void TogglePlaybackSync(bool syncToPlayback, bool publishUpdateMessages = false);
+        void Disconnect();
+        Task<PlaybackSyncDevicesResult> DiscoverPlaybackDevicesAsync();
+        Task RequestOpenSetlistWithPlaybackSyncAsync(bool autoUpdateSetlist = true);
+    }
+}

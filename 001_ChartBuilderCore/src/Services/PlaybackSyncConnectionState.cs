@@ -1,0 +1,10 @@
+namespace ChartBuilder.Core.Services
+{
+    public enum PlaybackSyncConnectionState
+    {
+        NotConnected,
+        Connecting,
+        Connected,
+        Disconnected
+    }
+}

@@ -1,0 +1,7 @@
+namespace ChartBuilder.Core.ViewModel.Validators
+{
+    public interface IHelpAndSupportViewModel
+    {
+        string IssueText { get; }
+    }
+}
