@@ -17,7 +17,6 @@ using ChartBuilder.Core.Enum;
 using ChartBuilder.Core.Interfaces;
 using ChartBuilder.Core.Messages;
 using ChartBuilder.Core.Services;
-using ChartBuilder.XForms.Core;
 using ChartBuilder.XForms.Messages;
 using ChartBuilder.XForms.Navigation;
 using ChartBuilder.XForms.Services;

@@ -6,7 +6,6 @@
  * pop starts.
  */
 using ChartBuilder.Core;
-using ChartBuilder.Core.Extensions;
 using ChartBuilder.Core.Logging;
 using ChartBuilder.Core.Messages;
 using ChartBuilder.Core.Services;

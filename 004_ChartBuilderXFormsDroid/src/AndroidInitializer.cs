@@ -10,7 +10,6 @@ using ChartBuilder.Core.API;
 using ChartBuilder.Core.Interfaces;
 using ChartBuilder.Core.Managers;
 using ChartBuilder.Core.Services;
-using ChartBuilder.XForms.Core;
 using ChartBuilder.XForms.Droid.API;
 using ChartBuilder.XForms.Droid.Audio;
 using ChartBuilder.XForms.Droid.Managers;

@@ -3,7 +3,6 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using ChartBuilder.XForms.Helpers;
 
 namespace ChartBuilder.XForms.Controls
 {

@@ -1,7 +1,7 @@
 /*
  * A single-method contract. Implementers run their setup when Init is called.
  */
-namespace ChartBuilder.XForms.Core
+namespace ChartBuilder.XForms
 {
     public interface IPlatformInitializer
     {

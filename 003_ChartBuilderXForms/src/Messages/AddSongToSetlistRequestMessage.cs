@@ -1,5 +1,4 @@
 using ChartBuilder.Core;
-using ChartBuilder.Core.Collections;
 using ChartBuilder.Core.Domain;
 using ChartBuilder.Core.Messages;
 using ChartBuilder.XForms.Extensions;

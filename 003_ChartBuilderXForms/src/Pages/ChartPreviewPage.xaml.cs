@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using System;
 using System.Linq;
 using ChartBuilder.Core;
-using ChartBuilder.Core.Domain.CustomizationEnum;
 using AppResources = ChartBuilder.Core.Resources.AppResources;
 using ChartBuilder.Core.Messages;
 using ChartBuilder.XForms.Views;

@@ -1,4 +1,3 @@
-using ChartBuilder.Core.DataAccess.Entities;
 using ChartBuilder.Core.Resources;
 using ChartBuilder.XForms.Controls;
 using ChartBuilder.XForms.Utility;
@@ -10,7 +9,6 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using ChartBuilder.XForms.Utility.ControlHelpers;
 
 namespace ChartBuilder.XForms.Pages
 {

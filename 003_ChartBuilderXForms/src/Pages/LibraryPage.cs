@@ -1,7 +1,5 @@
 using System.Runtime.CompilerServices;
 using ChartBuilder.Core.Domain;
-using ChartBuilder.Core.Protocol;
-using ChartBuilder.Core.Utility.Contracts;
 using ChartBuilder.XForms.ViewModels;
 using FFImageLoading.Svg.Forms;
 using GalaSoft.MvvmLight.Ioc;

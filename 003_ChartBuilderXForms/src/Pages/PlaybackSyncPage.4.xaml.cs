@@ -1,8 +1,5 @@
 using ChartBuilder.Core;
-using ChartBuilder.Core.Models;
 using ChartBuilder.Core.Services;
-using ChartBuilder.Core.Utility.Helpers;
-using ChartBuilder.XForms.Helpers;
 using ChartBuilder.XForms.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

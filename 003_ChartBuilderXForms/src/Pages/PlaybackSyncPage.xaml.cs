@@ -1,4 +1,4 @@
-using ChartBuilder.Core.App;
+using static ChartBuilder.Core.App;
 using ChartBuilder.Core.Resources;
 using ChartBuilder.XForms.ViewModels;
 using ChartBuilder.XForms.Views;

@@ -1,6 +1,5 @@
 using System.CodeDom.Compiler;
 using ChartBuilder.XForms.Controls;
-using ChartBuilder.XForms.Localization;
 using ChartBuilder.XForms.ViewModels;
 using PanCardView.Extensions;
 using Xamarin.Forms;

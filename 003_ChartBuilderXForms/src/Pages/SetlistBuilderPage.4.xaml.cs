@@ -1,8 +1,6 @@
-using ChartBuilder.Core.Models;
 using ChartBuilder.Core.Services;
 using ChartBuilder.Core.Utility;
 using ChartBuilder.XForms.Controls;
-using ChartBuilder.XForms.Models;
 using ChartBuilder.XForms.Resources;
 using ChartBuilder.XForms.Services;
 using ChartBuilder.XForms.ViewModels;

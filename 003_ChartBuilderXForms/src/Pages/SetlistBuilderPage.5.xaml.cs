@@ -1,9 +1,4 @@
 using ChartBuilder.Core;
-using ChartBuilder.Core.Models;
-using ChartBuilder.Core.Models.Token;
-using ChartBuilder.Core.Viewing;
-using ChartBuilder.Enums;
-using ChartBuilder.XForms.Classes;
 using ChartBuilder.XForms.ViewModels;
 using ChartBuilder.XForms.Views;
 using PanCardView;

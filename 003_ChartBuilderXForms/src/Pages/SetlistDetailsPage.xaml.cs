@@ -1,6 +1,4 @@
 using System;
-using ChartBuilder.XForms.Common;
-using ChartBuilder.XForms.Models.ScreenData;
 using ChartBuilder.XForms.ViewModels;
 using GalaSoft.MvvmLight.Ioc;
 using Xamarin.Forms;

@@ -3,7 +3,6 @@
  * XAML layout, and passes the Shell query values for SetlistID and Mode on as navigation
  * arguments.
  */
-using ChartBuilder.XForms.Services.Navigation;
 using ChartBuilder.XForms.ViewModels;
 using GalaSoft.MvvmLight.Ioc;
 using Xamarin.Forms;

@@ -3,13 +3,9 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 
-using ChartBuilder.Core.Exports;
 using ChartBuilder.Core.Interfaces;
 using ChartBuilder.Core.Utility;
-using ChartBuilder.Core.Validation;
 using ChartBuilder.XForms.Controls;
-using ChartBuilder.XForms.Controls.SetlistOverview;
-using ChartBuilder.XForms.Helpers;
 using ChartBuilder.XForms.ViewModels;
 using FluentValidation;
 using Rg.Plugins.Popup.Services;

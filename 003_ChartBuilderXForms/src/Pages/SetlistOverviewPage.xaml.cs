@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using ChartBuilder.Core.Enum;
-using ChartBuilder.XForms.Services.Navigation;
 using ChartBuilder.XForms.ViewModels;
 using ChartBuilder.XForms.Views;
 using GalaSoft.MvvmLight.Ioc;

@@ -21,7 +21,6 @@ using ChartBuilder.Core.Messages;
 using ChartBuilder.Core.Resources;
 using ChartBuilder.Core.Services;
 using ChartBuilder.Core.Utility;
-using ChartBuilder.Core.Utility.Logging;
 using ChartBuilder.XForms.Extensions;
 using ChartBuilder.XForms.Messages;
 using ChartBuilder.XForms.ViewModels;

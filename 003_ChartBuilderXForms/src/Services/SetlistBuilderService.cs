@@ -5,7 +5,7 @@
  * target setlist ID, the song is parked in the navigation context cache and the setlist picker
  * opens; with an ID, the setlist service does the add.
  */
-using ChartBuilder.Core.App;
+using static ChartBuilder.Core.App;
 using ChartBuilder.Core.Domain;
 using ChartBuilder.Core.Enum;
 using ChartBuilder.Core.LogicResults;

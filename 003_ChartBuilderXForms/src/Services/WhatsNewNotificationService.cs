@@ -5,7 +5,7 @@
  * says it has not been shown. The flag is then set so later checks skip it.
  */
 using System.Threading.Tasks;
-using ChartBuilder.Core.App;
+using static ChartBuilder.Core.App;
 using ChartBuilder.Core.Enum;
 using ChartBuilder.Core.Interfaces;
 using ChartBuilder.Core.Messages;

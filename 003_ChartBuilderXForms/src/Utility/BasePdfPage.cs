@@ -2,7 +2,6 @@
  * Shared base for PDF-backed chart pages. It holds the PDF identifier and the annotation flag, and
  * turns off user swiping.
  */
-using ChartBuilder.XForms.Interfaces;
 using PropertyChanged;
 
 namespace ChartBuilder.XForms.Utility

@@ -1,6 +1,5 @@
 using ChartBuilder.Core.Domain;
 using ChartBuilder.Core.Utility;
-using ChartBuilder.XForms.Models;
 using PropertyChanged;
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using ChartBuilder.Core.Enum;
 using ChartBuilder.Core.Utility;
 using ChartBuilder.XForms.Utility;
-using Chordinator.Core.Utility;
 
 namespace ChartBuilder.XForms.Utility
 {

@@ -3,7 +3,6 @@
  * FromMeasuredNote accepts null and treats it as empty text and empty padding. DrawnText builds
  * the same padded string, so what is drawn matches the width that was measured.
  */
-using Chordinator.Core.Utility;
 using ChartBuilder.Core.Domain;
 using ChartBuilder.XForms.Services;
 using GalaSoft.MvvmLight.Ioc;

@@ -15,7 +15,6 @@ using System.Collections.Generic;
 using ChartBuilder.Core.Domain;
 using ChartBuilder.Core.Enum;
 using ChartBuilder.Core.Utility;
-using ChartBuilder.XForms.Models;
 using ChartBuilder.XForms.Services;
 using GalaSoft.MvvmLight.Ioc;
 using PropertyChanged;

@@ -3,7 +3,6 @@
  * the two can differ. ChangeTheme switches the theme, and InitializeAsync is async.
  */
 using ChartBuilder.Core.Enum;
-using ChartBuilder.XForms.Data;
 using ChartBuilder.XForms.ViewModels;
 using System.Threading.Tasks;
 using Xamarin.Essentials;

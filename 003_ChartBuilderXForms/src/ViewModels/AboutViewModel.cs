@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
 
-using ChartBuilder.Core.Constants;
+using static ChartBuilder.Core.Constants;
 using ChartBuilder.Core.Interfaces;
 using ChartBuilder.Core.Resources;
 using ChartBuilder.Core.Utility;

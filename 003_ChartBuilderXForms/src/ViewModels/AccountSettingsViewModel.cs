@@ -8,7 +8,7 @@ using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Ioc;
 using ChartBuilder.Core;
 using ChartBuilder.Core.Analytics;
-using ChartBuilder.Core.Constants;
+using static ChartBuilder.Core.Constants;
 using ChartBuilder.Core.Domain;
 using ChartBuilder.Core.Enum;
 using ChartBuilder.Core.Interfaces;

@@ -6,7 +6,6 @@ using System.Windows.Input;
 using GalaSoft.MvvmLight.Command;
 using ChartBuilder.Core;
 using ChartBuilder.Core.Domain;
-using ChartBuilder.Core.Domain.Api;
 using ChartBuilder.Core.Enum;
 using ChartBuilder.Core.LogicResults;
 using ChartBuilder.Core.Services;

@@ -1,5 +1,5 @@
 using ChartBuilder.Core.Annotations;
-using ChartBuilder.Core.Constants;
+using static ChartBuilder.Core.Constants;
 using ChartBuilder.Core.Domain;
 using ChartBuilder.Core.Enum;
 using ChartBuilder.Core.Interfaces;

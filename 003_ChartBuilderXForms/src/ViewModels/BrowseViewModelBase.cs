@@ -1,11 +1,8 @@
-using Chordinator.Core.Validation;
 using ChartBuilder.Core;
 using ChartBuilder.Core.Domain;
 using ChartBuilder.Core.Enum;
 using ChartBuilder.Core.Messages;
 using ChartBuilder.Core.Resources;
-using ChartBuilder.XForms.DataTemplates;
-using ChartBuilder.XForms.DataTemplates.Subscriptions;
 using ChartBuilder.XForms.Extensions;
 using ChartBuilder.XForms.Pages;
 using GalaSoft.MvvmLight.Command;

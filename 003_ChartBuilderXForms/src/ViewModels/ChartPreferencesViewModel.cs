@@ -6,7 +6,6 @@ using ChartBuilder.Core.Resources;
 using ChartBuilder.Core.Services;
 using ChartBuilder.Core.Utility;
 using ChartBuilder.Core.ViewModel;
-using ChartBuilder.Core.ViewModels;
 using ChartBuilder.XForms.Controls;
 using ChartBuilder.XForms.Extensions;
 using ChartBuilder.XForms.Messages;

@@ -4,7 +4,6 @@ using ChartBuilder.Core.Domain;
 using ChartBuilder.Core.Enum;
 using ChartBuilder.Core.Messages;
 using ChartBuilder.Core.Resources;
-using ChartBuilder.Core.Extensions;
 using ChartBuilder.Core.Services;
 using ChartBuilder.Core.Utility;
 using ChartBuilder.XForms.Controls;

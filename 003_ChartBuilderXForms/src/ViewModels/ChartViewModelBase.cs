@@ -11,7 +11,6 @@ using ChartBuilder.Core;
 using ChartBuilder.Core.Domain;
 using ChartBuilder.Core.Domain.Arrangements;
 using ChartBuilder.Core.Enum;
-using ChartBuilder.Core.Extensions;
 using ChartBuilder.Core.Messages;
 using ChartBuilder.Core.Resources;
 using ChartBuilder.Core.Services;

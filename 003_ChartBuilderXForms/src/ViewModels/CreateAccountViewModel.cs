@@ -12,7 +12,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using ChartBuilder.Core;
-using ChartBuilder.Core.Constants;
+using static ChartBuilder.Core.Constants;
 using ChartBuilder.Core.Resources;
 using ChartBuilder.Core.Services;
 using ChartBuilder.Core.ViewModel.Validators;

@@ -1,13 +1,12 @@
-using ChartBuilder.Core.App;
+using static ChartBuilder.Core.App;
 using ChartBuilder.Core.Analytics;
-using ChartBuilder.Core.Constants;
+using static ChartBuilder.Core.Constants;
 using ChartBuilder.Core.Domain;
 using ChartBuilder.Core.Enum;
 using ChartBuilder.Core.LogicResults;
 using ChartBuilder.Core.Messages;
 using ChartBuilder.Core.Resources;
 using ChartBuilder.Core.Services;
-using ChartBuilder.XForms.ViewModels.Base;
 using GalaSoft.MvvmLight.Command;
 using System;
 using System.Collections.Generic;

@@ -12,7 +12,6 @@ using ChartBuilder.Core.Domain;
 using ChartBuilder.Core.Domain.RehearsalMix;
 using ChartBuilder.Core.Enum;
 using ChartBuilder.Core.Exceptions;
-using ChartBuilder.Core.Helpers;
 using ChartBuilder.Core.Interfaces;
 using ChartBuilder.Core.Messages;
 using ChartBuilder.Core.Resources;

@@ -8,7 +8,6 @@
  * computed from the selected tab and is re-raised by every setter that can change it.
  */
 using ChartBuilder.Core;
-using ChartBuilder.Core.Configuration;
 using ChartBuilder.Core.Domain;
 using ChartBuilder.Core.Enum;
 using ChartBuilder.Core.LogicResults;

@@ -1,4 +1,3 @@
-using ChartBuilder.XForms.ViewModels.Base;
 using ChartBuilder.XForms.ViewModels.SelectionOptions;
 using System;
 

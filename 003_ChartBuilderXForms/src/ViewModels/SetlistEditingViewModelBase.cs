@@ -11,7 +11,6 @@ using ChartBuilder.Core.LogicResults;
 using ChartBuilder.Core.Messages;
 using ChartBuilder.Core.Services;
 using ChartBuilder.XForms.Extensions;
-using ChartBuilder.XForms.Presentation;
 using GalaSoft.MvvmLight.Command;
 
 namespace ChartBuilder.XForms.ViewModels

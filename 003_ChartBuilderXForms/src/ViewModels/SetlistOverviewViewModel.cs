@@ -1,10 +1,8 @@
 using ChartBuilder.Core;
-using ChartBuilder.Core.Clients;
 using ChartBuilder.Core.Domain;
 using ChartBuilder.Core.LogicResults;
 using ChartBuilder.Core.Messages;
 using ChartBuilder.Core.Resources;
-using ChartBuilder.Core.ServicePortals.Api;
 using ChartBuilder.Core.Services;
 using ChartBuilder.XForms.Controls;
 using ChartBuilder.XForms.Extensions;

@@ -9,7 +9,7 @@ using GalaSoft.MvvmLight.Command;
 using ChartBuilder.Core;
 using ChartBuilder.Core.Domain;
 using ChartBuilder.Core.Services;
-using ChartBuilder.Core.Constants;
+using static ChartBuilder.Core.Constants;
 using Plugin.InAppBilling;
 using ChartBuilder.Core.LogicResults;
 using ChartBuilder.Core.Resources;

@@ -1,5 +1,4 @@
 using ChartBuilder.Core.Domain;
-using ChartBuilder.XForms.DataTemplateSelectors;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;

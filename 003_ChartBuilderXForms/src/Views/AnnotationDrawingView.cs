@@ -9,7 +9,6 @@ using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using ChartBuilder.XForms.ViewModels;
-using FormsApp = ChartBuilder.XForms.Core.App;
 
 namespace ChartBuilder.XForms.Views
 {

@@ -1,4 +1,3 @@
-using ChartBuilder.Core.Extensions;
 using ChartBuilder.Core.Resources;
 using ChartBuilder.XForms.Controls;
 using ChartBuilder.XForms.Extensions;

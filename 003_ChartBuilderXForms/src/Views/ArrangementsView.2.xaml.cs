@@ -1,18 +1,12 @@
-using ChartBuilder.Core.Entities;
-using ChartBuilder.Core.Models;
-using ChartBuilder.Core.Storage;
 using ChartBuilder.Core.Utility;
 using ChartBuilder.XForms.Extensions;
-using ChartBuilder.XForms.Managers;
 using ChartBuilder.XForms.ViewModels;
-using ChartBuilder.Core.ViewModels;
 using GalaSoft.MvvmLight.Ioc;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using TranslateExtension = ChartBuilder.XForms.Extensions.TranslateExtension;
 using Xamarin.Essentials;
-using ChartBuilder.Core.Enums;
 using ChartBuilder.Core.Interfaces;
 
 namespace ChartBuilder.XForms.Views

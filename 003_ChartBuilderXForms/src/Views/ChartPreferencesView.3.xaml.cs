@@ -1,4 +1,3 @@
-using ChartBuilder.XForms.Services.Interfaces;
 using Xamarin.Forms;
 using ChartBuilder.XForms.ViewModels;
 using ChartBuilder.Core.ViewModel;

@@ -1,5 +1,4 @@
 using System;
-using ChartBuilder.Core.Helpers;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.CommunityToolkit.UI.Views.Options;
 using Xamarin.Forms;

@@ -1,7 +1,6 @@
 /*
  * Code-behind whose only job is loading the compiled XAML footer layout.
  */
-using ChartBuilder.XForms.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,4 +1,3 @@
-using ChartBuilder.Core.Models;
 using Xamarin.Forms;
 
 namespace ChartBuilder.XForms.Views

@@ -1,9 +1,6 @@
 using ChartBuilder.Core;
-using ChartBuilder.Core.Extensions;
 using ChartBuilder.XForms.Messages;
-using ChartBuilder.XForms.Services.DestinationResolver.Parameters;
 using ChartBuilder.XForms.Utility;
-using ChartBuilder.XForms.ViewModelMessages;
 using ChartBuilder.XForms.ViewModels;
 using GalaSoft.MvvmLight.Messaging;
 using System.Linq;

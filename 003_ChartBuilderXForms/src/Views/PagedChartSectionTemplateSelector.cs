@@ -1,4 +1,3 @@
-using ChartBuilder.Core.Extensions;
 using ChartBuilder.XForms.Utility;
 using Xamarin.Forms;
 

@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using ChartBuilder.Core.Extensions;
 
 using ChartBuilder.XForms.Controls;
 using ChartBuilder.XForms.Extensions;
