@@ -327,7 +327,7 @@ namespace ChartBuilder.XForms
             double width = Application.Current.MainPage.Width - 30d;
 
             // Until ChartCustomizations loads, the single-column width is used.
-            if (ChartCustomizations != null && ChartCustomizations.ChartLayout.Type == ChartLayout.TwoColumn)
+            if (ChartCustomizations != null && ChartCustomizations.ChartLayout.Type == ChartLayout.Paging)
             {
                 width = Application.Current.MainPage.Width / 2d - 30d;
             }

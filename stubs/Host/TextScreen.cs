@@ -35,7 +35,12 @@ namespace ChartBuilder.Host
 
         public static TextScreen Current { get; private set; }
 
-        // Raised when the current tab is tapped again, after it is popped to its root.
+        // What the phone's status bar shows besides the clock, and whether the page lets it show.
+        public static string StatusBar { get; set; } = "";
+
+        public static bool StatusBarVisible { get; set; } = true;
+
+        // Raised when the current tab is tapped again, after its pushed pages are popped.
         public event Action<ShellSection> TabReselected;
 
         // Shows the screen and carries out commands until the task completes (never, for the main loop), `quit` or the end of input.
@@ -144,6 +149,8 @@ namespace ChartBuilder.Host
             _lines.Clear();
             _indent = 0;
             var modal = Presenter.ModalStack(_app).Any();
+            if (StatusBarVisible && StatusBar.Length > 0)
+                Line($"({StatusBar})");
             Line($"==== {page?.Title}{(modal ? " (modal)" : "")} ====");
             if (!modal && _app.MainPage is Shell shell && page != null && Shell.GetTabBarIsVisible(page))
                 Tabs(shell);
@@ -180,8 +187,12 @@ namespace ChartBuilder.Host
         {
             if (section == item.CurrentItem)
             {
-                section.Navigation.PopToRootAsync();
-                TabReselected?.Invoke(section);
+                if (((IShellSectionController)section).PresentedPage != null)
+                    Device.BeginInvokeOnMainThread(async () =>
+                    {
+                        await section.Navigation.PopToRootAsync();
+                        TabReselected?.Invoke(section);
+                    });
             }
             else if (((IShellItemController)item).ProposeSection(section))
             {

@@ -164,7 +164,7 @@ namespace ChartBuilder.Server
 
         public static string Image(string baseUrl, string kind, int id, int size) => $"{baseUrl}/media/image/{kind}-{id}-{size}.png";
 
-        public object Languages(Song song) =>
+        public object LanguagesOf(Song song) =>
             new[] { new { languageID = 1, language = Languages[0].Name, clID = song.ID + ChartLanguageOffset, version = song.Version } };
 
         public object SongDto(Song song, string baseUrl)
@@ -177,7 +177,7 @@ namespace ChartBuilder.Server
                 originalKeyID = KeyID(song.Keys[0]), originalKey = song.Keys[0],
                 image = Image(baseUrl, "album", album.ID, 120), image2x = Image(baseUrl, "album", album.ID, 240),
                 imageUrlThumb = Image(baseUrl, "album", album.ID, 120), imageUrlFull = Image(baseUrl, "album", album.ID, 600),
-                languages = Languages(song), chartAvailable = song.HasChart, status = 1, timeID = TimeID(song.Time),
+                languages = LanguagesOf(song), chartAvailable = song.HasChart, status = 1, timeID = TimeID(song.Time),
                 timeSignature = song.Time, bpm = song.Bpm, duration = Duration(song), placeHolder = !song.HasChart
             };
         }
@@ -240,7 +240,7 @@ namespace ChartBuilder.Server
                 ["imageURLFull"] = Image(baseUrl, "album", album.ID, 600), ["imageURLThumb"] = Image(baseUrl, "album", album.ID, 120),
                 ["timeSignatureID"] = timeID, ["timeID"] = timeID, ["timeSignature"] = song.Time,
                 ["isPlaceholder"] = placeholder, ["placeHolder"] = placeholder, ["duration"] = Duration(song), ["hasRehearsalMix"] = song.HasChart,
-                ["languages"] = Languages(song), ["pdfs"] = PdfList(song), ["arrangements"] = arrangements,
+                ["languages"] = LanguagesOf(song), ["pdfs"] = PdfList(song), ["arrangements"] = arrangements,
                 ["sections"] = sections, ["songSections"] = sections
             };
         }
@@ -264,13 +264,12 @@ namespace ChartBuilder.Server
         /// </summary>
         public static IEnumerable<T> Order<T>(IEnumerable<T> items, int order, int direction, Func<T, int> popularity, Func<T, string> name, Func<T, DateTime> added)
         {
-            var sorted = order switch
+            return order switch
             {
                 3 => direction == 2 ? items.OrderByDescending(name) : items.OrderBy(name),
                 4 => direction == 1 ? items.OrderBy(added) : items.OrderByDescending(added),
                 _ => direction == 1 ? items.OrderBy(popularity) : items.OrderByDescending(popularity)
             };
-            return sorted;
         }
 
         public int Popularity(Named artist) =>

@@ -5,6 +5,10 @@ using System.Text.Json;
 
 namespace ChartBuilder.Server
 {
+    /// <summary>
+    /// An account's licenses. A new account has none and the server never adds one; a test may fill them in
+    /// through Store.Current (under Store.Current.Lock).
+    /// </summary>
     public class Subscription
     {
         public int ChartBuilderLicenseID { get; set; }
@@ -203,29 +207,6 @@ namespace ChartBuilder.Server
         {
             if (_file != null)
                 File.WriteAllText(_file, JsonSerializer.Serialize(Data));
-        }
-
-        /// <summary>
-        /// For tests only: the server never turns a subscription on by itself. Gives the account every
-        /// license (app, content, individual, rehearsal mix, cloud) until the given date, or none with null.
-        /// </summary>
-        public static void SetSubscription(string userName, DateTime? until, int cloudType = 8)
-        {
-            lock (Current.Lock)
-            {
-                var user = Current.FindUser(userName) ?? throw new ArgumentException("No account " + userName);
-                var date = until ?? DateTime.MinValue;
-                var id = until == null ? 0 : user.ID;
-                user.Subscription = new Subscription
-                {
-                    ChartBuilderLicenseID = id, ChartBuilderDateExpiration = date,
-                    IndividualSubscriptionID = id, IndividualDateInactive = date,
-                    DralalioSubscriptionID = id, DralalioDateInactive = date,
-                    RehearsalMixLicenseID = id, RehearsalMixDateExpiration = date,
-                    HasCloud = until != null, CloudType = until == null ? 0 : cloudType, CloudDateExpiration = date
-                };
-                Current.Save();
-            }
         }
 
         public User FindUser(string name) =>

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace ChartBuilder.Core.Annotations
 {
@@ -16,6 +17,19 @@ namespace ChartBuilder.Core.Annotations
     public void AddPoint(double X, double Y)
     {
       Points.Add(new Coordinate(X, Y));
+    }
+
+    /// <summary>
+    /// A copy whose points sit offsetY higher: MovePoints(400) turns Y 500 into 100, and
+    /// MovePoints(-400) turns it back. SvgPathData is copied unchanged.
+    /// </summary>
+    public DrawingPath MovePoints(double offsetY)
+    {
+      return new DrawingPath
+      {
+        Points = Points.Select(p => new Coordinate(p.X, p.Y - offsetY)).ToList(),
+        SvgPathData = SvgPathData
+      };
     }
   }
 }

@@ -5,6 +5,8 @@ namespace ChartBuilder.Core.Domain
         Popularity = 1,
         PopularityGlobal = 2,
         Alphabetical = 3,
-        DateAdded = 4
+        DateAdded = 4,
+        Relevance = 5,
+        FullAgreement = 6
     }
 }

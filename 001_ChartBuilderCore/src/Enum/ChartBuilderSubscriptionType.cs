@@ -11,6 +11,13 @@ namespace ChartBuilder.Core.Enum
         Individual=4,
         RehearsalMix=5,
         Cloud=6,
-        ChurchStreamingLicense=7
+        ChurchStreamingLicense=7,
+        ChartBuilderOrganizationSubscription=8,
+        SubscriptionPro=9,
+        SubscriptionPlus=10,
+        SubscriptionPro_Abroad=11,
+        SubscriptionPlus_Abroad=12,
+        SubscriptionPro_Content=13,
+        SubscriptionPro_Ongoing=14
     }
 }

@@ -10,7 +10,15 @@ namespace ChartBuilder.Core.Enum
         DralalioChart,
         CloudChart,
         Pad,
-        Click
+        Click,
+        Album,
+        ChordPro,
+        HalfStep,
+        Lesson,
+        Setlist,
+        SheetMusic,
+        Tab,
+        Video
     }
 
     /// <summary>

@@ -3,6 +3,12 @@ namespace ChartBuilder.Core.Enum
     public enum ChartLayout
     {
         Scrolling,
-        Paging
+        Paging,
+        Horizontal,
+        Chord,
+        SideBySide,
+        Local,
+        Portrait,
+        Landscape
     }
 }

@@ -6,6 +6,7 @@ namespace ChartBuilder.Core.Enum
     {
         None,
         ChordPro,
-        PDF
+        PDF,
+        Button
     }
 }

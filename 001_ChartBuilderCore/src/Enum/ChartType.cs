@@ -8,6 +8,13 @@ namespace ChartBuilder.Core.Enum
         LyricsOnly,
         SongMap,
         Rhythm,
-        ChordsOnly
+        ChordsOnly,
+        Full,
+        Vocals,
+        StaffNotation,
+        NameOnly,
+        Lead,
+        MDOnly,
+        Arrangement
     }
 }

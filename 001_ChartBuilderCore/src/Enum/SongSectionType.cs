@@ -5,6 +5,8 @@ namespace ChartBuilder.Core.Enum
     public enum SongSectionType
     {
         Condensed,
-        Full
+        Full,
+        None,
+        RhythmReal
     }
 }

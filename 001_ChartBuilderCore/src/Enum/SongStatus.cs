@@ -9,6 +9,9 @@ namespace ChartBuilder.Core.Enum
         Production = 0,
         Released = 1,
         NewPurchasesDisabled = 2,
-        ContentHoldback = 3
+        ContentHoldback = 3,
+        Customized = 4,
+        Placeholder = 5,
+        RemoteOnly = 6
     }
 }

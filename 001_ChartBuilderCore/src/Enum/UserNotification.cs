@@ -16,6 +16,7 @@ namespace ChartBuilder.Core.Enum
         TextSizeAd,
         PDFAd,
         RMixGuideCuesWarning,
-        ArrangementsAd
+        ArrangementsAd,
+        WhatsNew
     }
 }

@@ -9,7 +9,11 @@ namespace ChartBuilder.Core.Enum
         OrganizationAdmin = 1,
         CampusAdmin = 2,
         TeamLeader = 4,
-        TeamMember = 8
+        TeamMember = 8,
+        StaffMember = 16,
+        Viewer = 32,
+        Student = 64,
+        instructor = 128
     }
 
     public static class UserRoleExtensions

@@ -18,5 +18,7 @@ namespace ChartBuilder.Core.Interfaces
         Positive = 0,
         Neutral = 1,
         Negative = 2,
+        Accept = 3,
+        Destructive = 4,
     }
 }

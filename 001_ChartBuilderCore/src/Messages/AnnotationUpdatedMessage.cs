@@ -11,6 +11,7 @@ namespace ChartBuilder.Core.Messages
             Renamed,
             Removed,
             SelectedDeleted,
+            Edited,
         }
 
         public AnnotationUpdatedMessage(int id, string title, ChangeType change)

@@ -11,6 +11,8 @@ namespace ChartBuilder.Core.Messages
             Initialized,
             Renamed,
             Removed,
+            Reordered,
+            SelectedAsOriginalVersion,
         }
 
         public ArrangementUpdatedMessage(int id, string title, ChangeType change, bool restoreFromCloud = false)

@@ -87,6 +87,24 @@ namespace ChartBuilder.XForms.Controls
             }
         }
 
+        public static readonly BindableProperty FontSizeProperty = BindableProperty.Create(
+            nameof(FontSize), typeof(double), typeof(DropDown), 16d);
+
+        public double FontSize
+        {
+            get => (double)GetValue(FontSizeProperty);
+            set => SetValue(FontSizeProperty, value);
+        }
+
+        public static readonly BindableProperty PlaceholderProperty = BindableProperty.Create(
+            nameof(Placeholder), typeof(string), typeof(DropDown));
+
+        public string Placeholder
+        {
+            get => (string)GetValue(PlaceholderProperty);
+            set => SetValue(PlaceholderProperty, value);
+        }
+
         GridLength _optionsGridHeight = 0;
         public GridLength OptionsGridHeight
         {

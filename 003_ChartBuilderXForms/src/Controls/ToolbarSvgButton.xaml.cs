@@ -2,7 +2,6 @@ namespace ChartBuilder.XForms.Controls
 {
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
-    [XamlFilePath("Controls\\ToolbarSvgButton.xaml")]
     public partial class ToolbarSvgButton
     {
         public static BindableProperty SourceProperty = BindableProperty.Create(

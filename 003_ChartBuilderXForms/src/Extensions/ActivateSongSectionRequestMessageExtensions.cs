@@ -26,7 +26,7 @@ namespace ChartBuilder.XForms.Extensions
             }
 
             //Detect the parent section e.g. if we received a ID-123, then select "SongSectionType Verse 1"
-            if (FormsApp.ChartCustomizations.SongSectionType.Type == SongSectionType.Partial && section.ParentID > 0 && message.ShowParentSection)
+            if (FormsApp.ChartCustomizations.SongSectionType.Type == SongSectionType.Condensed && section.ParentID > 0 && message.ShowParentSection)
             {
                 sectionIDToShow = section.ParentID;
             }

@@ -9,7 +9,7 @@ namespace ChartBuilder.XForms.Extensions
         /// </summary>
         public static bool IsLyricType(this ChartType chartType)
         {
-            return chartType == ChartType.Default || chartType == ChartType.SongSectionParts;
+            return chartType == ChartType.ChordsOverLyrics || chartType == ChartType.LyricsOnly;
         }
 
         /// <summary>
@@ -17,7 +17,7 @@ namespace ChartBuilder.XForms.Extensions
         /// </summary>
         public static bool IsChordType(this ChartType chartType)
         {
-            return (chartType == ChartType.Default || chartType == ChartType.Chords);
+            return (chartType == ChartType.ChordsOverLyrics || chartType == ChartType.ChordsOnly);
         }
     }
 }

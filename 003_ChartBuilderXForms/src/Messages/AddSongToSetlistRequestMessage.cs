@@ -34,7 +34,7 @@ namespace ChartBuilder.XForms.Messages
             var song = new SetlistSong
             {
                 Duration = chart.Duration,
-                ContentID = (chart.ChartType == Core.Enum.ChartContentType.CustomerTransposition) ? chart.ID : chart.SongID,
+                ContentID = (chart.ChartType == Core.Enum.ChartContentType.CloudChart) ? chart.ID : chart.SongID,
                 ContentType = chart.ChartType,
                 KeyID = keyID,
                 Key = key,
@@ -75,7 +75,7 @@ namespace ChartBuilder.XForms.Messages
             var setlistSong = new SetlistSong
             {
                 ContentID = cloudChart.ID,
-                ContentType = Core.Enum.ChartContentType.CustomerTransposition,
+                ContentType = Core.Enum.ChartContentType.CloudChart,
                 KeyID = cloudChart.OriginalKeyID,
                 Available = true,
                 Artist = cloudChart.Artist,

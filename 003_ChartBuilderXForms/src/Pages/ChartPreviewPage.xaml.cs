@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System;
 using System.Linq;
 using ChartBuilder.Core;
+using Thickness = Xamarin.Forms.Thickness;
 using AppResources = ChartBuilder.Core.Resources.AppResources;
 using ChartBuilder.Core.Messages;
 using ChartBuilder.XForms.Views;
@@ -188,7 +189,7 @@ namespace ChartBuilder.XForms.Pages
             if (section == null) return;
             _songMap.ScrollToSection(section.ID, section.SetlistSongSectionID);
 
-            if (FormsApp.ChartCustomizations.ChartLayout.Type == ChartLayout.Multi_Column)
+            if (FormsApp.ChartCustomizations.ChartLayout.Type == ChartLayout.Paging)
             {
                 List<PagedChartPage> chartPages = ViewModel.ChartPages
                         .OfType<PagedChartPage>()
@@ -241,6 +242,17 @@ namespace ChartBuilder.XForms.Pages
                 await Task.Delay(300);
                 SetChartPages(false);
             });
+        }
+
+        /// <summary>
+        /// Builds the pages for the chart container's height; the chart is measured again first
+        /// when the section width changed since the last build.
+        /// </summary>
+        private Task SetChartPages(bool showProgress)
+        {
+            var measureChart = _lastRenderSectionWidth != FormsApp.SectionWidth;
+            _lastRenderSectionWidth = FormsApp.SectionWidth;
+            return ViewModel.SetChartPages(_chartContainer.Height, measureChart, showProgress);
         }
 
         private void ViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -34,14 +34,14 @@ namespace ChartBuilder.XForms.Pages
         {
             base.OnAppearing();
 
-            ExternalControllerViewModel.NavigationDeviceServiceMode = Core.Enum.NavigationDeviceServiceMode.Active;
+            ExternalControllerViewModel.NavigationDeviceServiceMode = Core.Enum.NavigationDeviceServiceMode.DeviceKeyMapping;
         }
 
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
 
-            ExternalControllerViewModel.NavigationDeviceServiceMode = Core.Enum.NavigationDeviceServiceMode.Passive;
+            ExternalControllerViewModel.NavigationDeviceServiceMode = Core.Enum.NavigationDeviceServiceMode.ChartNavigation;
         }
 
         private void DropDownBackground_Tapped(object sender, EventArgs e)

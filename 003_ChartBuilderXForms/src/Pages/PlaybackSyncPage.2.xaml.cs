@@ -2,6 +2,7 @@ namespace ChartBuilder.XForms.Pages
 {
     using Xamarin.Forms;
 
+    using ChartBuilder.Core.Resources;
     using ChartBuilder.XForms.ViewModels;
 
     public partial class PlaybackSyncPage : MvvmContentPage
@@ -29,12 +30,16 @@ namespace ChartBuilder.XForms.Pages
             var devicesList = new CollectionView();
             devicesList.SetBinding(VisualElement.IsVisibleProperty, "SyncService.IsConnected");
             devicesList.SetBinding(ItemsView.ItemsSourceProperty, nameof(PlaybackSyncViewModel.PlaybackDevices));
+            devicesList.ItemTemplate = new DataTemplate(() => new PlaybackDeviceTemplate().LoadDataTemplate());
             devicesLayout.Children.Add(devicesHelpButton);
             devicesLayout.Children.Add(devicesHeader);
             devicesLayout.Children.Add(devicesList);
 
             connectionLayout.Children.Add(noDevicesLayout);
             connectionLayout.Children.Add(devicesLayout);
+            var ipAddressButton = new Button { Text = AppResources.IPAddressManualText };
+            ipAddressButton.Clicked += IpAddress_Tapped;
+            connectionLayout.Children.Add(ipAddressButton);
 
             var connectedLayout = new StackLayout();
             connectedLayout.SetBinding(VisualElement.IsVisibleProperty, "SyncService.IsConnected");

@@ -15,7 +15,7 @@ namespace ChartBuilder.XForms.Pages
         public PlaybackSyncPage()
         {
             this.ViewModel = SimpleIoc.Default.GetInstanceWithoutCaching<IPlaybackSyncViewModel>();
-            InitializeComponent();
+            BuildLayout();
         }
 
         protected override void OnAppearing()

@@ -8,6 +8,7 @@ using ChartBuilder.XForms.ViewModels;
 using ChartBuilder.XForms.Controls;
 using Xamarin.CommunityToolkit.Extensions;
 using ChartBuilder.Core;
+using Thickness = Xamarin.Forms.Thickness;
 using ChartBuilder.XForms.Extensions;
 using CollectionView = Xamarin.Forms.CollectionView;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;

@@ -10,7 +10,6 @@ using Xamarin.Forms.Xaml;
 
 namespace ChartBuilder.XForms.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SetlistBuilderPage: MvvmContentPage
     {
         private DataTemplate CreateLibrarySongTemplate()
@@ -34,14 +33,6 @@ namespace ChartBuilder.XForms.Pages
 
                 return chartRowView;
             });
-        }
-
-        private IValueConverter FindConverter(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var converter))
-                return (IValueConverter)converter;
-
-            return (IValueConverter)Application.Current.Resources[key];
         }
     }
 }

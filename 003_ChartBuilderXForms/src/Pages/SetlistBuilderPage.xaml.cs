@@ -117,10 +117,7 @@ namespace ChartBuilder.XForms.Pages
             };
             _allChartCollectionView.SetBinding(ItemsView.ItemsSourceProperty, "AllSongs");
             _allChartCollectionView.SetBinding(ItemsView.RemainingItemsThresholdReachedCommandProperty, "FetchMoreAllRecordsCommand");
-            var allSongsTemplateLoader = new AllSongsTemplateLoader { root = this };
-            var allSongsTemplate = new DataTemplate(allSongsTemplateLoader.LoadDataTemplate);
-            allSongsTemplateLoader.parentValues = new object[] { allSongsTemplate, _allChartCollectionView, allSongsRefreshView, allSongsContent, allSongsGrid, rootGrid, this };
-            _allChartCollectionView.ItemTemplate = allSongsTemplate;
+            _allChartCollectionView.ItemTemplate = CreateSongRowTemplate();
             allSongsRefreshView.Content = _allChartCollectionView;
             allSongsContent.Children.Add(allSongsRefreshView);
 
@@ -150,10 +147,7 @@ namespace ChartBuilder.XForms.Pages
             };
             _libraryChartCollectionView.SetBinding(ItemsView.ItemsSourceProperty, "LibraryCharts");
             _libraryChartCollectionView.SetBinding(ItemsView.RemainingItemsThresholdReachedCommandProperty, "FetchMoreLibraryRecordsCommand");
-            var libraryTemplateLoader = new LibraryChartsTemplateLoader { root = this };
-            var libraryTemplate = new DataTemplate(libraryTemplateLoader.LoadDataTemplate);
-            libraryTemplateLoader.parentValues = new object[] { libraryTemplate, _libraryChartCollectionView, libraryRefreshView, libraryGrid, rootGrid, this };
-            _libraryChartCollectionView.ItemTemplate = libraryTemplate;
+            _libraryChartCollectionView.ItemTemplate = CreateLibraryChartTemplate();
             libraryRefreshView.Content = _libraryChartCollectionView;
             libraryGrid.Children.Add(libraryRefreshView);
 
@@ -181,10 +175,7 @@ namespace ChartBuilder.XForms.Pages
             };
             _cloudChartCollectionView.SetBinding(ItemsView.ItemsSourceProperty, "CloudCharts");
             _cloudChartCollectionView.SetBinding(ItemsView.RemainingItemsThresholdReachedCommandProperty, "FetchMoreCloudRecordsCommand");
-            var cloudTemplateLoader = new CloudChartsTemplateLoader { root = this };
-            var cloudTemplate = new DataTemplate(cloudTemplateLoader.LoadDataTemplate);
-            cloudTemplateLoader.parentValues = new object[] { cloudTemplate, _cloudChartCollectionView, cloudRefreshView, cloudGrid, rootGrid, this };
-            _cloudChartCollectionView.ItemTemplate = cloudTemplate;
+            _cloudChartCollectionView.ItemTemplate = CreateLibrarySongTemplate();
             cloudRefreshView.Content = _cloudChartCollectionView;
             cloudGrid.Children.Add(cloudRefreshView);
 

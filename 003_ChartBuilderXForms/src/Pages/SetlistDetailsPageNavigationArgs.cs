@@ -4,7 +4,7 @@ namespace ChartBuilder.XForms.Pages
 {
     public class SetlistDetailsPageNavigationArgs
     {
-        public SetlistDetailsPageNavigationArgs(bool createSetlist, int createFromSetlistID)
+        public SetlistDetailsPageNavigationArgs(bool createSetlist, int createFromSetlistID = 0)
         {
             CreateSetlist = createSetlist;
             CreateFromSetlistID = createFromSetlistID;

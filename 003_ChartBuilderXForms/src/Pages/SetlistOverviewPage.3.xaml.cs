@@ -14,12 +14,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 namespace ChartBuilder.XForms.Pages
 {
-    [QueryProperty(nameof(SetlistID), nameof(SetlistID))]
-    [QueryProperty(nameof(Version), nameof(Version))]
-    [QueryProperty(nameof(Name), nameof(Name))]
-    [QueryProperty(nameof(Date), nameof(Date))]
-    [QueryProperty(nameof(Duration), nameof(Duration))]
-    [QueryProperty(nameof(ShowDemoSetlist), nameof(ShowDemoSetlist))]
     public partial class SetlistOverviewPage : MvvmContentPage
     {
       private static object AsObject(SetlistOverviewViewModel viewModel) => viewModel;

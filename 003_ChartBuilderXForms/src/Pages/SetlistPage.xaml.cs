@@ -236,7 +236,7 @@ namespace ChartBuilder.XForms.Pages
 
 			// paged view needs to scroll its carousel
 			// fixed view needs to update page offset
-			if (FormsApp.ChartCustomizations.ChartLayout.Type == ChartLayout.Paged)
+			if (FormsApp.ChartCustomizations.ChartLayout.Type == ChartLayout.Paging)
 			{
 				// Finds the paged page of the current chart and setlist song whose left or right
 				// column holds the section. Its position in ChartPages is then used as the
@@ -305,6 +305,17 @@ namespace ChartBuilder.XForms.Pages
 					SetChartPages(false);
 				});
 			}
+		}
+
+		/// <summary>
+		/// Builds the setlist's pages for the carousel's height; the charts are measured again
+		/// first when the section width changed since the last build.
+		/// </summary>
+		private Task SetChartPages(bool pagesHaveBeenReset)
+		{
+			var measureCharts = _lastRenderSectionWidth != FormsApp.SectionWidth;
+			_lastRenderSectionWidth = FormsApp.SectionWidth;
+			return ((SetlistViewModel)ViewModel).SetSetlistPagesAsync(_carouselView.Height, pagesHaveBeenReset, measureCharts);
 		}
 
 		private void ViewModel_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)

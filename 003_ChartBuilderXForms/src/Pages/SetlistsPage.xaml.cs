@@ -29,7 +29,7 @@ namespace ChartBuilder.XForms.Pages
 
             var vm = ViewModel as ISetlistsViewModel;
             // Extra-small screens allow 4 team members, larger ones 6.
-            vm.MaxTeamMembers = Breakpoint.ExtraSmall.OnScreenSize() ? 4 : 6;
+            vm.MaxTeamMembers = OnScreenSizeExtension.OnScreenSize(Breakpoint.ExtraSmall) ? 4 : 6;
 
             InitializeComponent();
         }

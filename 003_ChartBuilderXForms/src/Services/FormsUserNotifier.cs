@@ -15,7 +15,7 @@ namespace ChartBuilder.XForms.Services
         private const string OK_OPTION = "OK";
         private const string CANCEL_OPTION = "Cancel";
 
-        public abstract Task<string> ShowOptionsDialogAsync(string message, string title, params (string action, OptionDialogActionStyle style)[] options);
+        public abstract Task<string> ShowOptionsDialogAsync(string message, string title, params (string Value, OptionDialogActionStyle Style)[] options);
 
         public void OpenUrl(string urlAddress)
         {
@@ -47,12 +47,12 @@ namespace ChartBuilder.XForms.Services
             List<(string action, OptionDialogActionStyle style)> options = new List<(string action, OptionDialogActionStyle style)>();
             if (!string.IsNullOrWhiteSpace(confirmText))
             {
-                options.Add((confirmText, OptionDialogActionStyle.Default));
+                options.Add((confirmText, OptionDialogActionStyle.Positive));
             }
 
             if (!string.IsNullOrWhiteSpace(cancelText))
             {
-                options.Add((cancelText, OptionDialogActionStyle.Cancel));
+                options.Add((cancelText, OptionDialogActionStyle.Negative));
             }
 
             if (!string.IsNullOrWhiteSpace(destructiveText))

@@ -51,7 +51,7 @@ namespace ChartBuilder.XForms.Services
                     bool isInternalUser = secureAccount.Properties.ContainsKey("IsInternalUser") && bool.Parse(secureAccount.Properties["IsInternalUser"]);
                     bool isRestricted = secureAccount.Properties.ContainsKey("IsRestrictedKey") && bool.Parse(secureAccount.Properties["IsRestrictedKey"]);
                     bool allowPinnedSetlist = !secureAccount.Properties.ContainsKey("AllowPinnedSetlistKey") || bool.Parse(secureAccount.Properties["AllowPinnedSetlistKey"]);
-                    Core.Enum.UserRole defaultRole = isAdmin ? Core.Enum.UserRole.Admin : Core.Enum.UserRole.Musician;
+                    Core.Enum.UserRole defaultRole = isAdmin ? Core.Enum.UserRole.OrganizationAdmin : Core.Enum.UserRole.TeamMember;
 
                     accountToGet = new Account(
                         userID: int.Parse(secureAccount.Username),
@@ -60,10 +60,10 @@ namespace ChartBuilder.XForms.Services
                         lastName: secureAccount.Properties["AccountLastNameKey"],
                         userAccessID: secureAccount.Properties.ContainsKey("AccountUserAccessKey") ? int.Parse(secureAccount.Properties["AccountUserAccessKey"]) : 0,
                         siteID: secureAccount.Properties.ContainsKey("AccountUserSiteKey") ? int.Parse(secureAccount.Properties["AccountUserSiteKey"]) : 1,
-                        selectedOrganization: JsonConvert.DeserializeObject<Organization>(secureAccount.Properties["OrganizationKey"]),
+                        organization: JsonConvert.DeserializeObject<Organization>(secureAccount.Properties["OrganizationKey"]),
                         avatarUrl: secureAccount.Properties["AccountAvatarUrlKey"],
                         token: secureAccount.Properties["TokenKey"],
-                        deviceID: deviceID,
+                        deviceIdentifier: deviceID,
                         orgOwnerUserID: secureAccount.Properties.ContainsKey("OrgOwnerUserIDKey") ? int.Parse(secureAccount.Properties["OrgOwnerUserIDKey"]) : 0,
                         countryID: secureAccount.Properties.ContainsKey("CountryIDKey") ? int.Parse(secureAccount.Properties["CountryIDKey"]) : 0,
                         isRestricted: isRestricted,

@@ -46,7 +46,7 @@ namespace ChartBuilder.XForms.Services
             // step, and only when the caller allows the warning; the chart is requested before the
             // dialog opens.
             if (!setlistSong.Available
-                && (setlistSong.ContentType == ChartContentType.Song)
+                && (setlistSong.ContentType == ChartContentType.DralalioChart)
                 && showPlaceholderWarningIfNecessary)
             {
                 await _chartService.RequestChartAsync(setlistSong.ContentID);
@@ -85,7 +85,7 @@ namespace ChartBuilder.XForms.Services
                     var shouldAdd = true;
                     // A placeholder counts as incomplete when any one of key, time or tempo is
                     // still zero.
-                    if (setlistSong.ContentType == ChartContentType.Song
+                    if (setlistSong.ContentType == ChartContentType.DralalioChart
                         && setlistSong.Status == SongStatus.Placeholder
                         && (setlistSong.KeyID == 0
                         || setlistSong.TimeID == 0

@@ -54,13 +54,13 @@ namespace ChartBuilder.XForms.Services
                     return;
                 }
 
-                var hasShown = await _userNotificationFlagService.HasShownNotificationAsync(UserNotification.WhatsNew, NotificationContext.DontCare);
+                var hasShown = await _userNotificationFlagService.HasShownNotificationAsync(UserNotification.WhatsNew, NotificationContext.Application);
                 if (!hasShown)
                 {
                     await AdsPage.ShowWhatsNewAsync();
                     // The flag is written only after the page's task completes, so if showing it
                     // throws, the page is offered again on the next check.
-                    await _userNotificationFlagService.SetFlagForNotificationAsync(UserNotification.WhatsNew, true, null, NotificationContext.DontCare);
+                    await _userNotificationFlagService.SetFlagForNotificationAsync(UserNotification.WhatsNew, true, null, NotificationContext.Application);
                 }
             }
         }

@@ -54,7 +54,7 @@ namespace ChartBuilder.XForms.Utility
 
             // Chords and measure notes are measured only for Chart and OneLineChord; other chart
             // types get instances built from null.
-            if (chartType == ChartType.Chart || chartType == ChartType.OneLineChord)
+            if (chartType == ChartType.ChordsOverLyrics || chartType == ChartType.ChordsOnly)
             {
                 convertedBlock.MeasuredChord = FormsMeasuredChord.FromChord(block.Chord,
                     chordTrailingSpace);
@@ -70,7 +70,7 @@ namespace ChartBuilder.XForms.Utility
 
             // Lyrics are measured only for Chart and Lyric; OneLineChord gets an empty lyric
             // object.
-            if (chartType == ChartType.Chart || chartType == ChartType.Lyric)
+            if (chartType == ChartType.ChordsOverLyrics || chartType == ChartType.LyricsOnly)
             {
                 convertedBlock.MeasuredLyric = FormsMeasuredLyric.FromLyric(block.Lyric, chartType, block.LinkType);
             }
@@ -91,7 +91,7 @@ namespace ChartBuilder.XForms.Utility
 
             // Lyric charts reserve no chord row. Other types push the lyric down at least
             // minimumChordHeight, even when the chord is empty.
-            var chordPadding = chartType == ChartType.Lyric ? 0 : minimumChordHeight;
+            var chordPadding = chartType == ChartType.LyricsOnly ? 0 : minimumChordHeight;
 
             convertedBlock.MeasuredLyric.YOffset = new[]
             {
@@ -110,7 +110,7 @@ namespace ChartBuilder.XForms.Utility
             // only when there is a gap after the lyric.
             if ((convertedBlock.LinkType == LinkType.Hyphenated || convertedBlock.LinkType == LinkType.Extended)
                 && remainingSpace > 0f
-                && (chartType == ChartType.Lyric || chartType == ChartType.Chart))
+                && (chartType == ChartType.LyricsOnly || chartType == ChartType.ChordsOverLyrics))
             {
                 convertedBlock.HasDash = true;
                 convertedBlock.DashWidth = 4f;

@@ -51,7 +51,7 @@ namespace ChartBuilder.XForms.Utility
         /// The generic form lets subclasses reuse the same measuring and get their own type back,
         /// since CopyTo builds whatever T is asked for.
         /// </summary>
-        protected static T MeasureChart<T>(Chart chart, ChartCustomizations chartCustomizations, int highlightedSectionId, bool isLooping) where T : FormsMeasuredChart
+        protected static T MeasureChart<T>(Chart chart, ChartCustomizations chartCustomizations, int highlightedSectionId, bool isLooping) where T : FormsMeasuredChart, new()
         {
             var measuredChart = chart.CopyTo<T>();
 

@@ -69,9 +69,9 @@ namespace ChartBuilder.XForms.Utility
                 float yOffset;
                 switch (FormsApp.ChartCustomizations.ChartFontSize)
                 {
-                    case Core.Enum.ChartFontSize.Medium: { yOffset = -4.8f; break; }
-                    case Core.Enum.ChartFontSize.Large: { yOffset = -5.76f; break; }
-                    case Core.Enum.ChartFontSize.Small:
+                    case Core.Enum.ChartFontSize.Large: { yOffset = -4.8f; break; }
+                    case Core.Enum.ChartFontSize.ExtraLarge: { yOffset = -5.76f; break; }
+                    case Core.Enum.ChartFontSize.Standard:
                     default: { yOffset = -4.0f; break; }
                 }
                 measuredChordPart.YOffset = yOffset;

@@ -34,7 +34,7 @@ namespace ChartBuilder.XForms.Utility
             // If the lyric ends in a space or its block links left or both ways, only leading
             // whitespace is trimmed. Otherwise " love" becomes "love ", trimmed and given one
             // trailing space.
-            if (chartType == ChartType.AllLyrics && !string.IsNullOrEmpty(lyric))
+            if (chartType == ChartType.LyricsOnly && !string.IsNullOrEmpty(lyric))
             {
                 var splitLyric = (lyric.EndsWith(" ", StringComparison.Ordinal) || blockLinkType == LinkType.BlockLinkedLeft || blockLinkType == LinkType.BlockLinkedBothWays) ? lyric.TrimStart() : lyric.Trim() + " ";
                 lyric = splitLyric;

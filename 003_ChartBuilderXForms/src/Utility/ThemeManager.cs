@@ -6,6 +6,7 @@
  * the saved setting and applies it. A system theme change reapplies System when that is the user's
  * setting.
  */
+using ChartBuilder.Core;
 using ChartBuilder.Core.Enum;
 using ChartBuilder.Core.Interfaces;
 using ChartBuilder.Core.Messages;

@@ -1,4 +1,5 @@
 using System;
+using ChartBuilder.Core;
 using ChartBuilder.Core.Domain;
 
 namespace ChartBuilder.XForms.Utility

@@ -80,6 +80,8 @@ namespace ChartBuilder.XForms.ViewModels
         /// </summary>
         public ICommand AddDiagnosticsToClipboardCommand { get; }
 
+        public ICommand ShowSignUpCommand { get; } = new RelayCommand(async () => await FormsApp.Navigation.NavigateToAsync("///register"));
+
         /// <summary>
         /// The menu item collection
         /// </summary>
@@ -132,7 +134,7 @@ namespace ChartBuilder.XForms.ViewModels
 
         public override async Task InitializeAsync(Dictionary<string, string> args)
         {
-            _hasShownDemoSetlist = await _flagService.HasShownNotificationAsync(UserNotification.DemoSetlistReady);
+            _hasShownDemoSetlist = await _flagService.HasShownNotificationAsync(UserNotification.DemoSetlist);
 
             InitializeState();
 
@@ -145,7 +147,7 @@ namespace ChartBuilder.XForms.ViewModels
 
         private void InitializeState()
         {
-            var demoSetlistItem = _menuItems.FirstOrDefault(m => m.Option == AccountMenuOption.ShowDemo);
+            var demoSetlistItem = _menuItems.FirstOrDefault(m => m.Option == AccountMenuOption.DemoMode);
 
             if (demoSetlistItem != null)
             {
@@ -173,16 +175,16 @@ namespace ChartBuilder.XForms.ViewModels
         {
             switch (accountMenuItem.Option)
             {
-                case AccountMenuOption.LogOut:
+                case AccountMenuOption.Logout:
                     await LogoutAsync();
                     break;
-                case AccountMenuOption.SignUp:
+                case AccountMenuOption.CreateAccount:
                     ShowSignUpCommand.Execute(null);
                     break;
-                case AccountMenuOption.SwitchOrganization:
+                case AccountMenuOption.SwitchOrganizations:
                     await ShowOrgSelectionAsync();
                     break;
-                case AccountMenuOption.Theme:
+                case AccountMenuOption.AppThemeSettings:
                     await FormsApp.Navigation.NavigateToAsync("appTheme", null);
                     break;
                 case AccountMenuOption.PlaybackSync:
@@ -191,22 +193,22 @@ namespace ChartBuilder.XForms.ViewModels
                 case AccountMenuOption.UserGuide:
                     await OpenWebLinkAsync(AppResources.UserGuideLink);
                     break;
-                case AccountMenuOption.Help:
+                case AccountMenuOption.HelpAndSupport:
                     await ShowHelpAndSupportAsync();
                     break;
-                case AccountMenuOption.ShowDemo:
+                case AccountMenuOption.DemoMode:
                     await ShowDemoSetlistAsync();
                     break;
-                case AccountMenuOption.ManageControllers:
+                case AccountMenuOption.NavigationDevices:
                     await FormsApp.Navigation.NavigateToAsync("externalController");
                     break;
                 case AccountMenuOption.Subscriptions:
                     OpenSubscriptions();
                     break;
-                case AccountMenuOption.AboutChartBuilder:
+                case AccountMenuOption.About:
                     await FormsApp.Navigation.NavigateToAsync("about");
                     break;
-                case AccountMenuOption.ShowDevTools:
+                case AccountMenuOption.DeveloperTools:
                     await FormsApp.Navigation.NavigateToAsync("developerTools");
                     break;
             }
@@ -248,7 +250,7 @@ namespace ChartBuilder.XForms.ViewModels
                 return;
             }
 
-            var args = new HelpAndSupportPageNavigationArgs(HelpAndSupportIssue.None);
+            var args = new HelpAndSupportPageNavigationArgs(HelpAndSupportIssue.General);
             await FormsApp.Navigation.NavigateToAsync("helpAndSupport", args.ToNavigationArgs(), true);
         }
 
@@ -266,22 +268,22 @@ namespace ChartBuilder.XForms.ViewModels
         {
             _menuItems = new List<FormsAccountMenuItem>();
 
-            _menuItems.Add(new FormsAccountMenuItem(AppResources.SwitchOrganizationsText, AccountMenuOption.SwitchOrganization, resourceImage: "res:organization.svg"));
+            _menuItems.Add(new FormsAccountMenuItem(AppResources.SwitchOrganizationsText, AccountMenuOption.SwitchOrganizations, resourceImage: "res:organization.svg"));
             _menuItems.Add(new FormsAccountMenuItem(AppResources.SubscriptionsText, AccountMenuOption.Subscriptions, resourceImage: "res:subscriptions.svg"));
-            _menuItems.Add(new FormsAccountMenuItem(AppResources.ThemeText, AccountMenuOption.Theme, resourceImage: "res:theme.svg"));
+            _menuItems.Add(new FormsAccountMenuItem(AppResources.ThemeText, AccountMenuOption.AppThemeSettings, resourceImage: "res:theme.svg"));
             _menuItems.Add(new FormsAccountMenuItem(AppResources.PlaybackSyncText, AccountMenuOption.PlaybackSync, resourceImage: "res:playbackSync.svg"));
 
             if (Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.iOS)
             {
-                _menuItems.Add(new FormsAccountMenuItem(AppResources.NavigationDevicesMenuOptionText, AccountMenuOption.ManageControllers, resourceImage: "res:externalController.svg"));
+                _menuItems.Add(new FormsAccountMenuItem(AppResources.NavigationDevicesMenuOptionText, AccountMenuOption.NavigationDevices, resourceImage: "res:externalController.svg"));
             }
 
-            _menuItems.Add(new FormsAccountMenuItem(AppResources.DemoModeText, AccountMenuOption.ShowDemo, resourceImage: "res:openSetlist.svg", showRecommended: true));
+            _menuItems.Add(new FormsAccountMenuItem(AppResources.DemoModeText, AccountMenuOption.DemoMode, resourceImage: "res:openSetlist.svg", showRecommended: true));
             _menuItems.Add(new FormsAccountMenuItem(AppResources.UserGuideText, AccountMenuOption.UserGuide, resourceImage: "res:userGuide.svg"));
-            _menuItems.Add(new FormsAccountMenuItem(AppResources.HelpAndSupportText, AccountMenuOption.Help, resourceImage: "res:support.svg"));
-            _menuItems.Add(new FormsAccountMenuItem(AppResources.AboutText, AccountMenuOption.AboutChartBuilder, resourceImage: "res:info.svg"));
-            _menuItems.Add(new FormsAccountMenuItem(AppResources.DeveloperToolsText, AccountMenuOption.ShowDevTools, resourceImage: "res:developerTools.svg", isInternalQaOnly: true));
-            _menuItems.Add(new FormsAccountMenuItem(AppResources.LogOutText, AccountMenuOption.LogOut, isLast: true));
+            _menuItems.Add(new FormsAccountMenuItem(AppResources.HelpAndSupportText, AccountMenuOption.HelpAndSupport, resourceImage: "res:support.svg"));
+            _menuItems.Add(new FormsAccountMenuItem(AppResources.AboutText, AccountMenuOption.About, resourceImage: "res:info.svg"));
+            _menuItems.Add(new FormsAccountMenuItem(AppResources.DeveloperToolsText, AccountMenuOption.DeveloperTools, resourceImage: "res:developerTools.svg", isInternalQaOnly: true));
+            _menuItems.Add(new FormsAccountMenuItem(AppResources.LogOutText, AccountMenuOption.Logout));
         }
 
         private void AddMenuItems()
@@ -328,7 +330,7 @@ namespace ChartBuilder.XForms.ViewModels
 
         private void OpenSubscriptions()
         {
-            ChartBuilderEvents.TrackOpenSubscriptionPage(OpenSubscriptionPageEventSource.SettingsScreen);
+            ChartBuilderEvents.TrackOpenSubscriptionPage(OpenSubscriptionPageEventSource.AccountMenu);
 
             FormsApp.Navigation.NavigateToAsync("subscriptions");
         }

@@ -80,7 +80,7 @@ namespace ChartBuilder.XForms.ViewModels
                 Albums = new ObservableCollection<Album>();
             }
 
-            var albumsResult = await _dralalioService.GetAlbumsAsync(searchText, PageNumber);
+            var albumsResult = await _dralalioService.GetAlbumsAsync(searchText, PageNumber, SearchOrder.Relevance);
 
             if (albumsResult.IsSuccess)
             {
@@ -103,7 +103,7 @@ namespace ChartBuilder.XForms.ViewModels
         {
             if (album != null)
             {
-                var args = new AlbumPageNavigationArgs(albumId: album.ID).ToNavigationArgs();
+                var args = new AlbumPageNavigationArgs(albumID: album.ID).ToNavigationArgs();
                 await FormsApp.Navigation.NavigateToAsync("album", args);
             }
         }

@@ -26,8 +26,8 @@ namespace ChartBuilder.XForms.ViewModels
         {
             _dralalioService = dralalioService;
 
-            AddToSetlistCommand = new RelayCommand<AlbumSong>(AddToSetlist, canExecute: false);
-            PreviewSongChartCommand = new RelayCommand<AlbumSong>(async song => await PreviewAlbumSongChartAsync(song), canExecute: false);
+            AddToSetlistCommand = new RelayCommand<AlbumSong>(AddToSetlist);
+            PreviewSongChartCommand = new RelayCommand<AlbumSong>(async song => await PreviewAlbumSongChartAsync(song));
         }
 
         public ICommand AddToSetlistCommand { get; }
@@ -65,7 +65,7 @@ namespace ChartBuilder.XForms.ViewModels
 
         async Task FetchAlbumAsync(int albumID)
         {
-            App.Logger(memberName: nameof(FetchAlbumAsync)).Trace($"Fetch album detail [{albumID}]");
+            App.Logger(propertyName: nameof(FetchAlbumAsync)).Trace($"Fetch album detail [{albumID}]");
 
             var result = await _dralalioService.GetAlbumDetailAsync(albumID);
             if (result.IsSuccess)
@@ -120,14 +120,13 @@ namespace ChartBuilder.XForms.ViewModels
             int songLanguageVersion = defaultSongLanguage?.Version ?? 0;
 
             var chartPreviewArgs = new ChartPreviewPageNavigationArgs(
-                chartLanguageID: chartLanguageID,
-                songLanguageVersion: songLanguageVersion,
-                ChartContentType.Default,
-                enforceConfined: !(albumSong.HasChartAvailable && chartLanguageID != 0) || albumSong.Status == SongStatus.RemoteOnly,
-                coverImageURL: Album.ImageURLFull,
-                songID: albumSong.SongID,
-                showSongInfoButton: false,
-                isAnonymous: !albumSong.CanAddToSetlist)
+                chartID: chartLanguageID,
+                version: songLanguageVersion,
+                ChartContentType.DralalioChart,
+                isPlaceholder: !(albumSong.HasChartAvailable && chartLanguageID != 0) || albumSong.Status == SongStatus.RemoteOnly,
+                placeholderAlbumUrl: Album.ImageURLFull,
+                placeholderSongID: albumSong.SongID,
+                isSongContentBlocked: !albumSong.CanAddToSetlist)
                 .ToNavigationArgs();
 
             await FormsApp.Navigation.NavigateToAsync("chartPreview", chartPreviewArgs, false);

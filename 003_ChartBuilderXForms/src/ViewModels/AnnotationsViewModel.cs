@@ -189,10 +189,10 @@ namespace ChartBuilder.XForms.ViewModels
 
 			Tools = new[]
 			{
-				new DrawingToolOption(DrawingTool.Pen, "pen.svg", 12f, 1, 8, isDefault: true),
-				new DrawingToolOption(DrawingTool.Highlighter, "highlighter.svg", 14f, 2, 22),
-				new DrawingToolOption(DrawingTool.EditableText, "textEntry.svg", 16f, (int)MIN_TEXT_TOOL_SIZE, (int)MAX_TEXT_TOOL_SIZE),
-				new DrawingToolOption(DrawingTool.Eraser, "eraser.svg", 14f, 30, 70)
+				new DrawingToolOption(DrawingTool.Pen, "pen.svg", 12, 1, 8, isSelected: true),
+				new DrawingToolOption(DrawingTool.Highlighter, "highlighter.svg", 14, 2, 22),
+				new DrawingToolOption(DrawingTool.TextEntry, "textEntry.svg", 16, (int)MIN_TEXT_TOOL_SIZE, (int)MAX_TEXT_TOOL_SIZE),
+				new DrawingToolOption(DrawingTool.Eraser, "eraser.svg", 14, 30, 70)
 			};
 
 			Colors = Enum.GetValues(typeof(AnnotationColor)).Cast<AnnotationColor>()
@@ -443,7 +443,7 @@ namespace ChartBuilder.XForms.ViewModels
 			}
 		}
 
-		public bool ShowTextSize => LastSelectedTool == DrawingTool.EditableText;
+		public bool ShowTextSize => LastSelectedTool == DrawingTool.TextEntry;
 		public bool SizeSliderEnabled
 		{
 			get => _sizeSliderEnabled;
@@ -582,8 +582,8 @@ namespace ChartBuilder.XForms.ViewModels
 						SelectColor(Colors.Single(c => c.Color == _toolColors[SelectedTool.Value].Color));
 					}
 
-					TextSize = _toolSizes[DrawingTool.EditableText];
-					if (SelectedTool != DrawingTool.EditableText) UpdateStrokeWidth();
+					TextSize = _toolSizes[DrawingTool.TextEntry];
+					if (SelectedTool != DrawingTool.TextEntry) UpdateStrokeWidth();
 				}
 
 				_initialized = false;
@@ -755,7 +755,7 @@ namespace ChartBuilder.XForms.ViewModels
 
 				if (SelectedTool != null && _toolSizes.ContainsKey((DrawingTool)SelectedTool))
 				{
-					if (SelectedTool == DrawingTool.EditableText)
+					if (SelectedTool == DrawingTool.TextEntry)
 					{
 						TextSize = _toolSizes[(DrawingTool)SelectedTool];
 					}
@@ -983,7 +983,7 @@ namespace ChartBuilder.XForms.ViewModels
 				isSelected: false);
 			AnnotationOptions.Insert(1, newOption);
 
-			ChartBuilderApp.Messenger.Send(new AnnotationUpdatedMessage(newOption.ID, newOption.Title, AnnotationUpdatedMessage.ChangeType.Created));
+			ChartBuilderApp.Messenger.Send(new AnnotationUpdatedMessage(newOption.ID, newOption.Title, AnnotationUpdatedMessage.ChangeType.Added));
 
 			return newOption;
 		}
@@ -1252,7 +1252,7 @@ namespace ChartBuilder.XForms.ViewModels
 				AnnotationOptions.Remove(deletedAnnotation);
 				RaisePropertyChanged(nameof(ShowAnnotationSelection));
 
-				ChartBuilderApp.Messenger.Send(new AnnotationUpdatedMessage(deletedAnnotation.ID, deletedAnnotation.Title, AnnotationUpdatedMessage.ChangeType.Deleted));
+				ChartBuilderApp.Messenger.Send(new AnnotationUpdatedMessage(deletedAnnotation.ID, deletedAnnotation.Title, AnnotationUpdatedMessage.ChangeType.Removed));
 			}
 		}
 
@@ -1321,11 +1321,11 @@ namespace ChartBuilder.XForms.ViewModels
 				(string option, OptionDialogActionStyle style)[] options;
 				if (Device.IsAndroid)
 				{
-					options = new[] { (AppResources.ThisVersionText, OptionDialogActionStyle.Cancel), (AppResources.CloudVersionText, OptionDialogActionStyle.Accept), (AppResources.SaveAsNewText, OptionDialogActionStyle.Default) };
+					options = new[] { (AppResources.ThisVersionText, OptionDialogActionStyle.Negative), (AppResources.CloudVersionText, OptionDialogActionStyle.Accept), (AppResources.SaveAsNewText, OptionDialogActionStyle.Positive) };
 				}
 				else
 				{
-					options = new[] { (AppResources.ThisVersionText, OptionDialogActionStyle.Default), (AppResources.CloudVersionText, OptionDialogActionStyle.Default), (AppResources.SaveAsNewText, OptionDialogActionStyle.Cancel) };
+					options = new[] { (AppResources.ThisVersionText, OptionDialogActionStyle.Positive), (AppResources.CloudVersionText, OptionDialogActionStyle.Positive), (AppResources.SaveAsNewText, OptionDialogActionStyle.Negative) };
 				}
 
 				string userOption = await ChartBuilderApp.UserNotifier.ShowOptionsDialogAsync(AppResources.AnnotationsConflictMessageText, AppResources.ThereIsAConflictText,
@@ -1510,7 +1510,7 @@ namespace ChartBuilder.XForms.ViewModels
 
 		private async Task ShowDuplicateSectionsWarning()
 		{
-			bool hasShown = await _userNotificationFlagService.HasShownNotificationAsync(UserNotification.DuplicateAnnotationsChangesAware);
+			bool hasShown = await _userNotificationFlagService.HasShownNotificationAsync(UserNotification.AnnotationsDuplicateSections);
 			if (!hasShown)
 			{
 				string selectedOption = await _userNotifier.ShowOptionsDialogAsync(
@@ -1520,7 +1520,7 @@ namespace ChartBuilder.XForms.ViewModels
 					AppResources.GotItText);
 				if (selectedOption == AppResources.DontShowAgainText)
 				{
-					await _userNotificationFlagService.SetFlagForNotificationAsync(UserNotification.DuplicateAnnotationsChangesAware, true);
+					await _userNotificationFlagService.SetFlagForNotificationAsync(UserNotification.AnnotationsDuplicateSections, true);
 				}
 			}
 		}
@@ -1556,7 +1556,7 @@ namespace ChartBuilder.XForms.ViewModels
 			{
 				return;
 			}
-			if (SelectedTool != null && SelectedTool != DrawingTool.EditableText && IsToolbarOpen)
+			if (SelectedTool != null && SelectedTool != DrawingTool.TextEntry && IsToolbarOpen)
 			{
 				double delta = StrokeWidthPercent * (SelectedToolOption.MaxStrokeWidth - SelectedToolOption.MinStrokeWidth) +
 				               SelectedToolOption.MinStrokeWidth;
@@ -1566,8 +1566,8 @@ namespace ChartBuilder.XForms.ViewModels
 
 		private void OnTextSizeChanged()
 		{
-			if (SelectedTool != null && SelectedTool == DrawingTool.EditableText)
-				_toolSizes[DrawingTool.EditableText] = TextSize;
+			if (SelectedTool != null && SelectedTool == DrawingTool.TextEntry)
+				_toolSizes[DrawingTool.TextEntry] = TextSize;
 		}
 
 		private async Task SavePreferencesAsync()

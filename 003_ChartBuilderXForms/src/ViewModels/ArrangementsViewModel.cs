@@ -19,7 +19,6 @@ using ArrangementSection = ChartBuilder.Core.Domain.Arrangements.ArrangementSect
 using Arrangement = ChartBuilder.Core.Domain.Arrangements.Arrangement;
 using ChartBuilder.Core.LogicResults;
 using GalaSoft.MvvmLight.Command;
-using Chord = ChartBuilder.Core.Domain.Chord;
 using ChartBuilder.XForms.Pages;
 
 namespace ChartBuilder.XForms.ViewModels
@@ -276,7 +275,7 @@ namespace ChartBuilder.XForms.ViewModels
                 SelectArrangement(arrangementOption);
 
                 //Messaging to update setlist views
-                App.Messenger.Send(new ArrangementUpdatedMessage(arrangementOption.ID, arrangementOption.Title));
+                App.Messenger.Send(new ArrangementUpdatedMessage(arrangementOption.ID, arrangementOption.Title, ArrangementUpdatedMessage.ChangeType.Added));
 
                 await App.UserNotifier.ShowNotificationDialogAsync(AppResources.SavedText, "res:addedCheckmark.svg", 1000d);
             }
@@ -323,7 +322,7 @@ namespace ChartBuilder.XForms.ViewModels
                         SelectArrangement(arrangementOption);
 
                         //Messaging to update setlist views
-                        App.Messenger.Send(new ArrangementUpdatedMessage(createResult.Payload.ID, createResult.Payload.Title));
+                        App.Messenger.Send(new ArrangementUpdatedMessage(createResult.Payload.ID, createResult.Payload.Title, ArrangementUpdatedMessage.ChangeType.Added));
 
                         return;
                     }
@@ -406,7 +405,7 @@ namespace ChartBuilder.XForms.ViewModels
                 
                 ArrangementOptions.Remove(arrangement);
 
-                App.Messenger.Send(new ArrangementUpdatedMessage(arrangement.ID, arrangement.Title, ArrangementUpdatedMessage.ChangeType.Deleted));
+                App.Messenger.Send(new ArrangementUpdatedMessage(arrangement.ID, arrangement.Title, ArrangementUpdatedMessage.ChangeType.Removed));
             }
         }
 

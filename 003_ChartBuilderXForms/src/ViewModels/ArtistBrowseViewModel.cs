@@ -69,7 +69,7 @@ namespace ChartBuilder.XForms.ViewModels
                 Artists = new ObservableCollection<Artist>();
             }
 
-            var artistsResult = await _dralalioService.GetArtistsAsync(searchText, PageNumber);
+            var artistsResult = await _dralalioService.GetArtistsAsync(searchText, PageNumber, SearchOrder.Relevance);
 
             if (artistsResult.IsSuccess)
             {

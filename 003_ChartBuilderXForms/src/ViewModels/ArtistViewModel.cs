@@ -197,7 +197,7 @@ namespace ChartBuilder.XForms.ViewModels
 
             try
             {
-                var songsResult = await _dralalioService.GetSongsAsync(null, _songPageNumber, artistID: _artistID);
+                var songsResult = await _dralalioService.GetSongsAsync(null, _songPageNumber, SearchOrder.Relevance, false, artistID: _artistID);
 
                 if (songsResult.IsSuccess)
                 {
@@ -252,7 +252,7 @@ namespace ChartBuilder.XForms.ViewModels
 
             try
             {
-                var albumsResult = await _dralalioService.GetAlbumsAsync(null, _albumPageNumber, artistID: _artistID);
+                var albumsResult = await _dralalioService.GetAlbumsAsync(null, _albumPageNumber, SearchOrder.Relevance, artistID: _artistID);
 
                 if (albumsResult.IsSuccess)
                 {

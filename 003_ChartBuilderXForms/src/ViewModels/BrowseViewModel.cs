@@ -334,7 +334,7 @@ namespace ChartBuilder.XForms.ViewModels
 			var args = new Dictionary<string, string> { { "SearchText", _searchForAllTabsText } };
 			if (selectedViewModel == NewReleasesViewModel)
 			{
-				args.Add("SearchOrder", SearchOrder.ReleaseDate.ToString());
+				args.Add("SearchOrder", SearchOrder.DateAdded.ToString());
 			    args.Add("IncludeOnlySongsWithCharts", "True");
 			}
 			if (selectedViewModel == ThemesViewModel || selectedViewModel == GenresViewModel)
@@ -431,16 +431,16 @@ namespace ChartBuilder.XForms.ViewModels
 		{
             switch (subcategory.SubcategoryType)
             {
-                case SubcategoryType.Artist:
+                case SubcategoryType.Artists:
                     await ViewArtistAsync(subcategory);
                     break;
 
-                case SubcategoryType.Album:
+                case SubcategoryType.Albums:
                     await ViewAlbumAsync(subcategory);
                     break;
 
-                case SubcategoryType.Genre:
-				case SubcategoryType.Theme:
+                case SubcategoryType.Genres:
+				case SubcategoryType.Themes:
                     await ViewGenreOrThemeAsync(subcategory);
                     break;
 
@@ -452,9 +452,9 @@ namespace ChartBuilder.XForms.ViewModels
 
 		private async Task ViewGenreOrThemeAsync(Subcategory subcategory)
 		{
-			var songBrowseMode = subcategory.SubcategoryType == SubcategoryType.Genre
-				? SongBrowsePageNavigationArgs.SongBrowseSubcategoryMode.Genre
-				: SongBrowsePageNavigationArgs.SongBrowseSubcategoryMode.Theme;
+			var songBrowseMode = subcategory.SubcategoryType == SubcategoryType.Genres
+				? SongBrowsePageNavigationArgs.SongBrowseSubcategoryMode.Genres
+				: SongBrowsePageNavigationArgs.SongBrowseSubcategoryMode.Themes;
 
 			var args = new SongBrowsePageNavigationArgs(songBrowseMode, subcategory.ID, subcategory.Name).ToNavigationArgs();
 			await FormsApp.Navigation.NavigateToAsync("songBrowse", args);

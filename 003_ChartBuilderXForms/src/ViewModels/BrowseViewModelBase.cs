@@ -16,7 +16,7 @@ using GalaSoft.MvvmLight;
 
 namespace ChartBuilder.XForms.ViewModels
 {
-    public abstract class BrowseViewModelBase : FormsViewModel
+    public abstract class BrowseViewModelBase : FormsViewModel, IBrowseViewModel
     {
         private bool _initialized = false;
 
@@ -221,8 +221,8 @@ namespace ChartBuilder.XForms.ViewModels
                 var nav = new ChartPreviewPageNavigationArgs(
                        songLanguageId,
                        defaultSongLanguage?.Version ?? 0,
-                       ChartContentType.PDF,
-                       (song.ShowPlaceholder || !song.HasChartAvailable || songLanguageId == 0 || song.Status != SongStatus.Completed),
+                       ChartContentType.DralalioChart,
+                       (song.ShowPlaceholder || !song.HasChartAvailable || songLanguageId == 0 || song.Status != SongStatus.Released),
                        song.ImageUrlFull,
                        song.ID,
                        false,

@@ -69,15 +69,15 @@ namespace ChartBuilder.XForms.ViewModels
             SuggestChartChangeCommand = new RelayCommand(SuggestChartChange);
 
             // initialize collections
-            ChordDisplays = FormsApp.ChartCustomizations.ChordDisplays.Select(x => new ChordDisplayOption(x)).ToList().AsObservableCollection<ISelectableOption>();
+            ChordDisplays = ChartCustomizationCollections.ChordDisplays.Select(x => new ChordDisplayOption(x)).ToList().AsObservableCollection<ISelectableOption>();
             // First throws if no option matches the saved type, so the saved setting must be one
             // of the offered choices.
             ChordDisplay = (ChordDisplayOption)ChordDisplays.First(x => (x as ChordDisplayOption).Type == FormsApp.ChartCustomizations.ChordDisplay.Type);
 
-            ChartTypes = FormsApp.ChartCustomizations.ChartTypes.Select(x => new ChartTypeOption(x)).ToList().AsObservableCollection<ISelectableOption>();
+            ChartTypes = ChartCustomizationCollections.ChartTypes.Select(x => new ChartTypeOption(x)).ToList().AsObservableCollection<ISelectableOption>();
             ChartType = (ChartTypeOption)ChartTypes.First(x => (x as ChartTypeOption).Type == FormsApp.ChartCustomizations.ChartType.Type);
 
-            SongSectionTypes = FormsApp.ChartCustomizations.SongSectionTypes.Select(x => new SongSectionTypeSetting(x)).ToList().AsObservableCollection<ISelectableOption>();
+            SongSectionTypes = ChartCustomizationCollections.SongSectionTypes.Select(x => new SongSectionTypeSetting(x)).ToList().AsObservableCollection<ISelectableOption>();
             SongSectionType = (SongSectionTypeSetting)SongSectionTypes.First(x => (x as SongSectionTypeSetting).Type == FormsApp.ChartCustomizations.SongSectionType.Type);
             // Captured before ApplySongSectionTypeFromRMixSetting so the user's own choice
             // survives a forced RhythmReal.
@@ -86,7 +86,7 @@ namespace ChartBuilder.XForms.ViewModels
             // so this call can only restore the original type.
             ApplySongSectionTypeFromRMixSetting();
 
-            Layouts = FormsApp.ChartCustomizations.Layouts.Select(x => new ChartLayoutOption(x)).ToList().AsObservableCollection<ISelectableOption>();
+            Layouts = ChartCustomizationCollections.Layouts.Select(x => new ChartLayoutOption(x)).ToList().AsObservableCollection<ISelectableOption>();
             ChartLayout = (ChartLayoutOption)Layouts.First(x => (x as ChartLayoutOption).Type == FormsApp.ChartCustomizations.ChartLayout.Type);
 
             // initialize other props
@@ -117,7 +117,7 @@ namespace ChartBuilder.XForms.ViewModels
                 RaisePropertyChanged(nameof(CanToggleSongMap));
             }
         }
-        public bool ShowLayoutOption => Device.Idiom != TargetIdiom.Phone;
+        public bool ShowLayoutOption => Device.Idiom != Core.Enum.DeviceIdiom.Phone;
         /// <summary>
         /// True for HalfStep charts even when they are placeholders; with no current chart
         /// IsPlaceholder counts as false, so this is true.
@@ -202,7 +202,7 @@ namespace ChartBuilder.XForms.ViewModels
                 RaisePropertyChanged(nameof(ChordDisplay));
                 // Keeps exactly one option in the list marked selected, matching by reference.
                 foreach (var o in ChordDisplays) o.IsSelected = (o == _chordDisplay);
-                RegisterPropertyChange(nameof(ChordDisplay), _chordDisplay.Setting.Type != FormsApp.ChartCustomizations.ChordDisplay.Type);
+                RegisterPropertyChange(nameof(ChordDisplay), _chordDisplay.AsChartFilterSetting().Type != FormsApp.ChartCustomizations.ChordDisplay.Type);
             }
         }
         public object ChordDisplayValue
@@ -235,7 +235,7 @@ namespace ChartBuilder.XForms.ViewModels
                 // Song map can only be toggled for chart types other than StaffNotation; the
                 // stored IsSongMapEnabled value itself is left unchanged.
                 CanToggleSongMap = _chartType.Type != Core.Enum.ChartType.StaffNotation;
-                RegisterPropertyChange(nameof(ChartType), _chartType.Setting.Type != FormsApp.ChartCustomizations.ChartType.Type);
+                RegisterPropertyChange(nameof(ChartType), _chartType.AsChartFilterSetting().Type != FormsApp.ChartCustomizations.ChartType.Type);
             }
         }
         public object ChartTypeValue
@@ -271,7 +271,7 @@ namespace ChartBuilder.XForms.ViewModels
                 if (!IsRehearsalMixPlayerEnabled)
                 {
                     _originalSongSectionType = _songSectionType;
-                    RegisterPropertyChange(nameof(SongSectionType), _songSectionType.Setting.Type != FormsApp.ChartCustomizations.SongSectionType.Type);
+                    RegisterPropertyChange(nameof(SongSectionType), _songSectionType.AsChartFilterSetting().Type != FormsApp.ChartCustomizations.SongSectionType.Type);
                 }
             }
         }
@@ -302,7 +302,7 @@ namespace ChartBuilder.XForms.ViewModels
                 _chartLayout = value;
                 RaisePropertyChanged(nameof(ChartLayout));
                 foreach (var o in Layouts) o.IsSelected = (o == _chartLayout);
-                RegisterPropertyChange(nameof(ChartLayout), _chartLayout.Setting.Type != FormsApp.ChartCustomizations.ChartLayout.Type);
+                RegisterPropertyChange(nameof(ChartLayout), _chartLayout.AsChartFilterSetting().Type != FormsApp.ChartCustomizations.ChartLayout.Type);
             }
         }
         public object ChartLayoutValue
@@ -333,10 +333,10 @@ namespace ChartBuilder.XForms.ViewModels
                // Set before the assignments below so the shared settings object can tell these
                // writes apart from other changes.
                FormsApp.ChartCustomizations.ApplyingChanges = true;
-               FormsApp.ChartCustomizations.ChordDisplay = _chordDisplay.Setting;
-               FormsApp.ChartCustomizations.ChartType = _chartType.Setting;
-               FormsApp.ChartCustomizations.SongSectionType = _songSectionType.Setting;
-               FormsApp.ChartCustomizations.ChartLayout = _chartLayout.Setting;
+               FormsApp.ChartCustomizations.ChordDisplay = _chordDisplay.AsChartFilterSetting();
+               FormsApp.ChartCustomizations.ChartType = _chartType.AsChartFilterSetting();
+               FormsApp.ChartCustomizations.SongSectionType = _songSectionType.AsChartFilterSetting();
+               FormsApp.ChartCustomizations.ChartLayout = _chartLayout.AsChartFilterSetting();
                FormsApp.ChartCustomizations.IsMDNotesEnabled = IsMDNotesEnabled;
                FormsApp.ChartCustomizations.IsSectionOutlinesEnabled = IsSectionOutlinesEnabled;
                FormsApp.ChartCustomizations.IsSongMapEnabled = IsSongMapEnabled;

@@ -259,7 +259,7 @@ namespace ChartBuilder.XForms.ViewModels {
                 value.IsSelected = true;
                 _chartLayout = value;
                 RaisePropertyChanged(nameof(ChartLayout));
-                _chartScale = _chartLayout.Type == ChartBuilder.Core.Enum.ChartLayout.OnePage && Xamarin.Forms.Device.Idiom != TargetIdiom.Phone ? 1.2f : 1f;
+                _chartScale = _chartLayout.Type == ChartBuilder.Core.Enum.ChartLayout.Scrolling && Xamarin.Forms.Device.Idiom != TargetIdiom.Phone ? 1.2f : 1f;
                 RegisterPropertyChange(nameof(ChartLayout), _chartLayout.Type != FormsApp.ChartCustomizations?.ChartLayout.Type);
             }
         }
@@ -332,7 +332,7 @@ namespace ChartBuilder.XForms.ViewModels {
                     AppResources.OfflineSupportMessageText, "OK");
                 return;
             }
-            var args = new HelpAndSupportPageNavigationArgs(HelpAndSupportIssue.ChangeSuggestion);
+            var args = new HelpAndSupportPageNavigationArgs(HelpAndSupportIssue.SuggestChartChange);
             await FormsApp.Navigation.NavigateToAsync("helpAndSupport", args.ToNavigationArgs(), true);
         }
         private void UpdateFontSize(ChartFontViewModel selectedSize) {

@@ -80,7 +80,7 @@ namespace ChartBuilder.XForms.ViewModels
 
         public override FormsMeasuredChart CurrentMeasuredChart => MeasuredChart;
 
-        public override int AllChartsPagePosition => CurrentChartPagePosition;
+        public override int AllChartsPagePosition { get => CurrentChartPagePosition; set => CurrentChartPagePosition = value; }
 
         public bool CanAddToSetlist => MeasuredChart != null && CanUpdateSetlists && !_isSongContentBlocked;
 
@@ -273,7 +273,7 @@ namespace ChartBuilder.XForms.ViewModels
 
         public override bool ShowRehearsalMixPlayer => base.ShowRehearsalMixPlayer &&
                                                        (FormsApp.ChartCustomizations?.IsRehearsalMixPlayerEnabled ?? false) &&
-                                                       Chart?.ChartType == ChartContentType.Song;
+                                                       Chart?.ChartType == ChartContentType.DralalioChart;
 
         protected override bool IsChartPreview => true;
 
@@ -296,7 +296,7 @@ namespace ChartBuilder.XForms.ViewModels
             {
                 var retainKey = args.KeyChange == null;
 
-                await LoadChartAsync(args.LanguageChange.ChartID, ChartContentType.Song, args.LanguageChange.Version, retainKey);
+                await LoadChartAsync(args.LanguageChange.ChartID, ChartContentType.DralalioChart, args.LanguageChange.Version, retainKey);
             }
 
             if (args.KeyChange != null)
@@ -396,7 +396,7 @@ namespace ChartBuilder.XForms.ViewModels
                 BusyProgress = 100;
                 await Task.Delay(300);
 
-                if (IsPlaceholder && contentType == ChartContentType.Song && _placeholderSongID != null)
+                if (IsPlaceholder && contentType == ChartContentType.DralalioChart && _placeholderSongID != null)
                 {
                     // Song stubs don't exist in the db, query the song via search to get the song detail and try loading chart
                     App.Logger().Trace($"Loading placeholder chart from songID {_placeholderSongID}");
@@ -418,7 +418,7 @@ namespace ChartBuilder.XForms.ViewModels
                                 chartResult.Payload.TimeSignature = song.TimeSignature;
                                 chartResult.Payload.Artist = song.ArtistName;
                                 chartResult.Payload.IsPlaceholder = true;
-                                chartResult.Payload.ContentBlocked = song.Status != SongStatus.Active;
+                                chartResult.Payload.ContentBlocked = song.Status != SongStatus.Released;
                                 chartResult.Payload.Unlockable = song.HasChartAvailable;
                                 chartResult.Payload.Duration = song.Duration;
                                 await InitializeChartAsync(chartResult.Payload, retainCurrentKey);
@@ -431,7 +431,7 @@ namespace ChartBuilder.XForms.ViewModels
                                                                                   version,
                                                                                   ((Subcategory)song).Name,
                                                                                   song.HasChartAvailable,
-                                                                                  song.Status != SongStatus.Active,
+                                                                                  song.Status != SongStatus.Released,
                                                                                   song.OriginalKeyID,
                                                                                   song.OriginalKey,
                                                                                   defaultLanguageID,
@@ -447,7 +447,7 @@ namespace ChartBuilder.XForms.ViewModels
 
                                 // Note: The song may no longer have an active chart available, but this will be reflected whenever the user does attempt to request a chart
                                 placeholderChart.Unlockable = song.HasChartAvailable;
-                                placeholderChart.ContentBlocked = song.Status != SongStatus.Active;
+                                placeholderChart.ContentBlocked = song.Status != SongStatus.Released;
 
                                 await InitializeChartAsync(placeholderChart, retainCurrentKey);
                             }
@@ -460,7 +460,7 @@ namespace ChartBuilder.XForms.ViewModels
                     if (chartResult.IsSuccess)
                     {
                         // Show hi-res placeholder image for sheet music placeholders
-                        if (chartResult.Payload.IsPlaceholder && contentType == ChartContentType.Pdf)
+                        if (chartResult.Payload.IsPlaceholder && contentType == ChartContentType.DralalioChart)
                         {
                             chartResult.Payload.PlaceholderAlbumUrl = _placeholderAlbumUrl;
                         }
@@ -529,7 +529,7 @@ namespace ChartBuilder.XForms.ViewModels
                 CurrentKey = transposeChart.OriginalKey;
             }
 
-            if (FormsApp.ChartCustomizations.ChordDisplay.Type != ChordDisplay.Letter)
+            if (FormsApp.ChartCustomizations.ChordDisplay.Type != ChordDisplay.Chords)
             {
                 transposeChart.Transpose(_originalChart, FormsApp.ChartCustomizations.ChordDisplay.Type, CurrentKey);
             }
@@ -588,7 +588,7 @@ namespace ChartBuilder.XForms.ViewModels
 
             // SongSectionType affects the measured chart for MD Notes
             if (message.CustomizationPropertyNames.Contains(nameof(ChartCustomizations.IsMDNotesEnabled)) &&
-                message.Customizations.SongSectionType.Type == SongSectionType.All)
+                message.Customizations.SongSectionType.Type == SongSectionType.Condensed)
             {
                 shouldApplyMeasuredChart = true;
                 shouldTransposeChart = true;
@@ -733,7 +733,7 @@ namespace ChartBuilder.XForms.ViewModels
                                                                               _originalChart.ChartLanguageID,
                                                                               _originalChart.SongID);
                     var originalChartSelections = ChartSettingsViewModel.ChartSelections.Select(c => c.Value).ToList();
-                    await ChartSettingsViewModel.RefreshChartSelections();
+                    await ChartSettingsViewModel.RefreshChartSelections(false);
                     var chartsUpdated = !originalChartSelections.SequenceEqual(ChartSettingsViewModel.ChartSelections.Select(c => c.Value).ToList());
 
                     if (!chartResult.IsSuccess || chartResult.Payload == null)

@@ -243,7 +243,7 @@ namespace ChartBuilder.XForms.ViewModels
             if (arrangements == null)
                 return;
 
-            Arrangements = arrangements.Select(a => new SelectableOption<int>(a.ID, a.Title)).AsObservableCollection();
+            Arrangements = arrangements.Select(a => new SelectableOption<int>(a.ID, a.Title)).AsObservableCollection<ISelectableOption<int>>();
             Arrangement = Arrangements.FirstOrDefault(x => x.Value == arrangementID) ?? Arrangements.First();
 
             _lastSelectedArrangement = Arrangement;
@@ -424,7 +424,7 @@ namespace ChartBuilder.XForms.ViewModels
             }
         }
 
-        public bool ShouldShowLanguageOptions => _chart != null && _chart.ChartType == ChartContentType.ChordChart &&
+        public bool ShouldShowLanguageOptions => _chart != null && _chart.ChartType == ChartContentType.DralalioChart &&
                                                  !_chart.IsPlaceholder && _chart.Languages.Count > 1;
 
         private List<FretViewModel> _frets;
@@ -677,7 +677,7 @@ namespace ChartBuilder.XForms.ViewModels
                     _chartSettings.CurrentAnnotationID = AnnotationVersion.Value;
 
                     //This will update any annotations listeners, such as the Music Player.
-                    Messenger.Send(new AnnotationUpdatedMessage(_chartSettings.CurrentAnnotationID, changeType: AnnotationUpdatedMessage.ChangeType.Selected),
+                    Messenger.Send(new AnnotationUpdatedMessage(_chartSettings.CurrentAnnotationID, null, AnnotationUpdatedMessage.ChangeType.Selected),
                                    AnnotationUpdatedMessage.AnnotationsViewModelToken);
                 }
 
@@ -884,7 +884,7 @@ namespace ChartBuilder.XForms.ViewModels
 
         private void HandleArrangementsUpdatedMessage(ArrangementsUpdatedMessage message)
         {
-            Arrangements = message.ArrangementListItems.Select(a => new SelectableOption<int>(a.ID, a.Title)).AsObservableCollection();
+            Arrangements = message.ArrangementListItems.Select(a => new SelectableOption<int>(a.ID, a.Title)).AsObservableCollection<ISelectableOption<int>>();
             ArrangementSelected(message.SelectedArrangementID);
         }
 
@@ -998,7 +998,7 @@ namespace ChartBuilder.XForms.ViewModels
             {
                 Arrangement = _lastSelectedArrangement;
 
-                await UserNotifier.ShowOptionsDialogAsync(AppResources.ArrangementsRestrictedTitleText, buttonOne: AppResources.GotItText);
+                await UserNotifier.ShowOptionsDialogAsync(AppResources.ArrangementsRestrictedTitleText, null, AppResources.GotItText, null);
             }
         }
 
@@ -1035,19 +1035,19 @@ namespace ChartBuilder.XForms.ViewModels
 
                 if (currentAnnotation == null)
                 {
-                    UserNotifier.ShowOptionsDialogAsync(AppResources.CurrentAnnotationDeletedMessageText, buttonOne: "OK");
+                    UserNotifier.ShowOptionsDialogAsync(AppResources.CurrentAnnotationDeletedMessageText, null, "OK", null);
 
                     //This will update any annotations listeners, such as the Music Player.
                     //If chart selections are updated after the annotations are updated as well, updating the MP would be done twice.
                     var deletedAnnotation = SelectCurrentAnnotation();
-                    Messenger.Send(new AnnotationUpdatedMessage(deletedAnnotation.Value, deletedAnnotation.Title, AnnotationUpdatedMessage.ChangeType.Deleted),
+                    Messenger.Send(new AnnotationUpdatedMessage(deletedAnnotation.Value, deletedAnnotation.Title, AnnotationUpdatedMessage.ChangeType.Removed),
                                    AnnotationUpdatedMessage.AnnotationsViewModelToken);
                 }
             });
         }
 
         private void ArrangementsDisabledPressed() => 
-        UserNotifier.ShowOptionsDialogAsync(AppResources.NamedArrangementCloudSubscriptionText, buttonOne: AppResources.OKText);
+        UserNotifier.ShowOptionsDialogAsync(AppResources.NamedArrangementCloudSubscriptionText, null, AppResources.OKText, null);
 
         public void CheckForChartUpdates()
         {

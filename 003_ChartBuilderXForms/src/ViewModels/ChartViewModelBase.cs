@@ -633,7 +633,7 @@ namespace ChartBuilder.XForms.ViewModels
             MainThread.BeginInvokeOnMainThread(() => { DeviceDisplay.KeepScreenOn = true; });
         }
 
-        public bool ShowFooter => FormsApp.ChartCustomizations.ChartLayout.Type != ChartLayout.Linear;
+        public bool ShowFooter => FormsApp.ChartCustomizations.ChartLayout.Type != ChartLayout.Scrolling;
 
         public override void Dispose()
         {
@@ -674,11 +674,11 @@ namespace ChartBuilder.XForms.ViewModels
 
         protected void HandleChartPageChangeRequest(NavigationDeviceAction action, int currentPageIndex)
         {
-            if (IsActive && FormsApp.ChartCustomizations.ChartLayout.Type == ChartLayout.Paged)
+            if (IsActive && FormsApp.ChartCustomizations.ChartLayout.Type == ChartLayout.Paging)
             {
-                if (action == NavigationDeviceAction.KeyDownArrow || action == NavigationDeviceAction.KeyUpArrow)
+                if (action == NavigationDeviceAction.PageNext || action == NavigationDeviceAction.PagePrevious)
                 {
-                    var down = action == NavigationDeviceAction.KeyDownArrow;
+                    var down = action == NavigationDeviceAction.PageNext;
                     var maxPageIndex = ChartPages.Count - 1;
                     var newIndex = down ? currentPageIndex + 1 : currentPageIndex - 1;
                     newIndex = newIndex < 0 ? 0 : newIndex;
@@ -752,7 +752,7 @@ namespace ChartBuilder.XForms.ViewModels
                 if (FormsApp.ChartCustomizations.IsRehearsalMixPlayerEnabled)
                     App.Messenger.Send(new RehearsalMixSectionPushMessage(section.ID, section.SetlistSongSectionID, section.IsLooping, doubleTapped));
                 else
-                    App.Messenger.Send(new ActivateSongSectionRequestMessage(section.ID, section.SetlistSongSectionID, IsLooping, playMedia: true, drillingActivation: true));
+                    App.Messenger.Send(new ActivateSongSectionRequestMessage(section.ID, section.SetlistSongSectionID, IsLooping, true, true));
             }
         }
 
@@ -850,15 +850,15 @@ namespace ChartBuilder.XForms.ViewModels
 
             if (FormsApp.ChartCustomizations.SongSectionType.Type == SongSectionType.Condensed)
             {
-                FormsApp.ChartCustomizations.SongSectionType.Type = SongSectionType.Expanded;
+                FormsApp.ChartCustomizations.SongSectionType.Type = SongSectionType.Full;
                 chartCustomizationsChanged = true;
                 _isPreviousLayoutCondensed = true;
             }
 
             // Set layout to linear when editing. Original layout will be restored when editing mode exited.
-            if (FormsApp.ChartCustomizations.ChartLayout.Type == ChartLayout.Paged)
+            if (FormsApp.ChartCustomizations.ChartLayout.Type == ChartLayout.Paging)
             {
-                ChangeLayout(ChartLayout.Linear);
+                ChangeLayout(ChartLayout.Scrolling);
                 chartCustomizationsChanged = true;
                 _isPreviousLayoutPaging = true;
             }
@@ -884,7 +884,7 @@ namespace ChartBuilder.XForms.ViewModels
             var chartCustomizationsChanged = false;
             if (_isPreviousLayoutPaging)
             {
-                ChangeLayout(ChartLayout.Paged);
+                ChangeLayout(ChartLayout.Paging);
                 chartCustomizationsChanged = true;
                 _isPreviousLayoutPaging = false;
             }
@@ -989,7 +989,7 @@ namespace ChartBuilder.XForms.ViewModels
                     _isAddingSection = true;
                     var clone = section.Clone();
                     clone.Transpose(FormsApp.ChartCustomizations.ChordDisplay.Type, CurrentMeasuredChart.OriginalKey, CurrentKey, clone.Clone());
-                    var formsSection = FormsMeasuredSection.FromSection(clone, FormsApp.ChartCustomizations);
+                    var formsSection = FormsMeasuredSection.FromSection(clone, FormsApp.ChartCustomizations, false, false);
                     AddSection(formsSection);
                     Device.BeginInvokeOnMainThread(() =>
                     {
@@ -1055,7 +1055,7 @@ namespace ChartBuilder.XForms.ViewModels
             await RunIsBusyTaskAsync(async () =>
             {
                 await ChartService.RequestChartAsync(songID);
-                await App.UserNotifier.ShowNotificationDialogAsync(AppResources.HelpRequestConfirmationMessage, icon: "res:checkmark.svg", millisecondsToHide: 1000);
+                await App.UserNotifier.ShowNotificationDialogAsync(AppResources.HelpRequestConfirmationMessage, imageResource: "res:checkmark.svg", showForMilliseconds: 1000);
             });
         }
 
@@ -1209,7 +1209,7 @@ namespace ChartBuilder.XForms.ViewModels
                         var songSections = chart.MeasuredSections
                             .Where(s => !(s is FormsCopyrightSection)).ToList();
 
-                        if (FormsApp.ChartCustomizations.ChartLayout.Type == ChartLayout.Linear)
+                        if (FormsApp.ChartCustomizations.ChartLayout.Type == ChartLayout.Scrolling)
                         {
                             pages.Add(new ScrolledPdfPage
                             {
@@ -1220,7 +1220,7 @@ namespace ChartBuilder.XForms.ViewModels
                                 SongSections = songSections
                             });
                         }
-                        else if (FormsApp.ChartCustomizations.ChartLayout.Type == ChartLayout.Paged)
+                        else if (FormsApp.ChartCustomizations.ChartLayout.Type == ChartLayout.Paging)
                         {
                             foreach (var vm in viewModels)
                             {
@@ -1291,7 +1291,7 @@ namespace ChartBuilder.XForms.ViewModels
                         return pages;
                     }
 
-                    if (FormsApp.ChartCustomizations.ChartLayout.Type == ChartLayout.Linear)
+                    if (FormsApp.ChartCustomizations.ChartLayout.Type == ChartLayout.Scrolling)
                     {
                         var page = new ScrolledChartPage
                         {
@@ -1490,7 +1490,7 @@ namespace ChartBuilder.XForms.ViewModels
         protected async Task<IEnumerable<AnnotationListItem>> GetAnnotationsForChartAsync(Chart chart)
         {
             IEnumerable<AnnotationListItem> annotations = null;
-            if (chart.ChartType == ChartContentType.Song || chart.ChartType == ChartContentType.Setlist)
+            if (chart.ChartType == ChartContentType.DralalioChart || chart.ChartType == ChartContentType.Setlist)
             {
                 annotations = await AnnotationsViewModel.GetAnnotationListAsync(chart);
             }
@@ -1501,7 +1501,7 @@ namespace ChartBuilder.XForms.ViewModels
         protected async Task<IEnumerable<ArrangementListItem>> GetArrangementsForChartAsync(Chart chart, int arrangementID)
         {
             IEnumerable<ArrangementListItem> arrangements = null;
-            if (chart.ChartType == ChartContentType.Song || chart.ChartType == ChartContentType.Setlist)
+            if (chart.ChartType == ChartContentType.DralalioChart || chart.ChartType == ChartContentType.Setlist)
                 arrangements = await ArrangementsViewModel.GetArrangementsForChartAsync(chart.LibraryID, arrangementID);
             return arrangements;
         }
@@ -1550,7 +1550,7 @@ namespace ChartBuilder.XForms.ViewModels
         {
             var layout = ChartCustomizationCollections.Layouts.First(l => l.Type == chartLayout);
             FormsApp.ChartCustomizations.ChartLayout = layout;
-            FormsApp.ChartCustomizations.ChartScale = chartLayout == ChartLayout.Linear && Device.Idiom != DeviceIdiom.Phone ? 1.2f : 1f;
+            FormsApp.ChartCustomizations.ChartScale = chartLayout == ChartLayout.Scrolling && Device.Idiom != DeviceIdiom.Phone ? 1.2f : 1f;
         }
 
         private void DisableLooping()

@@ -274,7 +274,7 @@ namespace ChartBuilder.XForms.ViewModels
                     DeviceID = "6A5F964D-1CD1-4079-9ED1-EE867DC5F441",
                     DeviceName = "Dummy Device",
                     AppCenterDeviceName = "This device does not exist",
-                    Type = NavigationDeviceType.Default,                    
+                    Type = NavigationDeviceType.Unknown,                    
                     PageNextMapping = "1",
                     SongPreviousMapping = "3" 
                 };
@@ -315,14 +315,14 @@ namespace ChartBuilder.XForms.ViewModels
 
         async void HandleNavigationDeviceActionMessage(NavigationDeviceActionMessage message)
         {
-            if (SelectedDevice != null && NavigationDeviceServiceMode == NavigationDeviceServiceMode.Mapping && SelectedDevice.Device.Type == message.DeviceType)
+            if (SelectedDevice != null && NavigationDeviceServiceMode == NavigationDeviceServiceMode.DeviceKeyMapping && SelectedDevice.Device.Type == message.DeviceType)
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    SongPreviousMapping = (SelectedAction == NavigationDeviceAction.PreviousSong ? message.ActionKey : SongPreviousMapping == message.ActionKey ? null : SongPreviousMapping);
-                    SongNextMapping = (SelectedAction == NavigationDeviceAction.NextSong ? message.ActionKey : SongNextMapping == message.ActionKey ? null : SongNextMapping);
-                    PagePreviousMapping = (SelectedAction == NavigationDeviceAction.PreviousPage ? message.ActionKey : PagePreviousMapping == message.ActionKey ? null : PagePreviousMapping);
-                    PageNextMapping = (SelectedAction == NavigationDeviceAction.NextPage ? message.ActionKey : PageNextMapping == message.ActionKey ? null : PageNextMapping);
+                    SongPreviousMapping = (SelectedAction == NavigationDeviceAction.SongPrevious ? message.ActionKey : SongPreviousMapping == message.ActionKey ? null : SongPreviousMapping);
+                    SongNextMapping = (SelectedAction == NavigationDeviceAction.SongNext ? message.ActionKey : SongNextMapping == message.ActionKey ? null : SongNextMapping);
+                    PagePreviousMapping = (SelectedAction == NavigationDeviceAction.PagePrevious ? message.ActionKey : PagePreviousMapping == message.ActionKey ? null : PagePreviousMapping);
+                    PageNextMapping = (SelectedAction == NavigationDeviceAction.PageNext ? message.ActionKey : PageNextMapping == message.ActionKey ? null : PageNextMapping);
                     SaveSelectedDeviceMapping();
                 });
                 await LogAppCenterBluetoothDeviceEventAsync();
@@ -333,13 +333,13 @@ namespace ChartBuilder.XForms.ViewModels
         {
             if (SelectedDevice != null)
             {
-                AccountSettings accountSettings = await _accountSettingsService.GetSettingsAsync(ContextType.Machine);
+                AccountSettings accountSettings = await _accountSettingsService.GetSettingsAsync(ContextType.Application);
                 if (!accountSettings.BluetoothDeviceAppCenterLog.Contains(SelectedDevice.Device.AppCenterDeviceName))
                 {
                     Core.App.Analytics.TrackEventWithProperty(ChartBuilderEvents.BLUETOOTH_DEVICE_MAPPED, "DeviceName", SelectedDevice.Device.AppCenterDeviceName);
                     accountSettings.BluetoothDeviceAppCenterLog.Add(SelectedDevice.Device.AppCenterDeviceName);
                     //save locally
-                    await _accountSettingsService.SaveSettingsAsync(accountSettings, ContextType.Machine);
+                    await _accountSettingsService.SaveSettingsAsync(accountSettings, ContextType.Application);
                 }
             }
         }
@@ -359,7 +359,7 @@ namespace ChartBuilder.XForms.ViewModels
                 PageNextMapping = _selectedDevice.Device.PageNextMapping;
                 PagePreviousMapping = _selectedDevice.Device.PagePreviousMapping;
 
-                ShowAirTurnDirectSettings = _selectedDevice.Device.Type == NavigationDeviceType.AirTurnDirect;
+                ShowAirTurnDirectSettings = _selectedDevice.Device.Type == NavigationDeviceType.AirDirect;
 
                 Core.App.Platform.RunTask(async () =>
                 {

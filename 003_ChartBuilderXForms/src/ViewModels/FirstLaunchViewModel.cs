@@ -29,6 +29,12 @@ namespace ChartBuilder.XForms.ViewModels
         public double ImageHeight => ResolveImageHeight();
         public double ImageWidth => ResolveImageWidth();
 
+        /// <summary>
+        /// The size of the first-launch picture: 332 x 212 on phones, 455 x 290 elsewhere.
+        /// </summary>
+        private double ResolveImageHeight() => Device.Idiom == ChartBuilder.Core.Enum.DeviceIdiom.Phone ? 212 : 290;
+        private double ResolveImageWidth() => Device.Idiom == ChartBuilder.Core.Enum.DeviceIdiom.Phone ? 332 : 455;
+
         #endregion
 
         #region - Private Methods -

@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using ChartBuilder.Core.Enum;
 using ChartBuilder.Core.ViewModel;
 
@@ -9,11 +10,11 @@ namespace ChartBuilder.XForms.ViewModels
         string _imageResourceName;
         bool _accentColorText;
 
-        public FormsAccountMenuItem(string title, AccountMenuOption option, string imageResourceName, bool isInternalOnly = false, bool accentColorText = false, bool showRecommended = false)
+        public FormsAccountMenuItem(string title, AccountMenuOption option, string resourceImage = null, bool isInternalQaOnly = false, bool accentColorText = false, bool showRecommended = false)
             : base(title, option, showRecommended)
         {
-            IsInternalOnly = isInternalOnly;
-            ImageResourceName = imageResourceName;
+            IsInternalOnly = isInternalQaOnly;
+            ImageResourceName = resourceImage;
             AccentColorText = accentColorText;
         }
 
@@ -24,7 +25,7 @@ namespace ChartBuilder.XForms.ViewModels
             {
                 if (_isInternalOnly == value) return;
                 _isInternalOnly = value;
-                RaisePropertyChanged();
+                OnPropertyChanged(new PropertyChangedEventArgs(nameof(IsInternalOnly)));
             }
         }
 
@@ -35,7 +36,7 @@ namespace ChartBuilder.XForms.ViewModels
             {
                 if (string.Equals(_imageResourceName, value, System.StringComparison.Ordinal)) return;
                 _imageResourceName = value;
-                RaisePropertyChanged();
+                OnPropertyChanged(new PropertyChangedEventArgs(nameof(ImageResourceName)));
             }
         }
 
@@ -46,7 +47,7 @@ namespace ChartBuilder.XForms.ViewModels
             {
                 if (_accentColorText == value) return;
                 _accentColorText = value;
-                RaisePropertyChanged();
+                OnPropertyChanged(new PropertyChangedEventArgs(nameof(AccentColorText)));
             }
         }
 

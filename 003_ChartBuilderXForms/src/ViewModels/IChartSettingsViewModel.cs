@@ -31,7 +31,7 @@ namespace ChartBuilder.XForms.ViewModels
 
         Task RefreshChartSelections(bool forceUpdate);
 
-        (int, bool) GetRehearsalMixSettings();
+        (int partID, bool isUpMix) GetRehearsalMixSettings();
 
         Task<ChartAttributeSettings> GetSettingsAsync(int chartSettingsID);
 

@@ -5,6 +5,6 @@ namespace ChartBuilder.XForms.ViewModels
 {
     public interface IPlaceholderSettingsViewModel : IChartSettingsViewModelBase
     {
-        Task<(Key Key, int? Capo, TimeSignature TimeSignature)> GetResultAsync();
+        Task<(Key key, int? bpm, TimeSignature timeSignature)> GetResultAsync();
     }
 }

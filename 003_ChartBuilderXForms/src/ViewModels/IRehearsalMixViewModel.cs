@@ -18,6 +18,8 @@ namespace ChartBuilder.XForms.ViewModels
 
         bool ShowOriginalWaveform { get; }
 
+        bool SectionUpdateTrigger { get; }
+
         ObservableCollection<AudioSectionOption> Sections { get; }
 
         Task PlayPauseAsync();

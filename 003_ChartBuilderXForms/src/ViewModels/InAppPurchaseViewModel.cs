@@ -131,7 +131,7 @@ namespace ChartBuilder.XForms.ViewModels
             {
                 ChartBuilderBillingProductInfo billingInfo = null;
 
-                if (Device.RuntimePlatform == Device.iOS)
+                if (Device.IsiOS)
                 {
                     billingInfo = await _chartBuilderBillingService.GetProductInfoAsync(subscription);
                 }
@@ -163,7 +163,7 @@ namespace ChartBuilder.XForms.ViewModels
             {
                 ActiveSubscription = subscription;
 
-                if (DeviceInfo.Platform == DevicePlatform.iOS && subscription != ChartBuilderSubscriptionType.ChartBuilderSubscription)
+                if (DeviceInfo.Platform == DevicePlatform.iOS && subscription != ChartBuilderSubscriptionType.ChartBuilderApp)
                 {
                     SubscribeActionIsBusy = true;
 
@@ -172,12 +172,12 @@ namespace ChartBuilder.XForms.ViewModels
                     {
                         await CloseAsync();
 
-                        if(ActiveSubscription == ChartBuilderSubscriptionType.ChartBuilderProSubscription)
+                        if(ActiveSubscription == ChartBuilderSubscriptionType.ChartPro)
                         {
                             var welcomeDialogResult =  await UserNotifier.ShowOptionsDialogAsync(AppResources.ChartProWelcomeDetailText, AppResources.ChartProWelcomeTitleText, AppResources.LearnMoreText, AppResources.OKText);
                             if(welcomeDialogResult == AppResources.LearnMoreText)
                             {
-                                Analytics.TrackEvent(ChartBuilderEvents.CHART_PRO_LEARN_MORE);
+                                Core.App.Analytics.TrackEvent(ChartBuilderEvents.CHART_PRO_LEARN_MORE);
                                 
                                 await OpenWebLinkAsync(WebLinks.ResolveChartProWebLink(CurrentAccount));
                             }
@@ -199,7 +199,7 @@ namespace ChartBuilder.XForms.ViewModels
                         var success = await OpenWebLinkAsync(userSubscriptionUrl);
                         if (success)
                         {
-                            ChartBuilderEvents.TrackSubscriptionPurchase(subscription, AccountProvider.CurrentAccount?.UserID.ToString(), success: true);
+                            ChartBuilderEvents.TrackSubscriptionPurchase(subscription, AccountProvider.CurrentAccount?.UserID.ToString(), websiteLink: true);
                         }
                     }
                 }
@@ -215,7 +215,7 @@ namespace ChartBuilder.XForms.ViewModels
                 if (account.SubscriptionState.HasAppAccess && account.SubscriptionState.HasContentAccess && account.SubscriptionState.HasRmixAccess)
                 {
                     // this user is already subscribed! We cant sell them this subscription or we would create a duplicate subscription! T_T
-                    var dialogResult = await UserNotifier.ShowOptionsDialogAsync(AppResources.AlreadySubscribedDetailText, AppResources.AlreadySubscribedTitleText, okText: AppResources.ContinueText, cancelText: AppResources.CancelText);
+                    var dialogResult = await UserNotifier.ShowOptionsDialogAsync(AppResources.AlreadySubscribedDetailText, AppResources.AlreadySubscribedTitleText, confirmText: AppResources.ContinueText, cancelText: AppResources.CancelText);
 
                     if (dialogResult != AppResources.ContinueText)
                     {
@@ -235,12 +235,12 @@ namespace ChartBuilder.XForms.ViewModels
                 if (ownedOrg != null)
                 {
                     var message = string.Format(AppResources.SwitchOrganizationDetailText, ownedOrg.Title, AccountProvider.CurrentAccount.SelectedOrganization.Title);
-                    var dialogResult = await UserNotifier.ShowOptionsDialogAsync(message, AppResources.SwitchOrganizationText, okText: AppResources.SwitchText, cancelText: AppResources.CancelText);
+                    var dialogResult = await UserNotifier.ShowOptionsDialogAsync(message, AppResources.SwitchOrganizationText, confirmText: AppResources.SwitchText, cancelText: AppResources.CancelText);
 
                     if (dialogResult == AppResources.SwitchText)
                     {
                         var orgSelectionResult = await _authenticationService.SelectOrganizationAsync(ownedOrg.ID);
-                        if (orgSelectionResult.AuthenticationResultType == AuthenticationResultType.Succeeded || orgSelectionResult.AuthenticationResultType == AuthenticationResultType.ChangedOrg)
+                        if (orgSelectionResult.AuthenticationResultType == AuthenticationResultType.Authenticated || orgSelectionResult.AuthenticationResultType == AuthenticationResultType.SubscriptionPurchaseRequired)
                         {
                             MessengerInstance.Send(new LoggedInMessage());
                             return await _chartBuilderBillingService.PurchaseChartBuilderSubscriptionAsync(subscription); // <-- one we are sure that the user is authenticated
@@ -252,12 +252,12 @@ namespace ChartBuilder.XForms.ViewModels
                 else
                 {
                     var message = string.Format(AppResources.CreateOrganizationDetailText, AccountProvider.CurrentAccount.SelectedOrganization.Title);
-                    var dialogResult = await UserNotifier.ShowOptionsDialogAsync(message, AppResources.CreateOrganizationText, okText: AppResources.CreateText, cancelText: AppResources.CancelText);
+                    var dialogResult = await UserNotifier.ShowOptionsDialogAsync(message, AppResources.CreateOrganizationText, confirmText: AppResources.CreateText, cancelText: AppResources.CancelText);
 
                     if (dialogResult == AppResources.CreateText)
                     {
                         var orgCreationResult = await _authenticationService.CreateOrganizationAsync();
-                        if (orgCreationResult.AuthenticationResultType == AuthenticationResultType.Succeeded || orgCreationResult.AuthenticationResultType == AuthenticationResultType.ChangedOrg)
+                        if (orgCreationResult.AuthenticationResultType == AuthenticationResultType.Authenticated || orgCreationResult.AuthenticationResultType == AuthenticationResultType.SubscriptionPurchaseRequired)
                         {
                             MessengerInstance.Send(new LoggedInMessage());
                             return await _chartBuilderBillingService.PurchaseChartBuilderSubscriptionAsync(subscription); // <-- one we are sure that the user is authenticated

@@ -238,7 +238,7 @@ namespace ChartBuilder.XForms.ViewModels
 
                 App.Logger().Trace($"Fetch page {_allCurrentPage} of {_allTotalPages} all tab charts for library {_searchText}");
 
-                var chartResult = await _dralalioService.GetLibrarySongsAsync(_searchText, _allCurrentPage, searchOrder: SearchOrder.SortByNewest, filterType: LibraryFilterType.All);
+                var chartResult = await _dralalioService.GetLibrarySongsAsync(_searchText, _allCurrentPage, searchOrder: SearchOrder.DateAdded, filter: LibraryFilterType.All);
 
                 if (chartResult.IsSuccess)
                 {
@@ -287,7 +287,7 @@ namespace ChartBuilder.XForms.ViewModels
 
                 App.Logger().Trace($"Fetch page {_cloudCurrentPage} of {_cloudTotalPages} cloud charts for library {_searchText}");
 
-                var cloudChartListResult = await _dralalioService.GetLibrarySongsAsync(_searchText, _cloudCurrentPage, searchOrder: SearchOrder.SortByNewest, filterType: LibraryFilterType.Cloud);
+                var cloudChartListResult = await _dralalioService.GetLibrarySongsAsync(_searchText, _cloudCurrentPage, searchOrder: SearchOrder.DateAdded, filter: LibraryFilterType.Cloud);
 
                 if (cloudChartListResult.IsSuccess)
                 {
@@ -336,7 +336,7 @@ namespace ChartBuilder.XForms.ViewModels
 
                 App.Logger().Trace($"Fetch page {_purchasedCurrentPage} of {_purchasedTotalPages} purchased charts for library {_searchText}");
 
-                var purchasedChartListResult = await _dralalioService.GetLibrarySongsAsync(_searchText, _purchasedCurrentPage, searchOrder: SearchOrder.SortByNewest, filterType: LibraryFilterType.Purchased);
+                var purchasedChartListResult = await _dralalioService.GetLibrarySongsAsync(_searchText, _purchasedCurrentPage, searchOrder: SearchOrder.DateAdded, filter: LibraryFilterType.Purchased);
 
                 if (purchasedChartListResult.IsSuccess)
                 {

@@ -157,7 +157,7 @@ namespace ChartBuilder.XForms.ViewModels
                     await FormsApp.Navigation.NavigateToAsync("///main");
                     ResetState();
                 }
-                else if (result.Type == Core.Enum.AuthenticationResultType.MultipleOrganizations)
+                else if (result.Type == Core.Enum.AuthenticationResultType.OrganizationSelectionRequired)
                 {
                     _autofillManager.Commit();
                     await FormsApp.Navigation.NavigateToAsync("organizationSelection");

@@ -104,7 +104,7 @@ namespace ChartBuilder.XForms.ViewModels
                 // switch succeeded or not.
                 selectedOrg.IsBusySelecting = false;
 
-                if (authResult == AuthenticationResultType.Success)
+                if (authResult == AuthenticationResultType.Authenticated)
                 {
                     foreach (SelectableOrganization selectableOrg in Organizations)
                     {

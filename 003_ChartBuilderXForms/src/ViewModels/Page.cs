@@ -20,5 +20,10 @@ namespace ChartBuilder.XForms.ViewModels
         public double ImageSize => ResolveImageSize();
 
         public string BackgroundImageSource { get; set; }
+
+        /// <summary>
+        /// The onboarding picture is as high as the first-launch one: 212 on phones, 290 elsewhere.
+        /// </summary>
+        private static double ResolveImageSize() => Device.Idiom == TargetIdiom.Phone ? 212 : 290;
     }
 }

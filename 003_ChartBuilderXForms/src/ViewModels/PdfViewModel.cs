@@ -5,6 +5,7 @@
  * change notification, and SetTheme is public so callers can recompute dark mode after the app
  * theme changes.
  */
+using System.Globalization;
 using System.Linq;
 using ChartBuilder.Core;
 using ChartBuilder.Core.Enum;
@@ -96,6 +97,19 @@ namespace ChartBuilder.XForms.ViewModels
                 PageNumber = pageNumber;
             else
                 App.Logger().Error("Failed to get page number from file name: " + ImagePath);
+        }
+
+        private void SetAspectRatio(string[] parts)
+        {
+            // The last segment is the page size, e.g. 612x792, so the aspect ratio (height over
+            // width) is 792 / 612. A missing or malformed size leaves AspectRatio at 0 and logs an
+            // error.
+            var size = parts.FirstOrDefault()?.Split('x');
+            if (size?.Length == 2 && float.TryParse(size[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var width)
+                && float.TryParse(size[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var height) && width > 0)
+                AspectRatio = height / width;
+            else
+                App.Logger().Error("Failed to get aspect ratio from file name: " + ImagePath);
         }
     }
 }

@@ -55,7 +55,7 @@ namespace ChartBuilder.XForms.ViewModels
 
         public async Task<LogicResultType> ConnectAsync()
         {
-            LogicResultType connectionResult = LogicResultType.Failure;
+            LogicResultType connectionResult = LogicResultType.Failed;
             if (IsBusy)
             {
                 return connectionResult;
@@ -80,7 +80,7 @@ namespace ChartBuilder.XForms.ViewModels
                 if (!match.Success)
                 {
                     IpAddressValidationText = AppResources.IPAddressValidationText;
-                    return LogicResultType.Failure;
+                    return LogicResultType.Failed;
                 }
 
                 var device = new PlaybackDevice

@@ -20,7 +20,7 @@ namespace ChartBuilder.XForms.ViewModels
         private readonly IUserNotificationFlagService _userNotificationFlagService;
         private readonly ISystemInfoProvider _systemInfoProvider;
 
-        private const UserNotification NOTIFICATION = UserNotification.PlaybackSyncWelcomeNotification;
+        private const UserNotification NOTIFICATION = UserNotification.NewToPlaybackSync;
 
         private bool _busyConnecting;
         private ReconnectStrategy _syncReconnectStrategy;
@@ -128,7 +128,7 @@ namespace ChartBuilder.XForms.ViewModels
                 OpenWelcomeRequested?.Invoke();
 
                 await _userNotificationFlagService.SetFlagForNotificationAsync(NOTIFICATION,
-                                                                               hasShownNotification: true);
+                                                                               value: true);
             }
         }
 

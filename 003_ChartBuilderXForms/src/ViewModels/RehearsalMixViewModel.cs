@@ -1127,17 +1127,17 @@ namespace ChartBuilder.XForms.ViewModels
                     if (HasErrors) Retry();
                     if (IsPlaying) await PauseAsync();
                     break;
-                case AudioControlsEventType.Previous:
+                case AudioControlsEventType.PreviousSong:
                     if (_setlistSongID == default || _audioPlayer.PlayheadPosition > PREVIOUS_SONG_THRESHOLD)
                         await RestartAsync();
                     else 
-                        App.Messenger.Send(new SetlistPageMessage(SetListPageAction.Previous));
+                        App.Messenger.Send(new SetlistPageMessage(SetListPageAction.PreviousChart));
                     break;
-                case AudioControlsEventType.Next:
+                case AudioControlsEventType.NextSong:
                     if (_setlistSongID == default) 
                         await RestartAsync();
                     else 
-                        App.Messenger.Send(new SetlistPageMessage(SetListPageAction.Next));
+                        App.Messenger.Send(new SetlistPageMessage(SetListPageAction.NextChart));
                     break;
             }
         }
@@ -1149,7 +1149,7 @@ namespace ChartBuilder.XForms.ViewModels
             if (_setlistSongID > 0 && !FormsApp.IsActive)
             {
                 _shouldPlayAfterUpdate = true;
-                App.Messenger.Send(new SetlistPageMessage(SetListPageAction.Next));
+                App.Messenger.Send(new SetlistPageMessage(SetListPageAction.NextChart));
             }
             else
             {
@@ -1289,7 +1289,7 @@ namespace ChartBuilder.XForms.ViewModels
 
                 ErrorState = RehearsalMixErrorState.None;
 
-                if (message.ChartType == ChartContentType.Song)
+                if (message.ChartType == ChartContentType.DralalioChart)
                 {
                     IsBusy = true;
 
@@ -1330,7 +1330,7 @@ namespace ChartBuilder.XForms.ViewModels
                             IsPreview = _songDetails.IsPreview;
                             if (missingImage)
                             {
-                                _albumArtworkFilePath = await _rehearsalMixService.GetAlbumArtPathAsync(_songDetails.SongID, _songDetails.AlbumUrl);
+                                _albumArtworkFilePath = await _rehearsalMixService.GetAlbumArtPathAsync(_songDetails.SongID, _songDetails.AlbumUrl, null);
                             }
 
                             if (_rehearsalMixCustomizations == null)

@@ -185,7 +185,7 @@ namespace ChartBuilder.XForms.ViewModels
                         await CloseAsync();
 
                         await Core.App.UserNotifier.ShowNotificationDialogAsync(
-                            AppResources.ChartRequestConfirmationMessage, "res:addedCheckmark.svg", animateInMs: 1000);
+                            AppResources.ChartRequestConfirmationMessage, "res:addedCheckmark.svg", showForMilliseconds: 1000);
                     });
             }
         }

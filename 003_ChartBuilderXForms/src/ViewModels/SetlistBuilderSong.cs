@@ -54,7 +54,7 @@ namespace ChartBuilder.XForms.ViewModels
         /// </summary>
         public static SetlistBuilderSong FromSong(Song song)
         {
-            return song.CloneFrom<SetlistBuilderSong>();
+            return song.CloneFrom<Song, SetlistBuilderSong>();
         }
 
         protected void OnPropertyChanged(string propertyName)

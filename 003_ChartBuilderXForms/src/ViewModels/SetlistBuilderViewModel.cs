@@ -407,7 +407,7 @@ namespace ChartBuilder.XForms.ViewModels
                 if (_allCurrentPage <= _allTotalPages)
                 {
                     App.Logger().Trace($"Fetch page {_allCurrentPage} of {_allTotalPages} all tab charts for SetlistBuilder {_searchText}");
-                    var chartResult = await _dralalioService.GetSongsAsync(SearchText, _allCurrentPage, SearchOrder.Name);
+                    var chartResult = await _dralalioService.GetSongsAsync(SearchText, _allCurrentPage, SearchOrder.Alphabetical, false);
 
                     // A failed result leaves the list and the last reported total untouched.
                     if (chartResult.IsSuccess)
@@ -469,7 +469,7 @@ namespace ChartBuilder.XForms.ViewModels
                 if (_cloudCurrentPage <= _cloudTotalPages)
                 {
                     App.Logger().Trace($"Fetch page {_cloudCurrentPage} of {_cloudTotalPages} cloud charts for SetlistBuilder {_searchText}");
-                    var cloudChartListResult = await _dralalioService.GetLibrarySongsAsync(_searchText, _cloudCurrentPage, SearchOrder.Popular, LibraryFilterType.Dralalio);
+                    var cloudChartListResult = await _dralalioService.GetLibrarySongsAsync(_searchText, _cloudCurrentPage, SearchOrder.Popularity, LibraryFilterType.Cloud);
 
                     if (cloudChartListResult.IsSuccess)
                     {
@@ -525,7 +525,7 @@ namespace ChartBuilder.XForms.ViewModels
                 if (_libraryCurrentPage <= _libraryTotalPages)
                 {
                     App.Logger().Trace($"Fetch page {_libraryCurrentPage} of {_libraryTotalPages} library charts for SetlistBuilder {_searchText}");
-                    var libraryChartListResult = await _dralalioService.GetLibrarySongsAsync(_searchText, _libraryCurrentPage, SearchOrder.Popular, LibraryFilterType.Library);
+                    var libraryChartListResult = await _dralalioService.GetLibrarySongsAsync(_searchText, _libraryCurrentPage, SearchOrder.Popularity, LibraryFilterType.Purchased);
 
                     if (libraryChartListResult.IsSuccess)
                     {
@@ -589,7 +589,7 @@ namespace ChartBuilder.XForms.ViewModels
             if (song != null)
             {
                 var selectedChartLanguageId = song.DefaultSongChartLanguageID();
-                PreviewChart(selectedChartLanguageId, song.ID, 0, ChartContentType.Song, song.ShowPlaceholder, song.ImageUrlFull, !song.CanAddToSetlist);
+                PreviewChart(selectedChartLanguageId, song.ID, 0, ChartContentType.DralalioChart, song.ShowPlaceholder, song.ImageUrlFull, !song.CanAddToSetlist);
             }
         }
 

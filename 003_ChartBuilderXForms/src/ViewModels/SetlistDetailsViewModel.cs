@@ -661,7 +661,7 @@ namespace ChartBuilder.XForms.ViewModels
                 if(copySetlistResult.IsSuccess)
                 {
                     var copiedSetlist = copySetlistResult.Payload;
-                    App.Messenger.Send(new SetlistUpdatedMessage(copiedSetlist, isSongUpdate: false, isReload: false, isEdit: false));
+                    App.Messenger.Send(new SetlistUpdatedMessage(copiedSetlist));
 
                     await App.UserNotifier.ShowNotificationDialogAsync(AppResources.SetlistSavedText, "res:addedCheckmark.svg", 1000);
                 }
@@ -691,7 +691,7 @@ namespace ChartBuilder.XForms.ViewModels
 
                         if (setlistResult.IsSuccess)
                         {
-                            App.Messenger.Send(new SetlistUpdatedMessage(setlistResult.Payload, isSongUpdate: false, isReload: false, isEdit: false));
+                            App.Messenger.Send(new SetlistUpdatedMessage(setlistResult.Payload));
                         }
                     }
                 }

@@ -12,7 +12,7 @@ namespace ChartBuilder.XForms.ViewModels
             {
                 if (action == value) return;
                 action = value;
-                OnPropertyChanged(nameof(Action));
+                RaisePropertyChanged(nameof(Action));
             }
         }
         private SetlistEditAction action;

@@ -193,7 +193,7 @@ namespace ChartBuilder.XForms.ViewModels
 				return;
 			}
 
-			ChartBuilderEvents.TrackSetlistAction(AnalyticsSetlistAction.SaveToCloudFromEditSetlist);
+			ChartBuilderEvents.TrackSetlistAction(AnalyticsSetlistAction.SaveSetlistToCloud);
 
 			var result = await _setlistService.UploadModifiedSetlistAsync(_setlist.ID, Note, ShouldForceUpdate);
 			if (result.IsSuccess)

@@ -107,7 +107,7 @@ namespace ChartBuilder.XForms.ViewModels
 
         protected override async Task FetchRecordsAsync(string searchText = null, bool loadMore = true)
         {
-            this.Log().Trace($"Fetching Setlist Team list... page[{PageNumber}] Search[{searchText}]");
+            Logger(this).Trace($"Fetching Setlist Team list... page[{PageNumber}] Search[{searchText}]");
 
             if (!loadMore)
             {

@@ -34,7 +34,7 @@ namespace ChartBuilder.XForms.ViewModels
         private readonly IUserNotificationFlagService _userNotificationFlagService;
         private readonly IChartPreferencesViewModel _chartPreferencesViewModel;
 
-        private const UserNotification GUIDE_CUE_WARNING_NOTIFICATION = UserNotification.CustomArrangementsGuideCueHidden;
+        private const UserNotification GUIDE_CUE_WARNING_NOTIFICATION = UserNotification.RMixGuideCuesWarning;
 
         private bool _pageIsActive;
         private int _allChartsPagePosition;
@@ -491,7 +491,7 @@ namespace ChartBuilder.XForms.ViewModels
 
             if (ChartPages?.Count > 0 && !_moveToPageAfterLayout)
             {
-                if (!pagesHaveBeenReset && FormsApp.ChartCustomizations.ChartLayout.Type == ChartLayout.Scrolled && ChartPages[0] is ScrolledChartPage)
+                if (!pagesHaveBeenReset && FormsApp.ChartCustomizations.ChartLayout.Type == ChartLayout.Scrolling && ChartPages[0] is ScrolledChartPage)
                 {
                     return;
                 }
@@ -550,9 +550,9 @@ namespace ChartBuilder.XForms.ViewModels
 
         public override bool ShowRehearsalMixPlayer => base.ShowRehearsalMixPlayer && FormsApp.ChartCustomizations?.IsRehearsalMixPlayerEnabled == true;
 
-        public bool ShowRequestChart => (CurrentChart?.IsPlaceholder == true && !CurrentChart.Unlockable && CurrentChart.ChartType == ChartContentType.Standard);
+        public bool ShowRequestChart => (CurrentChart?.IsPlaceholder == true && !CurrentChart.Unlockable && CurrentChart.ChartType == ChartContentType.DralalioChart);
 
-        public bool ShowSubscribe => (CurrentChart?.IsPlaceholder == true && CurrentChart.Unlockable && CurrentChart.ChartType == ChartContentType.Standard);
+        public bool ShowSubscribe => (CurrentChart?.IsPlaceholder == true && CurrentChart.Unlockable && CurrentChart.ChartType == ChartContentType.DralalioChart);
 
         public int CurrentChartSongID => CurrentChart?.SongID ?? 0;
 
@@ -583,7 +583,7 @@ namespace ChartBuilder.XForms.ViewModels
                         var chart = SetlistCharts[CurrentChartIndex];
                         if (chart?.ID != args.LanguageChange.ChartID)
                         {
-                            ChartResult chartResult = await ChartService.GetChartAsync(args.LanguageChange.ChartID, ChartContentType.Standard, args.LanguageChange.Version, chart.SetlistSong.ContentID, chart.SetlistSong.ID, 0, false, false);
+                            ChartResult chartResult = await ChartService.GetChartAsync(args.LanguageChange.ChartID, ChartContentType.DralalioChart, args.LanguageChange.Version, chart.SetlistSong.ContentID, chart.SetlistSong.ID, 0, false, false);
 
                             var chartTitle = chartResult.IsSuccess ? chartResult.Payload.Title : chart.Title;
                             if (Setlist.IsDemoSetlist)
@@ -842,7 +842,7 @@ namespace ChartBuilder.XForms.ViewModels
                     selectedSetlistSongID = Setlist.Songs.First().ID;
                 }
                 await PopulateChartsFromSetlistAsync(selectedSetlistSongID, isDemoSetlist: true);
-                await _userNotificationFlagService.SetFlagForNotificationAsync(UserNotification.DemoSetlistViewed, true);
+                await _userNotificationFlagService.SetFlagForNotificationAsync(UserNotification.DemoSetlist, true);
             }
             else if (demoSetlistResult.SetlistNotFound)
             {
@@ -896,7 +896,7 @@ namespace ChartBuilder.XForms.ViewModels
             SetlistCharts = setlistCharts;
             InitializeMeasuredCharts();
 
-            await AnnotationsViewModel.InitializeAsync(allowCreateAnnotation: true, setlistCharts.ToArray());
+            await AnnotationsViewModel.InitializeAsync(true, setlistCharts.ToArray());
             await ArrangementsViewModel.InitializeAsync(isDemoSetlist, SetlistCharts.ToArray());
             await SelectCurrentChartAsync(selectedSetlistSongID);
         }
@@ -939,7 +939,7 @@ namespace ChartBuilder.XForms.ViewModels
             var mChart = SetlistMeasuredChart.MeasureSetlistChart(setlistChart, FormsApp.ChartCustomizations, HighlightedSectionId, IsLooping);
             mChart.SelectedKey = setlistChart.Key;
             mChart.IsActive = CurrentChartIndex == chartIndex;
-            mChart.Position = (chartIndex == 0) ? SetlistPosition.Start : (chartIndex == SetlistCharts.Count - 1) ? SetlistPosition.End : SetlistPosition.Middle;
+            mChart.Position = (chartIndex == 0) ? SetlistPosition.FirstChart : (chartIndex == SetlistCharts.Count - 1) ? SetlistPosition.LastChart : SetlistPosition.SandwichedChart;
             return mChart;
         }
 
@@ -1069,7 +1069,7 @@ namespace ChartBuilder.XForms.ViewModels
                 //Highlight based on set list song section or song section
                 sectionID = _syncService.PlaybackSetlistSongSectionID != 0 ? _syncService.PlaybackSetlistSongSectionID : _syncService.PlaybackSongSectionID;
             }
-            MessengerInstance.Send(new LoopSectionMessage(sectionID));
+            MessengerInstance.Send(new LoopSectionMessage(sectionID, false));
         }
 
         async void HandleNavigationDeviceChartActionRequestMessage(NavigationDeviceChartActionRequestMessage message)
@@ -1079,10 +1079,10 @@ namespace ChartBuilder.XForms.ViewModels
 
             switch (message.Action)
             {
-                case NavigationDeviceAction.Up:
-                case NavigationDeviceAction.Down:
+                case NavigationDeviceAction.SongNext:
+                case NavigationDeviceAction.SongPrevious:
                     var endIndex = (MeasuredCharts.Count - 1);
-                    var newChartIndex = message.Action == NavigationDeviceAction.Up ? CurrentChartIndex + 1 : CurrentChartIndex - 1;
+                    var newChartIndex = message.Action == NavigationDeviceAction.SongNext ? CurrentChartIndex + 1 : CurrentChartIndex - 1;
                     newChartIndex = (newChartIndex < 0) ? 0 : newChartIndex;
                     newChartIndex = (newChartIndex > endIndex) ? endIndex : newChartIndex;
                     if (CurrentChartIndex != newChartIndex)
@@ -1137,7 +1137,7 @@ namespace ChartBuilder.XForms.ViewModels
                     App.Logger(GetType().Name).Trace($"Moving to new setlist chart from playback sync setlistSongID: {message.SetlistSongID}");
                     await SelectCurrentChartAsync(message.SetlistSongID);
 
-                    if (FormsApp.ChartCustomizations.ChartLayout.Type == ChartLayout.Scrolled)
+                    if (FormsApp.ChartCustomizations.ChartLayout.Type == ChartLayout.Scrolling)
                     {
                         Section activateSection = null;
                         if (CurrentChart?.Sections != null)
@@ -1176,7 +1176,7 @@ namespace ChartBuilder.XForms.ViewModels
             switch (message.SetlistPageAction)
             {
                 //Swipe to the previous chart: wrap around to the end if at the beginning
-                case SetListPageAction.Previous:
+                case SetListPageAction.PreviousChart:
                     if (CurrentChartIndex == 0)
                         chartPage = ChartPages.FirstOrDefault(x => x.ChartIndex == Setlist.Songs.Count - 1);
                     else
@@ -1184,7 +1184,7 @@ namespace ChartBuilder.XForms.ViewModels
                     break;
 
                 //Swipe to the next chart: wrap around to the beginning if we've reached the end
-                case SetListPageAction.Next:
+                case SetListPageAction.NextChart:
                     if (CurrentChartIndex == Setlist.Songs.Count - 1)
                         chartPage = ChartPages.FirstOrDefault(x => x.ChartIndex == 0);
                     else
@@ -1220,7 +1220,7 @@ namespace ChartBuilder.XForms.ViewModels
             }
 
             bool shouldForceChartRemeasure = false;
-            if (message.CustomizationPropertyNames.Contains(nameof(ChartCustomizations.IsMDNotesEnabled)) && message.Customizations.SongSectionType.Type == SongSectionType.Lyrics)
+            if (message.CustomizationPropertyNames.Contains(nameof(ChartCustomizations.IsMDNotesEnabled)) && message.Customizations.SongSectionType.Type == SongSectionType.Condensed)
             {
                 shouldForceChartRemeasure = true;
             }
@@ -1230,7 +1230,7 @@ namespace ChartBuilder.XForms.ViewModels
                 shouldForceChartRemeasure = true;
             }
 
-            bool isScrolledRmixOrSongMapResizeChange = FormsApp.ChartCustomizations.ChartLayout.Type == ChartLayout.Carousel && (message.CustomizationPropertyNames.Contains(nameof(ChartCustomizations.IsRehearsalMixPlayerEnabled)) || message.CustomizationPropertyNames.Contains(nameof(ChartCustomizations.IsSongMapEnabled)));
+            bool isScrolledRmixOrSongMapResizeChange = FormsApp.ChartCustomizations.ChartLayout.Type == ChartLayout.Paging && (message.CustomizationPropertyNames.Contains(nameof(ChartCustomizations.IsRehearsalMixPlayerEnabled)) || message.CustomizationPropertyNames.Contains(nameof(ChartCustomizations.IsSongMapEnabled)));
             bool isLayoutChange = message.CustomizationPropertyNames.Contains(nameof(ChartCustomizations.ChartLayout));
             bool shouldMeasureChartOnly = !shouldForceChartRemeasure && isScrolledRmixOrSongMapResizeChange || isLayoutChange;
             if (shouldMeasureChartOnly || shouldForceChartRemeasure)
@@ -1458,7 +1458,7 @@ namespace ChartBuilder.XForms.ViewModels
 
         async Task ShowGuideCueWarningIfNeededAsync(bool isCustomArrangement)
         {
-            bool wasGuideCueWarningHidden = await _userNotificationFlagService.HasShownNotificationAsync(UserNotification.CustomArrangementsGuideCueHidden);
+            bool wasGuideCueWarningHidden = await _userNotificationFlagService.HasShownNotificationAsync(UserNotification.RMixGuideCuesWarning);
             if (!wasGuideCueWarningHidden)
                 ShowGuideCueWarning = isCustomArrangement;
         }
@@ -1474,9 +1474,9 @@ namespace ChartBuilder.XForms.ViewModels
 
         void ForceScrollingChartsForPlaybackSync()
         {
-            if (FormsApp.ChartCustomizations.ChartLayout.Type == ChartLayout.Carousel)
+            if (FormsApp.ChartCustomizations.ChartLayout.Type == ChartLayout.Paging)
             {
-                ChangeLayout(ChartLayout.Scrolled);
+                ChangeLayout(ChartLayout.Scrolling);
             }
         }
 
@@ -1679,7 +1679,7 @@ namespace ChartBuilder.XForms.ViewModels
 
         protected override Task EnterArrangementEditModeAsync()
         {
-            if (FormsApp.ChartCustomizations.ChartLayout.Type == ChartLayout.Carousel)
+            if (FormsApp.ChartCustomizations.ChartLayout.Type == ChartLayout.Paging)
                 _previousSetlistSongID = CurrentChart.SetlistSong.ID;
 
             return base.EnterArrangementEditModeAsync();
@@ -1698,7 +1698,7 @@ namespace ChartBuilder.XForms.ViewModels
                 }
             }, null);
 
-            if (FormsApp.ChartCustomizations.ChartLayout.Type == ChartLayout.Carousel)
+            if (FormsApp.ChartCustomizations.ChartLayout.Type == ChartLayout.Paging)
                 RemeasureCharts(false);
 
             if (HasLocalChanges)
@@ -1779,7 +1779,7 @@ namespace ChartBuilder.XForms.ViewModels
         async Task HideGuideCueWarningAsync()
         {
             ShowGuideCueWarning = false;
-            await _userNotificationFlagService.SetFlagForNotificationAsync(UserNotification.CustomArrangementsGuideCueHidden, true);
+            await _userNotificationFlagService.SetFlagForNotificationAsync(UserNotification.RMixGuideCuesWarning, true);
         }
 
         async void HandleArrangementSectionsUpdatedMessage(ArrangementSectionsUpdatedMessage message)
@@ -1842,7 +1842,7 @@ namespace ChartBuilder.XForms.ViewModels
                 for (int i = 0; i < chart.DefaultArrangementSections.Count; i++)
                 {
                     Section section = chart.DefaultArrangementSections[i];
-                    arrangementSections.Add(new ArrangementSection(arrangementID: 0, sectionID: section.ID, songSectionID: 0, order: i + 1));
+                    arrangementSections.Add(new ArrangementSection(arrangementSectionID: 0, sectionID: section.ID, songSectionID: 0, order: i + 1));
                 }
             }
             else
@@ -1884,7 +1884,7 @@ namespace ChartBuilder.XForms.ViewModels
                 chartKey = setlistSong.Key;
 
             setlistChart.Initialize(setlistSong, chart, chartKey);
-            if (!chart.IsPlaceholder && (chart.OriginalKey != setlistChart.Key || FormsApp.ChartCustomizations.ChordDisplay.Type != ChordDisplay.BrinoTo))
+            if (!chart.IsPlaceholder && (chart.OriginalKey != setlistChart.Key || FormsApp.ChartCustomizations.ChordDisplay.Type != ChordDisplay.Chords))
                 setlistChart.Transpose(chart, FormsApp.ChartCustomizations.ChordDisplay.Type, setlistChart.Key);
             return setlistChart;
         }
@@ -1903,7 +1903,7 @@ namespace ChartBuilder.XForms.ViewModels
 
         void HandleArrangementUpdatedMessage(ArrangementUpdatedMessage message)
         {
-            if (message.Change == ArrangementUpdatedMessage.ChangeType.Rename)
+            if (message.Change == ArrangementUpdatedMessage.ChangeType.Renamed)
             {
                 var setlistSong = CurrentChart.SetlistSong;
                 if (setlistSong.ArrangementID == message.ID)

@@ -62,8 +62,8 @@ namespace ChartBuilder.XForms.ViewModels
 
       _filterOptions = new List<SetlistFilterDropdownOption>
             {
-                new SetlistFilterDropdownOption(null, DateTime.Today, DateTime.Today.AddYears(10), Core.Analytics.SetlistFilterOption.FutureOnly),
-                new SetlistFilterDropdownOption(null, new DateTime(1900, 1, 1), DateTime.Today, Core.Analytics.SetlistFilterOption.PastOnly)
+                new SetlistFilterDropdownOption(null, DateTime.Today, DateTime.Today.AddYears(10), Core.Analytics.SetlistFilterOption.Upcoming),
+                new SetlistFilterDropdownOption(null, new DateTime(1900, 1, 1), DateTime.Today, Core.Analytics.SetlistFilterOption.AllPast)
             };
 
       SetlistFilterOptions = new List<ISelectableOption>
@@ -541,7 +541,7 @@ namespace ChartBuilder.XForms.ViewModels
           var pinnedSetlists = filteredList.Where(s => s.IsPinned).ToList();
 
           var unpinnedSetlists = filteredList.Where(s => !s.IsPinned);
-          if (selectedOption?.Option == Core.Analytics.SetlistFilterOption.FutureOnly)
+          if (selectedOption?.Option == Core.Analytics.SetlistFilterOption.Upcoming)
           {
             unpinnedSetlists = unpinnedSetlists.OrderBy(s => s.SetlistDate);
           }
@@ -594,7 +594,7 @@ namespace ChartBuilder.XForms.ViewModels
     {
       if (App.Connectivity.IsConnected)
       {
-        var args = new SetlistDetailsPageNavigationArgs(editMode: true).ToNavigationArgs();
+        var args = new SetlistDetailsPageNavigationArgs(createSetlist: true).ToNavigationArgs();
 
         if (IsAddToSetlistMode)
         {
@@ -767,7 +767,7 @@ namespace ChartBuilder.XForms.ViewModels
         }
         else
         {
-          var args = new SetlistDetailsPageNavigationArgs(editMode: true, createFromSetlistId: MenuSetlist.ID).ToNavigationArgs();
+          var args = new SetlistDetailsPageNavigationArgs(createSetlist: true, createFromSetlistID: MenuSetlist.ID).ToNavigationArgs();
           await FormsApp.Navigation.NavigateToAsync("setlistDetails", args, true);
         }
       }
@@ -879,7 +879,7 @@ namespace ChartBuilder.XForms.ViewModels
       var id = MenuSetlist.ID;
       var version = MenuSetlist.Version;
       var isDemo = MenuSetlist.IsDemoSetlist;
-      var args = new SetlistPageNavigationArgs(id, version, isDemoSetlist: isDemo);
+      var args = new SetlistPageNavigationArgs(id, version, showDemoSetlist: isDemo);
       await FormsApp.Navigation.NavigateToAsync("setlist", args.ToNavigationArgs(), false);
     }
   }

@@ -230,7 +230,7 @@ namespace ChartBuilder.XForms.ViewModels
 
             if (subscriptionProduct.IsActive)
             {
-                if (subscriptionProduct.SubscriptionSource == Core.Enum.SubscriptionSource.InAppBilling)
+                if (subscriptionProduct.SubscriptionSource == Core.Enum.SubscriptionSource.AppStore)
                 {
                     string appStoreLink = Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.iOS ? "https://apps.apple.com/account/subscriptions" : "https://play.google.com/store/account/subscriptions";
 
@@ -248,7 +248,7 @@ namespace ChartBuilder.XForms.ViewModels
                 return;
             }
 
-            if(subscriptionProduct.SubscriptionSource == Core.Enum.SubscriptionSource.InAppBilling)
+            if(subscriptionProduct.SubscriptionSource == Core.Enum.SubscriptionSource.AppStore)
             {
                 App.ShowInAppPurchase();
             }

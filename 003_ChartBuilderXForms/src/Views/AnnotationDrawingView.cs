@@ -177,6 +177,28 @@ namespace ChartBuilder.XForms.Views
             InitializeComponent();
         }
 
+        private bool TextAnnotationBeingUpdatedHasChanged(string text, float fontSize, string hexColor) =>
+            _textAnnotationBeingUpdated.Text != text || _textAnnotationBeingUpdated.FontSize != fontSize
+            || _textAnnotationBeingUpdated.HexColor != hexColor;
+
+        private SKCanvasView _canvasView;
+        private AbsoluteLayout _textLayout;
+        private ContentView _textView;
+        private Entry _textEntry;
+
+        private void InitializeComponent()
+        {
+            _canvasView = new SKCanvasView { EnableTouchEvents = true };
+            _canvasView.PaintSurface += OnCanvasViewPaintSurface;
+            _canvasView.Touch += OnCanvasViewTouch;
+            _textEntry = new Entry();
+            _textEntry.Focused += OnTextEntryFocused;
+            _textEntry.Unfocused += OnTextEntryUnfocused;
+            _textView = new ContentView { Opacity = 0, Content = _textEntry };
+            _textLayout = new AbsoluteLayout { InputTransparent = true, Children = { _textView } };
+            Content = new Grid { Children = { _canvasView, _textLayout } };
+        }
+
         public void InvalidateCanvas()
         {
             _canvasView?.InvalidateSurface();
@@ -224,7 +246,7 @@ namespace ChartBuilder.XForms.Views
             if (!AnnotationsViewModel.IsAnnotating) return;
             if (e == null) return;
 
-            var isDrawingTool = AnnotationsViewModel.SelectedTool != DrawingTool.Text;
+            var isDrawingTool = AnnotationsViewModel.SelectedTool != DrawingTool.TextEntry;
             if (isDrawingTool)
                 Draw(e, translationX: translationX, translationY: translationY);
             else
@@ -252,7 +274,7 @@ namespace ChartBuilder.XForms.Views
                     _addedMoveUndo = false;
 
                     _selectedTextAnnotation = AnnotationsViewModel.Annotations
-                        .Where(a => a.SectionID == AnnotationID && a.DrawingTool == DrawingTool.Text).Cast<TextAnnotation>()
+                        .Where(a => a.SectionID == AnnotationID && a.DrawingTool == DrawingTool.TextEntry).Cast<TextAnnotation>()
                         .Where(a => TextAnnotationOverlaps(a, x, y, scale, startY))
                         .FirstOrDefault();
 

@@ -12,11 +12,6 @@ namespace ChartBuilder.XForms.Views
         private AnnotationsView _annotationsView;
         private StackLayout _annotationList;
 
-        public AnnotationsView()
-        {
-            InitializeComponent();
-        }
-
         private void InitializeComponent()
         {
             _annotationsView = this;
@@ -47,18 +42,10 @@ namespace ChartBuilder.XForms.Views
             secondaryButtonStyle.Setters.Add(new Setter { Property = View.VerticalOptionsProperty, Value = LayoutOptions.Center });
             Resources.Add("SecondaryButton", secondaryButtonStyle);
 
-            var editableTemplate = new DataTemplate();
-            var editableTemplateLoader = new EditableTemplateLoader();
-            editableTemplateLoader.parentValues = new object[] { editableTemplate, this };
-            editableTemplateLoader.root = this;
-            ((IDataTemplate)editableTemplate).LoadTemplate = editableTemplateLoader.LoadDataTemplate;
+            var editableTemplate = new DataTemplate(CreateAnnotationItemView);
             Resources.Add("EditableTemplate", editableTemplate);
 
-            var uneditableTemplate = new DataTemplate();
-            var uneditableTemplateLoader = new UneditableTemplateLoader();
-            uneditableTemplateLoader.parentValues = new object[] { uneditableTemplate, this };
-            uneditableTemplateLoader.root = this;
-            ((IDataTemplate)uneditableTemplate).LoadTemplate = uneditableTemplateLoader.LoadDataTemplate;
+            var uneditableTemplate = CreateAnnotationRowTemplate();
             Resources.Add("UnEditableTemplate", uneditableTemplate);
 
             var itemTemplateSelector = new ItemTemplateSelector

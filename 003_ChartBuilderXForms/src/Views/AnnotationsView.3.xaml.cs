@@ -16,34 +16,6 @@ namespace ChartBuilder.XForms.Views
     [XamlFilePath("Views\\AnnotationsView.xaml")]
     public partial class AnnotationsView : Grid
     {
-        public AnnotationsView()
-        {
-            InitializeComponent();
-            RegisterMessages();
-        }
-        void RegisterMessages()
-        {
-            Messenger.Default.Register<string>(this, MessageConstants.MISSING_PURCHASE_MESSAGE, async (x) =>
-            {
-            });
-        }
-
-        private void OnConfirmRemoveTapped(object sender, EventArgs e)
-        {
-            if (sender is Grid grid)
-            {
-                SwipeHelper.OnConfirmRemoveSwipeView(grid);
-            }
-        }
-
-        private void EditedSwipeView_SwipeStarted(object sender, SwipeStartedEventArgs e)
-        {
-            if (sender is SwipeView swipeView)
-            {
-                SwipeHelper.SwipeStarted(swipeView);
-            }
-        }
-
         private View CreateAnnotationItemView()
         {
             var swipeView = new SwipeView

@@ -13,6 +13,13 @@ namespace ChartBuilder.XForms.Views
 {
     public partial class ArrangementsView : Grid
     {
+        private ArrangementsView _arrangementsView;
+        private StackLayout _arrangementsList;
+
+        private object LoadEditableTemplate() => new zk { root = this }.LoadDataTemplate();
+
+        private object LoadUneditableTemplate() => CreateArrangementRowTemplate().CreateContent();
+
         private void InitializeComponent()
         {
             _arrangementsView = this;

@@ -10,6 +10,8 @@ namespace ChartBuilder.XForms.Views
     {
         private sealed partial class zk
         {
+            internal ArrangementsView root;
+
             internal object LoadDataTemplate()
             {
                 object arrangementsView = root.FindByName("_arrangementsView");

@@ -1,5 +1,6 @@
 using System;
 using ChartBuilder.Core;
+using Thickness = Xamarin.Forms.Thickness;
 using ChartBuilder.Core.Enum;
 using ChartBuilder.Core.Interfaces;
 using ChartBuilder.XForms.Messages;
@@ -67,7 +68,7 @@ namespace ChartBuilder.XForms.Views
             var showRequestChart = false;
             if (chartPage != null)
             {
-                showRequestChart = !chartPage.Chart.Unlockable && chartPage.Chart.ChartType == ChartContentType.Symbol && App.Connectivity.IsConnected;
+                showRequestChart = !chartPage.Chart.Unlockable && chartPage.Chart.ChartType == ChartContentType.DralalioChart && App.Connectivity.IsConnected;
             }
             return showRequestChart;
         }
@@ -77,7 +78,7 @@ namespace ChartBuilder.XForms.Views
             var chartPage = BindingContext as PlaceholderChartPage;
             if (chartPage != null && chartPage.Chart != null)
             {
-                ShowSubscribe = chartPage.Chart.Unlockable && chartPage.Chart.ChartType == ChartContentType.Symbol && !chartPage.Chart.ContentBlocked && !_accountProvider.IsSubscribed;
+                ShowSubscribe = chartPage.Chart.Unlockable && chartPage.Chart.ChartType == ChartContentType.DralalioChart && !chartPage.Chart.ContentBlocked && !_accountProvider.IsSubscribed;
                 OnPropertyChanged(nameof(ShowRequestChart));
 
                 if (chartPage.Chart is SetlistMeasuredChart && FormsApp.ChartCustomizations.IsSongMapEnabled)

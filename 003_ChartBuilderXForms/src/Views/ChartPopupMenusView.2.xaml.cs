@@ -10,9 +10,21 @@ namespace ChartBuilder.XForms.Views
 {
     public partial class ChartPopupMenusView : Grid
     {
-        public ChartPopupMenusView()
+        private ChartPopupMenusView _chartPopupMenusView;
+        private Grid _overlayLayout, _annotationsView, _arrangementsView;
+        private Frame _overflowMenuView;
+        private ChartPreferencesView _chartPreferencesView;
+        private ChartSettingsView _chartSettingsView;
+        private RoundRectangleGeometry _annotationsViewGridClip, _arrangementsViewClip;
+        private PancakeView _annotationToolSettingsView, _songsPopupLayout;
+        private CollectionView _songsListView;
+        private SectionSelectionView _songArrangementPopupLayout;
+
+        private object CreateSongItemTemplate()
         {
-            InitializeComponent();
+            var songRowView = new SetlistSongRowView { AutoSize = true };
+            songRowView.SetBinding(SetlistSongRowView.TapCommandProperty, new Binding("BindingContext.ViewSetlistSongCommand", source: this));
+            return new Frame { Margin = 12, Padding = 0, HasShadow = false, Content = songRowView };
         }
 
         private static T OnIdiom<T>(T phone, T other)

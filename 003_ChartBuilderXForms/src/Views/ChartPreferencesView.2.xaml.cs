@@ -10,10 +10,5 @@ namespace ChartBuilder.XForms.Views
     public partial class ChartPreferencesView : ContentView
     {
         public static BindableProperty ChartViewModelProperty =  BindableProperty.Create("ChartViewModel", typeof(IChartViewModel), typeof(ChartPreferencesView), null, BindingMode.OneWay);
-
-        public ChartPreferencesView()
-        {
-            InitializeComponent();
-        }
     }
 }

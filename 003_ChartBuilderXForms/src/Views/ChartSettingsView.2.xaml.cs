@@ -8,22 +8,6 @@ namespace ChartBuilder.XForms.Views
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ChartSettingsView : ContentView
 	{
-		#region Public Properties
-
-		public static BindableProperty ChartViewModelProperty = BindableProperty.Create(
-							"ChartViewModel",
-							typeof(IChartViewModel),
-							typeof(ChartSettingsView),
-							default(IChartViewModel),
-							BindingMode.TwoWay);
-		#endregion
-
-		public ChartSettingsView()
-		{
-			InitializeComponent();
-			BindableLayout.SetItemTemplate(_fretList, new DataTemplate(CreateFretButton));
-		}
-
 		private object CreateFretButton()
 		{
 			var fretButton = new ToggleButton

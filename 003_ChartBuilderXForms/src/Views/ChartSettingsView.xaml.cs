@@ -11,7 +11,6 @@ namespace ChartBuilder.XForms.Views
     ///<summary>
     /// The ChartSettingsView contains chart settings such as Fret lines, Languages, and Selecting other chart types.
     ///</summary>
-    [XamlFilePath("Views\\ChartSettingsView.xaml")]
     public partial class ChartSettingsView : ContentView
     {
 
@@ -21,6 +20,9 @@ namespace ChartBuilder.XForms.Views
         public ChartSettingsView()
         {
             InitializeComponent();
+            BindableLayout.SetItemTemplate(_fretList, new DataTemplate(CreateFretButton));
+            BindableLayout.SetItemTemplate(_fretKeyList, CreateFretKeyTemplate());
+            BindableLayout.SetItemTemplate(_languagesList, CreateLanguageTemplate());
         }
 
         #region Bindings

@@ -105,7 +105,7 @@ namespace ChartBuilder.XForms.Views
             }
         }
 
-        protected override (float x, float y) TransformPoint(float x, float y)
+        protected override (float X, float Y) TransformPoint(float x, float y)
         {
             x /= (float)(Width * FormsApp.ScreenDensity);
             y /= (float)(Height * FormsApp.ScreenDensity);
@@ -113,7 +113,7 @@ namespace ChartBuilder.XForms.Views
             return (x, y);
         }
 
-        protected override (float x, float y) GetTextAnnotationEditPoint(TextAnnotation textAnnotation, double yOffset)
+        protected override (float X, float Y) GetTextAnnotationEditPoint(TextAnnotation textAnnotation, double yOffset)
         {
             double x = textAnnotation.Position.X * Width * FormsApp.ScreenDensity;
             double y = textAnnotation.Position.Y * Height * FormsApp.ScreenDensity;
@@ -176,7 +176,7 @@ namespace ChartBuilder.XForms.Views
             textAnnotation.Draw(canvas, startY, width, height, baseWidth);
         }
 
-        protected override (float width, float height) GetTextAnnotationDimensions(TextAnnotation textAnnotation, float scale)
+        protected override (float Width, float Height) GetTextAnnotationDimensions(TextAnnotation textAnnotation, float scale)
         {
             SKPath path = GetTextAnnotationPath(textAnnotation, 0);
             float width = path.Bounds.Width / TransformedCanvasWidth;
@@ -185,7 +185,7 @@ namespace ChartBuilder.XForms.Views
             return (width, height);
         }
 
-        protected override (double x, double y) KeepTextAnnotationInBounds(double x, double y, double startY)
+        protected override (double X, double Y) KeepTextAnnotationInBounds(double x, double y, double startY)
         {
             x = x.Clamp(0, 1 - SelectedTextAnnotationWidth);
             y = y.Clamp(SelectedTextAnnotationHeight, 1);

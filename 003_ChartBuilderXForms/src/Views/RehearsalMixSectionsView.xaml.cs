@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using ChartBuilder.Core;
+using Color = Xamarin.Forms.Color;
 using ChartBuilder.Core.Messages;
 using ChartBuilder.XForms.Effects;
 using ChartBuilder.XForms.ViewModels;

@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using FFImageLoading.Transformations;
-using Syncfusion.ListView.XForms;
 using Rg.Plugins.Popup.Services;
 using FFImageLoading.Svg.Forms;
 using Xamarin.Essentials;

@@ -185,9 +185,9 @@ namespace ChartBuilder.XForms.Views
                     if (_chartPage?.ChartID == FormsApp.CurrentChart?.ChartLanguageID && FormsApp.ChartCustomizations.ChartLayout.Type == Core.Enum.ChartLayout.Horizontal)
                     {
                         // Check that it is next or prev action
-                        if (message.Action == Core.Enum.NavigationDeviceAction.Forward || message.Action == Core.Enum.NavigationDeviceAction.Reverse)
+                        if (message.Action == Core.Enum.NavigationDeviceAction.PageNext || message.Action == Core.Enum.NavigationDeviceAction.PagePrevious)
                         {
-                            bool isForward = message.Action == Core.Enum.NavigationDeviceAction.Forward;
+                            bool isForward = message.Action == Core.Enum.NavigationDeviceAction.PageNext;
 
                             int scrollIndex = _isAndroid
                                 ? _sectionListView.FirstVisibleIndex
@@ -264,7 +264,7 @@ namespace ChartBuilder.XForms.Views
                 {
                     foreach (var formsSection in _chartPage.Sections)
                     {
-                        formsSection.UpdateHighlightedSection(highlightedSection.ID);
+                        formsSection.UpdateHighlightedSection(highlightedSection.ID, null);
                     }
                 }
             }

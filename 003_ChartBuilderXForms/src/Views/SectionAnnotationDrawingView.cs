@@ -1,5 +1,7 @@
+using System;
 using ChartBuilder.Core;
 using ChartBuilder.Core.Annotations;
+using ChartBuilder.Core.Enum;
 using ChartBuilder.XForms.Messages;
 using ChartBuilder.XForms.Utility;
 using SkiaSharp;
@@ -36,7 +38,7 @@ namespace ChartBuilder.XForms.Views
         {
             int additionnalDPI = 0;
 
-            if (FormsApp.ChartCustomizations.ChartFontSize != ChartFontSize.Small)
+            if (FormsApp.ChartCustomizations.ChartFontSize != ChartFontSize.Standard)
                 additionnalDPI = 10;
 
             surface.ApplyCanvasScale(_chartFontScale, additionnalDPI);
@@ -59,7 +61,7 @@ namespace ChartBuilder.XForms.Views
             base.HandleTextToolTouch(args, startY, scale, translationX, translationY);
         }
 
-        protected override (float x, float y) TransformPoint(float x, float y)
+        protected override (float X, float Y) TransformPoint(float x, float y)
         {
             float scale = (float)FormsApp.ScreenDensity * FormsApp.ChartCustomizations.ChartScale * _chartFontScale;
 
@@ -69,7 +71,7 @@ namespace ChartBuilder.XForms.Views
             return (x, y);
         }
 
-        protected override (float width, float height) TransformCanvasSize(SKSize canvasSize)
+        protected override (float Width, float Height) TransformCanvasSize(SKSize canvasSize)
         {
             float scale = (float)(_chartFontScale * FormsApp.ChartCustomizations.ChartScale * FormsApp.ScreenDensity);
             float width = canvasSize.Width / scale;
@@ -78,7 +80,7 @@ namespace ChartBuilder.XForms.Views
             return (width, height);
         }
 
-        protected override (double x, double y) KeepTextAnnotationInBounds(double x, double y, double startY)
+        protected override (double X, double Y) KeepTextAnnotationInBounds(double x, double y, double startY)
         {
             x = MathExtensions.Clamp(x, 0d, TransformedCanvasWidth - SelectedTextAnnotationWidth);
             y = MathExtensions.Clamp(y, SelectedTextAnnotationHeight + startY, TransformedCanvasHeight + startY);
@@ -99,9 +101,9 @@ namespace ChartBuilder.XForms.Views
             textAnnotation.Position = new Coordinate(x, y);
         }
 
-        protected override void DrawAnnotation(DrawingAnnotation annotation, SKCanvas canvas, double startY) => annotation.Draw(canvas, startY, scale: FormsApp.ChartCustomizations.ChartScale);
+        protected override void DrawAnnotation(DrawingAnnotation annotation, SKCanvas canvas, double startY) => annotation.Draw(canvas, startY, FormsApp.ChartCustomizations.ChartScale, FormsApp.ChartCustomizations.ChartScale, FormsApp.ChartCustomizations.ChartScale);
 
-        protected override void DrawTextAnnotation(TextAnnotation textAnnotation, SKCanvas canvas, double startY) => textAnnotation.Draw(canvas, startY, scale: FormsApp.ChartCustomizations.ChartScale);
+        protected override void DrawTextAnnotation(TextAnnotation textAnnotation, SKCanvas canvas, double startY) => textAnnotation.Draw(canvas, startY, FormsApp.ChartCustomizations.ChartScale, FormsApp.ChartCustomizations.ChartScale, FormsApp.ChartCustomizations.ChartScale);
 
         protected override void Draw(SKTouchEventArgs args, double startY, float translationX, float translationY)
         {

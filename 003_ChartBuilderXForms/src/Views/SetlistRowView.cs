@@ -12,6 +12,8 @@ namespace ChartBuilder.XForms.Views
 {
     public partial class SetlistRowView
     {
+        private SetlistRowView _setlistRowView;
+
         private void InitializeComponent()
         {
             bool isPhone = Device.Idiom == TargetIdiom.Phone;
@@ -50,22 +52,10 @@ namespace ChartBuilder.XForms.Views
             iconStyle.Setters.Add(new Setter { Property = View.MarginProperty, Value = new Thickness(15, 0, 0, 0) });
             rowGrid.Resources.Add(iconStyle);
 
-            var teamMemberTemplate = new DataTemplate();
-            var teamMemberLoader = new TeamMemberTemplateLoader
-            {
-                parentValues = new object[] { teamMemberTemplate, rowGrid, frame, this },
-                root = this
-            };
-            ((IDataTemplate)teamMemberTemplate).LoadTemplate = teamMemberLoader.LoadDataTemplate;
+            var teamMemberTemplate = new DataTemplate(LoadTeamMemberTemplate);
             rowGrid.Resources.Add("teamMemberTemplate", teamMemberTemplate);
 
-            var moreTeamMemberTemplate = new DataTemplate();
-            var moreTeamMemberLoader = new MoreTeamMemberTemplateLoader
-            {
-                parentValues = new object[] { moreTeamMemberTemplate, rowGrid, frame, this },
-                root = this
-            };
-            ((IDataTemplate)moreTeamMemberTemplate).LoadTemplate = moreTeamMemberLoader.LoadDataTemplate;
+            var moreTeamMemberTemplate = new DataTemplate(() => new TeamMemberTemplate().LoadDataTemplate());
             rowGrid.Resources.Add("moreTeamMemberTemplate", moreTeamMemberTemplate);
 
             var teamMemberTemplateSelector = new SetlistTeamMemberTemplateSelector();

@@ -25,7 +25,7 @@ namespace ChartBuilder.XForms.Views
         /// A null CommandParameter counts as Free.
         /// </summary>
         private ChartBuilderSubscriptionType CommandSubscription =>
-            CommandParameter == null ? ChartBuilderSubscriptionType.Free : (ChartBuilderSubscriptionType) CommandParameter;
+            CommandParameter == null ? ChartBuilderSubscriptionType.None : (ChartBuilderSubscriptionType) CommandParameter;
 
         public SubscriptionView()
         {

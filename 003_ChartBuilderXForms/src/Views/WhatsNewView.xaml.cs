@@ -69,7 +69,7 @@ namespace ChartBuilder.XForms.Views
         /// </summary>
         Task OnWebviewActionAsync(string data)
         {
-            var message = JsonConvert.DeserializeObject<WhatsNewAdCallbackMessage>(data);
+            var message = JsonConvert.DeserializeObject<AdCallbackMessage>(data);
             
             if (message.CloseAd.HasValue)
             {

@@ -20,8 +20,8 @@ namespace ChartBuilder.XForms.ViewModels.SelectionOptions
             // image passed to the base.
             switch (type)
             {
-                case ChartSelectionType.Chart: ImageResource = "res:chartbuilder.svg"; break;
-                case ChartSelectionType.Document: ImageResource = "res:pdf.svg"; break;
+                case ChartSelectionType.ChordPro: ImageResource = "res:chartbuilder.svg"; break;
+                case ChartSelectionType.PDF: ImageResource = "res:pdf.svg"; break;
             }
         }
 
@@ -34,16 +34,16 @@ namespace ChartBuilder.XForms.ViewModels.SelectionOptions
         /// state stays independent. Their IDs of -1, -2 and 0 keep them apart from one another.
         /// </summary>
         public static ChartSelectionOption Select
-            => new ChartSelectionOption(-1, AppResources.SelectText, false, true, ChartSelectionType.Select);
+            => new ChartSelectionOption(-1, AppResources.SelectText, false, true, ChartSelectionType.None);
 
         public static ChartSelectionOption NoneInKey
-            => new ChartSelectionOption(-2, AppResources.NoChartsAvailableDetailText, false, true, ChartSelectionType.Select);
+            => new ChartSelectionOption(-2, AppResources.NoChartsAvailableDetailText, false, true, ChartSelectionType.None);
 
         public static ChartSelectionOption ChordPro
             => new ChartSelectionOption(
                 0, AppResources.OriginalChartText,
                 false, true,
-                ChartSelectionType.Chart
+                ChartSelectionType.ChordPro
             );
     }
 }

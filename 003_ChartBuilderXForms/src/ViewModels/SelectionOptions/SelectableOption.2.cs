@@ -18,7 +18,7 @@ namespace ChartBuilder.XForms.ViewModels.SelectionOptions
 
         #region Constructors
 
-        public SelectableOption(T value, string title, string imageResource, bool isSelected) : base(title, imageResource, isSelected)
+        public SelectableOption(T value, string title, string imageResource = null, bool isSelected = false) : base(title, imageResource, isSelected)
             => Value = value;
 
         #endregion

@@ -6,6 +6,8 @@ using Xamarin.Forms;
 
 namespace ChartBuilder.Core.Annotations
 {
+    using Color = Xamarin.Forms.Color;
+
     public static class AnnotationColorExtensions
     {
         public static Color ToFormsColor(this AnnotationColor color)

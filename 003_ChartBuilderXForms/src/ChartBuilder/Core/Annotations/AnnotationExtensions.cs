@@ -11,6 +11,8 @@ using Xamarin.Forms;
 
 namespace ChartBuilder.Core.Annotations
 {
+    using Color = Xamarin.Forms.Color;
+
     public static class AnnotationExtensions
     {
         public static SKPaint ToSKPaint(this DrawingAnnotation annotation, float scale = 1f)

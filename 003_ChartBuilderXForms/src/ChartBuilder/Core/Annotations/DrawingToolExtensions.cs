@@ -9,6 +9,8 @@ using Xamarin.Forms;
 
 namespace ChartBuilder.Core.Annotations
 {
+    using Color = Xamarin.Forms.Color;
+
     public static class DrawingToolExtensions
     {
         public static SKPaint ToSKPaint(this DrawingTool drawingTool, Color color, float strokeWidth)

@@ -1,0 +1,6 @@
+namespace ChartBuilder.XForms.ViewModels
+{
+    public interface IAdsViewModel
+    {
+    }
+}

@@ -1,0 +1,30 @@
+// Stand-in for the Android head's HTTP pipeline (004): every request of the app goes to the stand-in server at CHARTBUILDER_SERVER (default http://127.0.0.1:5080).
+using System;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
+using ChartBuilder.Core.API;
+
+namespace ChartBuilder.Host
+{
+    public class HttpMessagePipelineFactory : IHttpMessagePipelineFactory
+    {
+        public static Uri Server => new Uri(Environment.GetEnvironmentVariable("CHARTBUILDER_SERVER") is string server && server.Length > 0 ? server : "http://127.0.0.1:5080");
+
+        public HttpMessageHandler Create() => new ToServerHandler(Server) { InnerHandler = new HttpClientHandler() };
+
+        // Keeps the path and query of each request and sends it to the server instead of the address in the code.
+        private class ToServerHandler : DelegatingHandler
+        {
+            private readonly Uri _server;
+
+            public ToServerHandler(Uri server) => _server = server;
+
+            protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+            {
+                request.RequestUri = new UriBuilder(request.RequestUri) { Scheme = _server.Scheme, Host = _server.Host, Port = _server.Port }.Uri;
+                return base.SendAsync(request, cancellationToken);
+            }
+        }
+    }
+}
