@@ -1,4 +1,15 @@
 // The start of the app on this machine, as 004's MainActivity does it on Android.
+using System;
+using System.Threading.Tasks;
+using ChartBuilder.Core;
+using ChartBuilder.Core.Interfaces;
+using ChartBuilder.Core.Logging;
+using ChartBuilder.Core.Managers;
+using ChartBuilder.Core.Services;
+using ChartBuilder.XForms;
+using ChartBuilder.XForms.Messages;
+using GalaSoft.MvvmLight.Ioc;
+
 namespace ChartBuilder.Host
 {
     public static class Program
@@ -6,6 +17,28 @@ namespace ChartBuilder.Host
         public static void Main(string[] args)
         {
             HostPlatform.Init();
+            var app = new FormsApp(new HostInitializer());
+            var screen = new TextScreen(app);
+            screen.TabReselected += section =>
+            {
+                if (section.Route == "browse") App.Messenger.Send(new ResetBrowsePageMessage());
+            };
+            app.SendStart();
+            app.SendResume();
+
+            SimpleIoc.Default.GetInstance<IAppCenterManager>().Start(AppCenterServiceFlags.Analytics | AppCenterServiceFlags.CrashReporting, "{APP_CENTER_SECRET}");
+            AppDomain.CurrentDomain.UnhandledException += (sender, e) => HandleAppCrashException(e.ExceptionObject as Exception);
+            TaskScheduler.UnobservedTaskException += (sender, e) => HandleAppCrashException(e.Exception);
+            SimpleIoc.Default.GetInstance<INavigationDeviceManager>().ConnectToDefaultDevicesAsync();
+            SimpleIoc.Default.GetInstance<IAudioControls>().Reset();
+
+            screen.RunUntil(new TaskCompletionSource<bool>().Task);
+        }
+
+        private static void HandleAppCrashException(Exception ex)
+        {
+            App.Logger().Warn(ex.ToString());
+            SimpleIoc.Default.GetInstance<ISessionLog>().PersistSessionLog();
         }
     }
 }

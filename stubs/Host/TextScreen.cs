@@ -355,6 +355,12 @@ namespace ChartBuilder.Host
             var source = items.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
             if (source.Count == 0)
                 Extra(items, items.EmptyView, items.EmptyViewTemplate, old, made);
+            // a carousel shows one item at a time
+            if (items is CarouselView carousel && carousel.Position >= 0 && carousel.Position < source.Count)
+            {
+                Line($"({carousel.Position + 1}/{source.Count})");
+                source = source.GetRange(carousel.Position, 1);
+            }
             _indent++;
             foreach (var item in source)
             {
@@ -466,13 +472,30 @@ namespace ChartBuilder.Host
             var text = element is Label label ? TextOf(label) : element is Button button ? button.Text : (element as InputView)?.Text;
             if (!string.IsNullOrWhiteSpace(text))
                 texts.Add(text.Trim().Replace('\n', ' '));
-            var source = element.GetType().GetProperties().FirstOrDefault(p => p.Name == "Source")?.GetValue(element);
-            if (source is FileImageSource file)
-                images.Add(file.File);
-            else if (source is UriImageSource uri)
-                images.Add(uri.Uri?.ToString());
+            var image = ImageName(element.GetType().GetProperties().FirstOrDefault(p => p.Name == "Source")?.GetValue(element));
+            if (image != null)
+                images.Add(image);
             foreach (var child in ((IElementController)element).LogicalChildren)
                 Collect(child, texts, images);
+        }
+
+        // The file name of an image: a file, the last part of an address, or the resource a stream is opened from.
+        private static string ImageName(object source)
+        {
+            switch (source)
+            {
+                case FileImageSource file:
+                    return file.File;
+                case UriImageSource uri:
+                    return uri.Uri?.Segments.LastOrDefault();
+                case StreamImageSource stream:
+                    // the resource name is kept only by the function that opens the stream
+                    var opener = stream.Stream?.Target;
+                    var name = opener?.GetType().GetFields().Where(f => f.FieldType == typeof(string)).Select(f => (string)f.GetValue(opener)).FirstOrDefault(v => !string.IsNullOrEmpty(v));
+                    return name == null ? null : string.Join(".", name.Split('.').Reverse().Take(2).Reverse());
+                default:
+                    return null;
+            }
         }
 
         private void Add(string text, Action tap) => Targets(new Target { Tap = tap }, text);

@@ -6,9 +6,7 @@ namespace ChartBuilder.Core.Enum
         Paging,
         Horizontal,
         Chord,
-        SideBySide,
         Local,
-        Portrait,
-        Landscape
+        Portrait
     }
 }

@@ -15,6 +15,7 @@ namespace ChartBuilder.Core.Enum
         NameOnly,
         Lead,
         MDOnly,
-        Arrangement
+        Arrangement,
+        Tab
     }
 }

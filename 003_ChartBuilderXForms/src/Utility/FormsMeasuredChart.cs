@@ -67,7 +67,7 @@ namespace ChartBuilder.XForms.Utility
                 }
             }
 
-            if (chartCustomizations.ChartLayout.Type == Core.Enum.ChartLayout.SideBySide)
+            if (chartCustomizations.ChartLayout.Type == Core.Enum.ChartLayout.Paging)
             {
                 var copyright = chart.ResolveCopyrightText(FormsApp.ChartCustomizations);
                 if (!string.IsNullOrWhiteSpace(copyright) && flattenedFormsMeasuredSections.Any())

@@ -353,9 +353,9 @@ namespace ChartBuilder.XForms.ViewModels {
 
         private void ApplySongSectionTypeFromRMixSetting() {
             if (IsRehearsalMixPlayerEnabled
-                && SongSectionType.Type == ChartBuilder.Core.Enum.SongSectionType.OFF) {
+                && SongSectionType.Type == ChartBuilder.Core.Enum.SongSectionType.None) {
                 SongSectionType = (SongSectionTypeSetting)SongSectionTypes.First(x
-                    => ((SongSectionTypeSetting)x).Type == ChartBuilder.Core.Enum.SongSectionType.HIDE);
+                    => ((SongSectionTypeSetting)x).Type == ChartBuilder.Core.Enum.SongSectionType.RhythmReal);
             } else if (SongSectionType != _originalSongSectionType) {
                 SongSectionType = _originalSongSectionType;
             }

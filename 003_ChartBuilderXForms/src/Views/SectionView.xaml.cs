@@ -38,7 +38,7 @@ namespace ChartBuilder.XForms.Views
 		{
 			// Only the landscape layout forces the fixed app-wide section width. Any other layout
 			// leaves the width to the parent.
-			if (FormsApp.ChartCustomizations.ChartLayout.Type == ChartLayout.Landscape)
+			if (FormsApp.ChartCustomizations.ChartLayout.Type == ChartLayout.Paging)
 				WidthRequest = FormsApp.SectionWidth;
 			InitializeComponent();
 		}
