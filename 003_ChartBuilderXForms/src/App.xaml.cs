@@ -29,6 +29,8 @@ using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.Svg;
 using iOSSpecific = Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
+[assembly: Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
+
 namespace ChartBuilder.XForms
 {
     public partial class FormsApp : Xamarin.Forms.Application

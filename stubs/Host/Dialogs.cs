@@ -31,15 +31,6 @@ namespace ChartBuilder.Host
             return dialog.Answer.Task;
         }
 
-        // Shows a dialog and waits for the answer; on the main thread the text screen goes on reading commands meanwhile.
-        public static string Show(string title, string message, params string[] choices)
-        {
-            var answer = ShowAsync(title, message, choices);
-            if (TextScreen.Current != null && !HostPlatform.Loop.IsInvokeRequired)
-                TextScreen.Current.RunUntil(answer);
-            return answer.Result;
-        }
-
         public static bool Choose(int number)
         {
             var dialog = Current;

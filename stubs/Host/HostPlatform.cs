@@ -3,6 +3,7 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -35,7 +36,7 @@ namespace ChartBuilder.Host
         }
     }
 
-    // The app's main thread: a queue of work run by the thread that calls Pump.
+    // The app's main thread: a queue of work, run by the thread that made it while it waits in RunUntil or Settle.
     public class UiLoop : SynchronizationContext
     {
         private readonly BlockingCollection<(SendOrPostCallback callback, object state)> _queue = new BlockingCollection<(SendOrPostCallback, object)>();
@@ -75,12 +76,24 @@ namespace ChartBuilder.Host
             return true;
         }
 
-        // Runs queued work until none has come for the quiet time, or the longest time has passed.
-        public void Settle(int quietMilliseconds = 300, int longestMilliseconds = 10000)
+        // Work the app waits for outside this queue, such as network requests.
+        public Func<bool> Busy { get; set; } = () => false;
+
+        // Runs queued work until none has come for the quiet time and the app waits for nothing, or the longest time has passed.
+        // Work on other threads counts only for the first seconds: a timer's ticks would keep it busy for ever.
+        public void Settle(int quietMilliseconds = 300, int otherThreadsMilliseconds = 3000, int longestMilliseconds = 15000)
         {
-            var deadline = DateTime.UtcNow.AddMilliseconds(longestMilliseconds);
-            while (DateTime.UtcNow < deadline && RunOne(quietMilliseconds))
+            var start = DateTime.UtcNow;
+            var otherThreadsWork = ThreadPool.CompletedWorkItemCount;
+            while (true)
             {
+                var elapsed = (DateTime.UtcNow - start).TotalMilliseconds;
+                if (elapsed > longestMilliseconds)
+                    return;
+                if (RunOne(quietMilliseconds) || Busy())
+                    continue;
+                if (elapsed > otherThreadsMilliseconds || otherThreadsWork == (otherThreadsWork = ThreadPool.CompletedWorkItemCount))
+                    return;
             }
         }
 
@@ -146,9 +159,17 @@ namespace ChartBuilder.Host
 
         public Color GetNamedColor(string name) => Color.Default;
 
-        public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => throw new NotSupportedException();
+        // Images by address come from the stand-in server, as the app's own requests do.
+        public async Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken)
+        {
+            using (var client = new HttpClient(new HttpMessagePipelineFactory().Create()))
+            {
+                var response = await client.GetAsync(uri, cancellationToken);
+                return response.IsSuccessStatusCode ? new MemoryStream(await response.Content.ReadAsByteArrayAsync()) : null;
+            }
+        }
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+        public IIsolatedStorageFile GetUserStoreForApplication() => new HostStorage(Xamarin.Essentials.FileSystem.CacheDirectory);
 
         public void OpenUriAction(Uri uri) => Console.WriteLine($"(open {uri})");
 
@@ -171,6 +192,29 @@ namespace ChartBuilder.Host
 
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) =>
             TextMetrics.Measure(view, widthConstraint, heightConstraint);
+    }
+
+    // The app's own storage (Forms keeps downloaded images there): a folder in the data folder.
+    public class HostStorage : IIsolatedStorageFile
+    {
+        private readonly string _root;
+
+        public HostStorage(string root) => _root = root;
+
+        private string Full(string path) => Path.Combine(_root, path.TrimStart('/', '\\'));
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+            Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
     }
 
     // No display refresh drives animations here: they complete at once.

@@ -1,4 +1,4 @@
-// Stand-ins for the Android head's device services (004): this machine as a phone, its data folder, culture and clock.
+// Stand-ins for the Android head's device services (004): this machine as a phone, with its data folder and culture, and no app store, pedals or MIDI ports.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -9,6 +9,11 @@ namespace ChartBuilder.Host
 {
     public class HttpMessagePipelineFactory : IHttpMessagePipelineFactory
     {
+        private static int _pending;
+
+        // Requests sent and not yet answered: the screen waits for them before it shows.
+        public static bool Pending => _pending > 0;
+
         public static Uri Server => new Uri(Environment.GetEnvironmentVariable("CHARTBUILDER_SERVER") is string server && server.Length > 0 ? server : "http://127.0.0.1:5080");
 
         public HttpMessageHandler Create() => new ToServerHandler(Server) { InnerHandler = new HttpClientHandler() };
@@ -20,10 +25,18 @@ namespace ChartBuilder.Host
 
             public ToServerHandler(Uri server) => _server = server;
 
-            protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+            protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
             {
                 request.RequestUri = new UriBuilder(request.RequestUri) { Scheme = _server.Scheme, Host = _server.Host, Port = _server.Port }.Uri;
-                return base.SendAsync(request, cancellationToken);
+                Interlocked.Increment(ref _pending);
+                try
+                {
+                    return await base.SendAsync(request, cancellationToken);
+                }
+                finally
+                {
+                    Interlocked.Decrement(ref _pending);
+                }
             }
         }
     }

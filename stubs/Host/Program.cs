@@ -17,6 +17,7 @@ namespace ChartBuilder.Host
         public static void Main(string[] args)
         {
             HostPlatform.Init();
+            HostPlatform.Loop.Busy = () => HttpMessagePipelineFactory.Pending;
             var app = new FormsApp(new HostInitializer());
             var screen = new TextScreen(app);
             screen.TabReselected += section =>
@@ -32,7 +33,13 @@ namespace ChartBuilder.Host
             SimpleIoc.Default.GetInstance<INavigationDeviceManager>().ConnectToDefaultDevicesAsync();
             SimpleIoc.Default.GetInstance<IAudioControls>().Reset();
 
-            screen.RunUntil(new TaskCompletionSource<bool>().Task);
+            // The first screen shows once the app's start (OnStart) is through, as the splash screen would.
+            HostPlatform.Loop.RunUntil(Task.Run(async () =>
+            {
+                while (!FormsApp.IsInitialized)
+                    await Task.Delay(50);
+            }), TimeSpan.FromSeconds(15));
+            screen.Run();
         }
 
         private static void HandleAppCrashException(Exception ex)

@@ -2,9 +2,12 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
+using Rg.Plugins.Popup.Pages;
+using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -14,6 +17,7 @@ namespace ChartBuilder.Host
     {
         private class Target
         {
+            public VisualElement Element;
             public Action Tap;
             public Action<string> Type;
         }
@@ -24,16 +28,12 @@ namespace ChartBuilder.Host
         private readonly List<string> _lines = new List<string>();
         private readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> _itemViews = new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
         private int _indent;
-        private Task<string> _input;
 
         public TextScreen(Application app)
         {
             _app = app;
             _presenter = new Presenter(app);
-            Current = this;
         }
-
-        public static TextScreen Current { get; private set; }
 
         // What the phone's status bar shows besides the clock, and whether the page lets it show.
         public static string StatusBar { get; set; } = "";
@@ -43,15 +43,14 @@ namespace ChartBuilder.Host
         // Raised when the current tab is tapped again, after its pushed pages are popped.
         public event Action<ShellSection> TabReselected;
 
-        // Shows the screen and carries out commands until the task completes (never, for the main loop), `quit` or the end of input.
-        public void RunUntil(Task until)
+        // Shows the screen and carries out commands until `quit` or the end of input.
+        public void Run()
         {
             var shown = "";
-            while (!until.IsCompleted)
+            while (true)
             {
+                _presenter.Present();
                 HostPlatform.Loop.Settle();
-                if (until.IsCompleted)
-                    return;
                 var screen = Render();
                 if (screen != shown)
                 {
@@ -59,9 +58,10 @@ namespace ChartBuilder.Host
                     shown = screen;
                 }
                 Console.Write("> ");
-                _input = _input ?? Task.Run(Console.ReadLine);
-                while (!HostPlatform.Loop.RunUntil(_input, TimeSpan.FromMilliseconds(500)) && !until.IsCompleted)
+                var input = Task.Run(Console.ReadLine);
+                while (!HostPlatform.Loop.RunUntil(input, TimeSpan.FromMilliseconds(500)))
                 {
+                    // the app changed the screen by itself: show it again
                     var now = Render();
                     if (now != shown)
                     {
@@ -69,10 +69,7 @@ namespace ChartBuilder.Host
                         shown = now;
                     }
                 }
-                if (!_input.IsCompleted)
-                    return;
-                var line = _input.Result;
-                _input = null;
+                var line = input.Result;
                 if (line == null)
                     Quit();
                 if (Console.IsInputRedirected)
@@ -97,6 +94,10 @@ namespace ChartBuilder.Host
             switch (command)
             {
                 case null:
+                    break;
+                case "tap" when target?.Element?.IsEnabled == false:
+                case "type" when target?.Element?.IsEnabled == false:
+                    Console.WriteLine("(disabled)");
                     break;
                 case "quit":
                     Quit();
@@ -131,7 +132,12 @@ namespace ChartBuilder.Host
         private void Back()
         {
             var modal = Presenter.ModalStack(_app).LastOrDefault();
-            if (modal != null)
+            if (modal is PopupPage)
+            {
+                // as the phone's popup library does: back closes the top popup
+                PopupNavigation.Instance.PopAsync();
+            }
+            else if (modal != null)
             {
                 if (!modal.SendBackButtonPressed())
                     _app.MainPage.Navigation.PopModalAsync();
@@ -151,11 +157,13 @@ namespace ChartBuilder.Host
             var modal = Presenter.ModalStack(_app).Any();
             if (StatusBarVisible && StatusBar.Length > 0)
                 Line($"({StatusBar})");
-            Line($"==== {page?.Title}{(modal ? " (modal)" : "")} ====");
+            Line($"==== {(string.IsNullOrEmpty(page?.Title) ? page?.GetType().Name : page.Title)}{(modal ? " (modal)" : "")} ====");
             if (!modal && _app.MainPage is Shell shell && page != null && Shell.GetTabBarIsVisible(page))
                 Tabs(shell);
             if (page != null)
                 Walk(page, false);
+            if (page is PopupPage popup)
+                Add("(outside the popup)", () => popup.SendBackgroundClick());
             foreach (var item in page?.ToolbarItems ?? Enumerable.Empty<ToolbarItem>())
                 Add($"toolbar: {item.Text}", () => ((IMenuItemController)item).Activate());
             var dialog = Dialogs.Current;
@@ -200,36 +208,58 @@ namespace ChartBuilder.Host
             }
         }
 
+        // Shown, not see-through, and not moved out of its parent (as menus that slide in are).
+        private static bool Visible(Element element)
+        {
+            if (!(element is VisualElement visual))
+                return true;
+            if (!visual.IsVisible || visual.Opacity == 0)
+                return false;
+            if ((visual.TranslationX == 0 && visual.TranslationY == 0) || !(visual.Parent is VisualElement parent) || parent.Width <= 0 || parent.Height <= 0)
+                return true;
+            return new Rectangle(visual.X + visual.TranslationX, visual.Y + visual.TranslationY, visual.Width, visual.Height)
+                .IntersectsWith(new Rectangle(0, 0, parent.Width, parent.Height));
+        }
+
         private void Walk(Element element, bool inTappable)
         {
-            if (element is VisualElement visual && !visual.IsVisible)
+            if (!Visible(element))
                 return;
             switch (element)
             {
                 case Button button:
-                    Add($"[ {button.Text ?? Summary(button)} ]{Disabled(button)}", () => Press(button));
+                    Add($"[ {button.Text ?? Summary(button)} ]{Disabled(button)}", () => Press(button), button);
                     return;
                 case ImageButton imageButton:
-                    Add($"[ {Summary(imageButton)} ]{Disabled(imageButton)}", () => Press(imageButton));
+                    Add($"[ {Summary(imageButton)} ]{Disabled(imageButton)}", () => Press(imageButton), imageButton);
                     return;
                 case InputView input:
                     Input(input);
                     return;
                 case Switch toggle:
-                    Add($"switch {(toggle.IsToggled ? "on" : "off")}{Disabled(toggle)}", () => toggle.IsToggled = !toggle.IsToggled);
+                    Add($"switch {(toggle.IsToggled ? "on" : "off")}{Disabled(toggle)}", () => toggle.IsToggled = !toggle.IsToggled, toggle);
                     return;
                 case CheckBox checkBox:
-                    Add($"[{(checkBox.IsChecked ? "x" : " ")}]{Disabled(checkBox)}", () => checkBox.IsChecked = !checkBox.IsChecked);
+                    Add($"[{(checkBox.IsChecked ? "x" : " ")}]{Disabled(checkBox)}", () => checkBox.IsChecked = !checkBox.IsChecked, checkBox);
                     return;
                 case RadioButton radio:
-                    Add($"({(radio.IsChecked ? "o" : " ")}) {radio.Content}{Disabled(radio)}", () => radio.IsChecked = true);
+                    Add($"({(radio.IsChecked ? "o" : " ")}) {radio.Content}{Disabled(radio)}", () => radio.IsChecked = true, radio);
                     return;
                 case Picker picker:
                     Add($"{picker.Title}: {picker.SelectedItem} (choose){Disabled(picker)}", async () =>
-                        picker.SelectedIndex = picker.Items.IndexOf(await Dialogs.ShowAsync(picker.Title, null, picker.Items.ToArray())));
+                        picker.SelectedIndex = picker.Items.IndexOf(await Dialogs.ShowAsync(picker.Title, null, picker.Items.ToArray())), picker);
+                    return;
+                case DatePicker datePicker:
+                    Targets(new Target { Element = datePicker, Type = text => datePicker.Date = DateTime.Parse(text, CultureInfo.InvariantCulture) },
+                        $"date {datePicker.Date:yyyy-MM-dd}{Disabled(datePicker)} (type yyyy-mm-dd)");
+                    return;
+                case TimePicker timePicker:
+                    Targets(new Target { Element = timePicker, Type = text => timePicker.Time = TimeSpan.Parse(text, CultureInfo.InvariantCulture) },
+                        $"time {timePicker.Time:hh\\:mm}{Disabled(timePicker)} (type hh:mm)");
                     return;
                 case Slider slider:
-                    Targets(new Target { Type = text => slider.Value = double.Parse(text) }, $"slider {slider.Value} ({slider.Minimum}..{slider.Maximum}), type a value");
+                    Targets(new Target { Element = slider, Type = text => slider.Value = double.Parse(text, CultureInfo.InvariantCulture) },
+                        $"slider {slider.Value} ({slider.Minimum}..{slider.Maximum}){Disabled(slider)}, type a value");
                     return;
                 case ListView list:
                     List(list);
@@ -244,11 +274,11 @@ namespace ChartBuilder.Host
             if (tappable)
             {
                 var tapped = (View)element;
-                Add(Summary(tapped), () =>
+                Add(Summary(tapped) + Disabled(tapped), () =>
                 {
                     foreach (var gesture in tapped.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
                         gesture.SendTapped(tapped);
-                });
+                }, tapped);
             }
             else if (element is Label label && !inTappable)
             {
@@ -277,6 +307,7 @@ namespace ChartBuilder.Host
             var text = input is Entry password && password.IsPassword && !string.IsNullOrEmpty(password.Text) ? new string('*', password.Text.Length) : input.Text;
             Targets(new Target
             {
+                Element = input,
                 // typing: focus, text, leave the field
                 Type = value =>
                 {
@@ -427,7 +458,18 @@ namespace ChartBuilder.Host
                 return view;
             if (!old.TryGetValue(key, out view))
             {
-                var content = template.CreateContent();
+                object content;
+                try
+                {
+                    content = template.CreateContent();
+                }
+                catch (Exception ex)
+                {
+                    // as a renderer would crash on it: shown in place of the item
+                    Line($"! {ex.GetType().Name}: {ex.Message}");
+                    Console.Error.WriteLine(ex);
+                    return null;
+                }
                 view = content as View ?? (content as ViewCell)?.View;
                 if (view == null)
                     return null;
@@ -467,7 +509,7 @@ namespace ChartBuilder.Host
 
         private static void Collect(Element element, List<string> texts, List<string> images)
         {
-            if (element is VisualElement visual && !visual.IsVisible)
+            if (!Visible(element))
                 return;
             var text = element is Label label ? TextOf(label) : element is Button button ? button.Text : (element as InputView)?.Text;
             if (!string.IsNullOrWhiteSpace(text))
@@ -498,7 +540,7 @@ namespace ChartBuilder.Host
             }
         }
 
-        private void Add(string text, Action tap) => Targets(new Target { Tap = tap }, text);
+        private void Add(string text, Action tap, VisualElement element = null) => Targets(new Target { Element = element, Tap = tap }, text);
 
         private void Targets(Target target, string text)
         {

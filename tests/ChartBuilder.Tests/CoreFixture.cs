@@ -1,56 +1,21 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Threading.Tasks;
 using ChartBuilder.Core.API;
 using ChartBuilder.Core.Domain;
 using ChartBuilder.Core.Enum;
 using ChartBuilder.Core.Interfaces;
-using GalaSoft.MvvmLight.Ioc;
 
 namespace ChartBuilder.Tests
 {
-    /// <summary>The platform services the core tests need, registered as a device head would.</summary>
     public static class CoreFixture
     {
-        static readonly object Lock = new object();
-        public static string Folder { get; } = Path.Combine(Path.GetTempPath(), "chartbuilder-tests-" + Guid.NewGuid().ToString("N"));
-
-        public static void Init()
-        {
-            lock (Lock)
-            {
-                if (SimpleIoc.Default.IsRegistered<ILogManager>()) return;
-                Directory.CreateDirectory(Folder);
-                SimpleIoc.Default.Register<ILogManager>(() => new NullLogManager());
-                SimpleIoc.Default.Register<IEnvironmentService>(() => new FolderEnvironment());
-            }
-        }
+        /// <summary>The core tests run on the services the program registers at its start.</summary>
+        public static void Init() => _ = AppFixture.App;
 
         public static Account NewAccount(int userID, int organizationID) =>
             new Account(userID, "user" + userID, "First", "Last", 1, 1, new Organization(organizationID, "Org", null, userID), null, "token", "device", 0, 1);
-
-        class NullLogManager : ILogManager, ILogger
-        {
-            public ILogger GetLog(string callerFilePath = "", string callerPropertyName = "") => this;
-            public void Trace(string text, params object[] args) { }
-            public void Debug(string text, params object[] args) { }
-            public void Info(string text, params object[] args) { }
-            public void Warn(string text, params object[] args) { }
-            public void Error(string text, params object[] args) { }
-            public void Error(Exception ex, string message, params object[] args) { }
-            public void Fatal(string text, params object[] args) { }
-            public void Fatal(Exception ex, string message, params object[] args) { }
-        }
-
-        class FolderEnvironment : IEnvironmentService
-        {
-            public string GetLocalFolderPath() => Folder;
-            public ApplicationTheme GetOperatingSystemTheme() => ApplicationTheme.Light;
-            public string GetResourceFolderPath() => Folder;
-            public string GetDeviceID() => "device";
-        }
     }
 
     public class FixedLocale : ILocale

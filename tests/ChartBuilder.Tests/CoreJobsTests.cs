@@ -11,6 +11,7 @@ using Xunit;
 
 namespace ChartBuilder.Tests
 {
+    [Collection("App")]
     public class CoreJobsTests
     {
         public CoreJobsTests() => CoreFixture.Init();

@@ -2,6 +2,7 @@ using System;
 using System.Net.Http;
 using System.Threading.Tasks;
 using ChartBuilder.Core.API;
+using GalaSoft.MvvmLight.Ioc;
 using Xamarin.Essentials;
 
 namespace ChartBuilder.Core.Services
@@ -15,7 +16,7 @@ namespace ChartBuilder.Core.Services
 
         public event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged;
 
-        private Lazy<HttpClient> _httpClient { get; } = new Lazy<HttpClient>(() => new HttpClient()
+        private Lazy<HttpClient> _httpClient { get; } = new Lazy<HttpClient>(() => new HttpClient(SimpleIoc.Default.GetInstance<IHttpMessagePipelineFactory>().Create())
         {
             Timeout = TimeSpan.FromSeconds(CONNECTION_CHECK_TIMEOUT_SECONDS)
         });

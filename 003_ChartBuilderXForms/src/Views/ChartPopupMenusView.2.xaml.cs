@@ -69,7 +69,7 @@ namespace ChartBuilder.XForms.Views
             var overlayLayout = new Grid
             {
                 Margin = new Thickness(0, -60, 0, -40),
-                BackgroundColor = (Color)FindStaticResource("OverlayColor"),
+                BackgroundColor = (ColorReference)FindStaticResource("OverlayColor"),
                 Opacity = 0
             };
             Grid.SetRow(overlayLayout, 0);

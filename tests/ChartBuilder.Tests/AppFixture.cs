@@ -1,0 +1,89 @@
+using System;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using ChartBuilder.Host;
+using ChartBuilder.XForms;
+using Xamarin.Forms;
+using Xunit;
+
+namespace ChartBuilder.Tests
+{
+    /// <summary>
+    /// The program as the Host starts it: the stand-in server in this process, then FormsApp through the
+    /// Host's initializer on a main thread of its own that keeps running the app's main-thread queue.
+    /// </summary>
+    public static class AppFixture
+    {
+        static readonly Lazy<FormsApp> Started = new Lazy<FormsApp>(Start, LazyThreadSafetyMode.ExecutionAndPublication);
+        static Presenter _presenter;
+
+        public static string DataFolder { get; } = Path.Combine(Path.GetTempPath(), "chartbuilder-tests-" + Guid.NewGuid().ToString("N"));
+        public static string ServerAddress { get; private set; }
+        public static FormsApp App => Started.Value;
+        /// <summary>Where the program's start led, before any test acted.</summary>
+        public static string FirstLocation { get; private set; }
+        public static Page FirstPage { get; private set; }
+
+        static FormsApp Start()
+        {
+            Directory.CreateDirectory(DataFolder);
+            Environment.SetEnvironmentVariable("CHARTBUILDER_DATA", DataFolder);
+            ServerAddress = ChartBuilder.Server.Program.Start().GetAwaiter().GetResult().BaseAddress;
+            Environment.SetEnvironmentVariable("CHARTBUILDER_SERVER", ServerAddress);
+
+            var ready = new TaskCompletionSource<FormsApp>();
+            var mainThread = new Thread(() =>
+            {
+                HostPlatform.Init();
+                try
+                {
+                    var app = new FormsApp(new HostInitializer());
+                    _presenter = new Presenter(app);
+                    app.SendStart();
+                    app.SendResume();
+                    HostPlatform.Loop.RunUntil(Task.Run(async () => { while (!FormsApp.IsInitialized) await Task.Delay(20); }), TimeSpan.FromSeconds(30));
+                    FirstPage = _presenter.Present();
+                    HostPlatform.Loop.Settle();
+                    FirstLocation = Shell.Current.CurrentState.Location.OriginalString;
+                    ready.SetResult(app);
+                }
+                catch (Exception ex)
+                {
+                    ready.SetException(ex);
+                }
+                HostPlatform.Loop.RunUntil(new TaskCompletionSource<bool>().Task);
+            }) { IsBackground = true, Name = "main" };
+            mainThread.Start();
+            return ready.Task.GetAwaiter().GetResult();
+        }
+
+        /// <summary>Runs on the app's main thread, as the platform would, and shows the page navigated to.</summary>
+        public static T OnMainThread<T>(Func<T> func)
+        {
+            var app = App;
+            T result = default;
+            HostPlatform.Loop.Send(_ => result = func(), null);
+            return result;
+        }
+
+        /// <summary>Runs the app's own async work on its main thread, as a command of a page would.</summary>
+        public static Task<T> Run<T>(Func<Task<T>> work)
+        {
+            var app = App;
+            var done = new TaskCompletionSource<T>();
+            HostPlatform.Loop.Post(async _ =>
+            {
+                try { done.SetResult(await work()); }
+                catch (Exception ex) { done.SetException(ex); }
+            }, null);
+            return done.Task;
+        }
+
+        public static Page Present() => OnMainThread(() => _presenter.Present());
+    }
+
+    /// <summary>Tests that share the one running app and its signed-in account run one after another.</summary>
+    [CollectionDefinition("App")]
+    public class AppCollection { }
+}
