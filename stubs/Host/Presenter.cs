@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -19,7 +20,7 @@ namespace ChartBuilder.Host
         }
 
         public static IReadOnlyList<Page> ModalStack(Application app) =>
-            app.MainPage?.Navigation.ModalStack ?? new List<Page>();
+            (app.MainPage?.Navigation.ModalStack ?? new List<Page>()).Concat(PopupNavigation.Instance.PopupStack).ToList();
 
         // The page the user sees: the top modal page, else the Shell's (or navigation page's) current page.
         public static Page CurrentPage(Application app)
@@ -55,7 +56,8 @@ namespace ChartBuilder.Host
                 Realize(page);
                 page.Layout(bounds);
             }
-            if (page != _shown)
+            // a popup shows over the page without making it disappear, as on the phone
+            if (page != _shown && !(page is Rg.Plugins.Popup.Pages.PopupPage))
             {
                 _shown?.SendDisappearing();
                 _shown = page;

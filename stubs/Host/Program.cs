@@ -26,6 +26,9 @@ namespace ChartBuilder.Host
             };
             app.SendStart();
             app.SendResume();
+            // a chartbuilder:// link the app is opened with, as Forms hands on the data of Android's ACTION_VIEW intent
+            if (args.Length > 0)
+                app.SendOnAppLinkRequestReceived(new Uri(args[0]));
 
             SimpleIoc.Default.GetInstance<IAppCenterManager>().Start(AppCenterServiceFlags.Analytics | AppCenterServiceFlags.CrashReporting, "{APP_CENTER_SECRET}");
             AppDomain.CurrentDomain.UnhandledException += (sender, e) => HandleAppCrashException(e.ExceptionObject as Exception);

@@ -1,4 +1,4 @@
-// Stand-in for Rg.Plugins.Popup: a popup page is a ContentPage pushed modally on the app's main page, and PopupNavigation keeps the stack of open popups.
+// Stand-in for Rg.Plugins.Popup: a popup page is a ContentPage shown over the app's main page, kept apart from its modal stack as the platforms do; PopupNavigation keeps the stack of open popups.
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -64,12 +64,15 @@ namespace Rg.Plugins.Popup.Services
 
         readonly List<PopupPage> _popupStack = new List<PopupPage>();
 
+        public IReadOnlyList<PopupPage> PopupStack => _popupStack;
+
         public Task PushAsync(PopupPage page, bool animate = true)
         {
-            return Device.InvokeOnMainThreadAsync(async () =>
+            return Device.InvokeOnMainThreadAsync(() =>
             {
+                page.Parent = Application.Current.MainPage;
                 _popupStack.Add(page);
-                await Application.Current.MainPage.Navigation.PushModalAsync(page, animate);
+                page.SendAppearing();
             });
         }
 
@@ -86,17 +89,16 @@ namespace Rg.Plugins.Popup.Services
         }
 
         /// <summary>
-        /// Takes the popup off the stack, and off the modal stack when it is on top there.
+        /// Takes the popup off the stack.
         /// </summary>
         internal Task RemovePageAsync(PopupPage page, bool animate)
         {
-            return Device.InvokeOnMainThreadAsync(async () =>
+            return Device.InvokeOnMainThreadAsync(() =>
             {
                 if (!_popupStack.Remove(page))
                     return;
-                var navigation = Application.Current.MainPage.Navigation;
-                if (navigation.ModalStack.LastOrDefault() == page)
-                    await navigation.PopModalAsync(animate);
+                page.SendDisappearing();
+                page.Parent = null;
             });
         }
     }

@@ -21,13 +21,15 @@ namespace ChartBuilder.Server
         readonly Store _store;
         readonly Catalog _catalog;
         readonly string _deviceIP;
+        readonly int _syncPort;
         static readonly byte[] _secret = RandomNumberGenerator.GetBytes(32);
 
-        public Api(Store store, Catalog catalog, string deviceIP)
+        public Api(Store store, Catalog catalog, string deviceIP, int syncPort)
         {
             _store = store;
             _catalog = catalog;
             _deviceIP = deviceIP;
+            _syncPort = syncPort;
         }
 
         /// <summary>Path (after /chartbuilder) → whether a token is needed, and the handler.</summary>
@@ -97,7 +99,11 @@ namespace ChartBuilder.Server
             var user = _store.FindUser(c.R.Str("username"));
             if (user == null || Store.Hash(c.R.Str("password") ?? "", user.Salt) != user.PasswordHash)
                 return Program.Fail(0, "The username or password is incorrect.");
-            return AuthResult(_store.NewSession(user, c.R.Str("deviceIdentifier")));
+            var reply = AuthResult(_store.NewSession(user, c.R.Str("deviceIdentifier")));
+            // A member of several organizations chooses one; defaultOrgResult is the answer for the default one.
+            if (_store.Data.Memberships.Count(m => m.UserID == user.ID) > 1)
+                reply["type"] = 2;
+            return reply;
         }
 
         JsonObject Register(Call c)
@@ -106,7 +112,7 @@ namespace ChartBuilder.Server
             string userName = r.Str("username"), password = r.Str("password"), email = r.Str("email");
             string firstName = r.Str("firstName"), lastName = r.Str("lastName"), organization = r.Str("organization");
             var individual = r.Bool("isIndividual", "individual");
-            if (new[] { userName, firstName, lastName, email }.Any(string.IsNullOrWhiteSpace) || (!individual && string.IsNullOrWhiteSpace(organization)))
+            if (new[] { userName, firstName, lastName, email }.Any(string.IsNullOrWhiteSpace))
                 return Program.Fail(3, "Please fill in every field.", 1);
             if (!email.Contains('@'))
                 return Program.Fail(3, "Please enter a valid e-mail address.");
@@ -115,7 +121,7 @@ namespace ChartBuilder.Server
             if (_store.FindUser(userName) != null || _store.FindUser(email) != null)
                 return Program.Fail(3, "An account with this username or e-mail address already exists.");
             var user = _store.AddUser(userName.Trim(), password, firstName.Trim(), lastName.Trim(), email.Trim());
-            _store.AddOrganization(user, individual ? user.Name : organization.Trim(), individual);
+            _store.AddOrganization(user, individual ? user.Name : string.IsNullOrWhiteSpace(organization) ? user.Name + " Team" : organization.Trim(), individual);
             return AuthResult(_store.NewSession(user, r.Str("deviceIdentifier")));
         }
 
@@ -138,7 +144,8 @@ namespace ChartBuilder.Server
         JsonObject Logout(Call c)
         {
             _store.Data.Sessions.Remove(c.Session);
-            return Program.Ok();
+            // The device's token is no longer valid: the app logs out locally on this answer.
+            return Program.Fail(0, "");
         }
 
         JsonObject Sos(Call c)
@@ -334,7 +341,7 @@ namespace ChartBuilder.Server
                 return Program.Fail(3, "Chart not found.");
             if (clID > 0 && song.HasChart && !c.Sub.HasContent)
                 return Program.Fail(6, "A content subscription is needed to view this chart.");
-            return Program.Ok(_catalog.ChartDto(song, c.Base, clID > 0, ArrangementItems(c, song.ID)));
+            return Program.Ok(_catalog.ChartDto(song, c.Base, clID > 0, ArrangementItems(c, song.ID), Math.Max(1, clID / Catalog.ChartLanguageOffset)));
         }
 
         /// <summary>The demo setlist's charts come whole to every account.</summary>
@@ -402,8 +409,8 @@ namespace ChartBuilder.Server
                 originalKey = x.Key, bpm = x.Bpm, version = x.Version, imageUrlFull = "", imageUrlThumb = "", duration = 0,
                 sections = x.Sections.Select((s, i) => new
                 {
-                    songSectionID = x.ID * 100 + i + 1, title = s[0], abbreviation = s[0].Substring(0, 1), chordPro = s[1], colorCircleLight = "#4A90D9",
-                    colorCircleDark = "#2C5F99", colorText = "#FFFFFF", colorBg = "#4A90D9", colorBorder = "#2C5F99", mdNotes = "", sectionID = 1
+                    songSectionID = x.ID * 100 + i + 1, title = s[0], abbreviation = s[0].Substring(0, 1), chordPro = s[1], colorCircleLight = "74,144,217",
+                    colorCircleDark = "44,95,153", colorText = "255,255,255", colorBg = "74,144,217", colorBorder = "44,95,153", mdNotes = "", sectionID = 1
                 }),
                 pdfs = Array.Empty<object>(), arrangements = ArrangementItems(c, x.ID)
             });
@@ -460,14 +467,15 @@ namespace ChartBuilder.Server
                 var info = SongInfo(x, c.Base);
                 var keyID = x.KeyID > 0 ? x.KeyID : _catalog.KeyID(info.Key);
                 var arrangement = _store.Data.Arrangements.FirstOrDefault(a => a.ID == x.ArrangementID);
-                var chartLanguageID = x.ContentType == 28 ? x.ContentID + Catalog.ChartLanguageOffset : 0;
+                var chartLanguageID = x.ContentType != 28 ? 0 : x.ChartLanguageID > 0 ? x.ChartLanguageID : x.ContentID + Catalog.ChartLanguageOffset;
+                var languageID = Math.Max(1, chartLanguageID / Catalog.ChartLanguageOffset);
                 return new
                 {
                     setlistSongID = x.ID, contentID = x.ContentID, contentType = x.ContentType, song = info.Title, arrangementID = x.ArrangementID,
                     arrangement = arrangement?.Title, arrangementVersion = x.ArrangementVersion, artistID = info.ArtistID, artist = info.Artist,
                     albumID = info.AlbumID.ToString(), album = info.Album, albumUrl = info.Image, originalKeyID = _catalog.KeyID(info.Key), originalKey = info.Key,
                     keyID, key = _catalog.KeyName(keyID), available = info.HasChart, order = x.Order, languageID = 1, version = info.Version,
-                    ClID = chartLanguageID, ClLanguageID = 1, ClLanguageTitle = _catalog.Languages[0].Name, bpm = x.Bpm > 0 ? x.Bpm : info.Bpm,
+                    ClID = chartLanguageID, ClLanguageID = languageID, ClLanguageTitle = _catalog.Languages.First(l => l.ID == languageID).Name, bpm = x.Bpm > 0 ? x.Bpm : info.Bpm,
                     placeHolder = !info.HasChart || (x.ContentType == 28 && !s.IsDemo && !c.Sub.HasContent), duration = info.Duration,
                     timeID = x.TimeID > 0 ? x.TimeID : _catalog.TimeID(info.Time), timeSignature = info.Time,
                     imageUrlThumb = info.Thumb, imageUrlFull = info.Image,
@@ -841,10 +849,11 @@ namespace ChartBuilder.Server
 
         /// <summary>
         /// The stand-in playback device plays the organization's next setlist with songs (else its latest, else the
-        /// demo setlist) and is listed at the configured address.
+        /// demo setlist) and is listed at the configured address, with the port it answers on unless that is 80.
         /// </summary>
         JsonObject DiscoverDevices(Call c)
         {
+            var port = _syncPort > 0 ? _syncPort : new Uri(c.Base).Port;
             var setlists = _store.Data.Setlists.Where(s => s.CustomerID == c.Org?.CustomerID && s.Songs.Count > 0).ToList();
             var setlist = setlists.Where(s => s.Date >= DateTime.UtcNow.Date).OrderBy(s => s.Date).FirstOrDefault()
                           ?? setlists.OrderByDescending(s => s.Date).FirstOrDefault() ?? _store.DemoSetlist();
@@ -855,7 +864,7 @@ namespace ChartBuilder.Server
                 {
                     new
                     {
-                        userName = c.User.Name, ip = _deviceIP, setlistID = setlist.ID, setlistDemoID = setlist.IsDemo ? setlist.ID : 0, setlistName = setlist.Title,
+                        userName = c.User.Name, ip = port == 80 ? _deviceIP : $"{_deviceIP}:{port}", setlistID = setlist.ID, setlistDemoID = setlist.IsDemo ? setlist.ID : 0, setlistName = setlist.Title,
                         setlistDate = setlist.Date, setlistVersion = setlist.Version, playbackHostDevice = "Playback stand-in"
                     }
                 }

@@ -71,6 +71,7 @@ namespace ChartBuilder.Server
         public List<string> Keys { get; set; }
         public List<SongSection> Sections { get; set; }
         public List<List<string>> Charts { get; set; }
+        public Dictionary<int, List<string>> Translations { get; set; } = new Dictionary<int, List<string>>(); // language ID -> chart in the first key
         public bool HasChart => Charts.Count > 0;
     }
 
@@ -143,7 +144,9 @@ namespace ChartBuilder.Server
         // Songs and their parts
 
         public Song Song(int id) => Songs.FirstOrDefault(s => s.ID == id);
-        public Song SongByChart(int chartLanguageID) => Song(chartLanguageID - ChartLanguageOffset);
+        public Song SongByChart(int chartLanguageID) => Song(chartLanguageID % ChartLanguageOffset) is Song s && LanguageIDs(s).Contains(chartLanguageID / ChartLanguageOffset) ? s : null;
+        public static int ChartLanguageID(Song song, int languageID) => song.ID + ChartLanguageOffset * languageID;
+        public static IEnumerable<int> LanguageIDs(Song song) => new[] { 1 }.Concat(song.Translations.Keys);
         public Named Album(int id) => Albums.FirstOrDefault(a => a.ID == id);
         public Named Artist(int id) => Artists.FirstOrDefault(a => a.ID == id);
         public Named ArtistOf(Song song) => Artist(Album(song.AlbumID).ArtistID);
@@ -164,8 +167,8 @@ namespace ChartBuilder.Server
 
         public static string Image(string baseUrl, string kind, int id, int size) => $"{baseUrl}/media/image/{kind}-{id}-{size}.png";
 
-        public object LanguagesOf(Song song) =>
-            new[] { new { languageID = 1, language = Languages[0].Name, clID = song.ID + ChartLanguageOffset, version = song.Version } };
+        public object LanguagesOf(Song song) => LanguageIDs(song)
+            .Select(id => new { languageID = id, language = Languages.First(l => l.ID == id).Name, clID = ChartLanguageID(song, id), version = song.Version }).ToList();
 
         public object SongDto(Song song, string baseUrl)
         {
@@ -212,7 +215,7 @@ namespace ChartBuilder.Server
         /// <summary>
         /// The chart of a song in its original key; without chords when only the song's sections are asked for.
         /// </summary>
-        public Dictionary<string, object> ChartDto(Song song, string baseUrl, bool withChords, IEnumerable<object> arrangements)
+        public Dictionary<string, object> ChartDto(Song song, string baseUrl, bool withChords, IEnumerable<object> arrangements, int languageID = 1)
         {
             var album = Album(song.AlbumID);
             var key = song.Keys[0];
@@ -224,16 +227,16 @@ namespace ChartBuilder.Server
                 return new
                 {
                     songSectionID = SongSectionID(song, i), parentID = 0, title = s.Title, abbreviation = type.Abbr + number,
-                    colorCircleLight = type.Light, colorCircleDark = type.Dark, colorText = "#FFFFFF", colorBg = type.Light, colorBorder = type.Dark,
+                    colorCircleLight = type.Light, colorCircleDark = type.Dark, colorText = "255,255,255", colorBg = type.Light, colorBorder = type.Dark,
                     songMapRepeat = false, songMapRepeatCount = 0, chordProRepeat = false, chordProRepeatCount = 0, mdRepeat = false, mdRepeatCount = 0,
                     rhythmOnly = false, mdNotes = "", key, keyID = KeyID(key), sectionID = s.Type,
-                    chordPro = placeholder ? "" : song.Charts[0][i], coda = ""
+                    chordPro = placeholder ? "" : languageID == 1 ? song.Charts[0][i] : song.Translations[languageID][i], coda = ""
                 };
             }).ToList();
             var timeID = TimeID(song.Time);
             return new Dictionary<string, object>
             {
-                ["songID"] = song.ID, ["chartLanguageID"] = song.ID + ChartLanguageOffset, ["ClID"] = song.ID + ChartLanguageOffset,
+                ["songID"] = song.ID, ["chartLanguageID"] = ChartLanguageID(song, languageID), ["ClID"] = ChartLanguageID(song, languageID),
                 ["libraryID"] = song.ID, ["title"] = song.Title, ["originalKeyID"] = KeyID(key), ["originalKey"] = key, ["bpm"] = song.Bpm,
                 ["writers"] = song.Writers, ["copyright"] = $"Public domain ({song.Year})", ["ccli"] = "", ["version"] = song.Version,
                 ["expirationDate"] = DateTime.UtcNow.AddDays(30), ["artist"] = ArtistOf(song).Name, ["album"] = album.Title,

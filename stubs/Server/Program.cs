@@ -72,7 +72,7 @@ namespace ChartBuilder.Server
                     store.Data.Setlists.Add(demo);
                 }
             }
-            var api = new Api(store, catalog, Setting("device-ip", "CHARTBUILDER_DEVICE_IP", "127.0.0.1"));
+            var api = new Api(store, catalog, Setting("device-ip", "CHARTBUILDER_DEVICE_IP", "127.0.0.1"), syncPort);
             var routes = api.Routes();
 
             var app = builder.Build();

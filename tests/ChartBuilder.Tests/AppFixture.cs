@@ -36,6 +36,7 @@ namespace ChartBuilder.Tests
             var mainThread = new Thread(() =>
             {
                 HostPlatform.Init();
+                HostPlatform.Loop.Busy = () => HttpMessagePipelineFactory.Pending;
                 try
                 {
                     var app = new FormsApp(new HostInitializer());
@@ -56,6 +57,29 @@ namespace ChartBuilder.Tests
             }) { IsBackground = true, Name = "main" };
             mainThread.Start();
             return ready.Task.GetAwaiter().GetResult();
+        }
+
+        /// <summary>
+        /// Each test starts on a settled app: dialogs another test left open are answered with their last
+        /// choice, and popups and modal pages are closed, as a user would before the next job.
+        /// </summary>
+        public static void Reset()
+        {
+            var app = App;
+            for (var i = 0; i < 20; i++)
+            {
+                while (Dialogs.Current is Dialogs.Dialog dialog && Dialogs.Choose(dialog.Choices.Length)) { }
+                var open = OnMainThread(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Count + app.MainPage.Navigation.ModalStack.Count);
+                if (open == 0 && Dialogs.Current == null)
+                    break;
+                Run(async () =>
+                {
+                    await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync(false);
+                    while (app.MainPage.Navigation.ModalStack.Count > 0)
+                        await app.MainPage.Navigation.PopModalAsync(false);
+                    return 0;
+                }).Wait(TimeSpan.FromSeconds(10));
+            }
         }
 
         /// <summary>Runs on the app's main thread, as the platform would, and shows the page navigated to.</summary>

@@ -16,7 +16,7 @@ namespace ChartBuilder.Tests
     [Collection("App")]
     public class ServerJobsTests
     {
-        public ServerJobsTests() => _ = AppFixture.App;
+        public ServerJobsTests() => AppFixture.Reset();
 
         static T Get<T>() where T : class => SimpleIoc.Default.GetInstance<T>();
 

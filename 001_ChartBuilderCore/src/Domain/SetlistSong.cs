@@ -71,7 +71,7 @@ namespace ChartBuilder.Core.Domain
 
         
         /// <summary>
-        /// ChartID reads this value when ContentType is not Chart, so a change here is also
+        /// ChartID reads this value when ContentType is not CloudChart, so a change here is also
         /// announced as a ChartID change.
         /// </summary>
         public int ChartLanguageID
@@ -110,7 +110,7 @@ namespace ChartBuilder.Core.Domain
 
         
         /// <summary>
-        /// ContentID becomes ChartID when ContentType is Chart, so its change is also announced for
+        /// ContentID becomes ChartID when ContentType is CloudChart, so its change is also announced for
         /// ChartID.
         /// </summary>
         public int ContentID
@@ -327,13 +327,13 @@ namespace ChartBuilder.Core.Domain
 
         /// <summary>
         /// Computed on every read and has no setter. Example: with ContentID 42 and ChartLanguageID
-        /// 7, it returns 42 when ContentType is Chart and 7 for any other type.
+        /// 7, it returns 42 when ContentType is CloudChart and 7 for any other type.
         /// </summary>
         public int ChartID
         {
             get
             {
-                if (ContentType == ChartContentType.DralalioChart)
+                if (ContentType == ChartContentType.CloudChart)
                     return ContentID;
 
                 return ChartLanguageID;

@@ -131,6 +131,13 @@ namespace ChartBuilder.Core.Services
                 portNumber = _playbackDevicePortNumber;
             }
 
+            // an address may name its port ("192.168.1.5:8080")
+            if (ipAddress != null && System.Text.RegularExpressions.Regex.IsMatch(ipAddress, IP_ADDRESS_WITH_PORT_REGEX))
+            {
+                portNumber = int.Parse(ipAddress.Substring(ipAddress.LastIndexOf(':') + 1));
+                ipAddress = ipAddress.Substring(0, ipAddress.LastIndexOf(':'));
+            }
+
             try
             {
                 if (!string.IsNullOrEmpty(ipAddress)) 

@@ -21,7 +21,7 @@ namespace ChartBuilder.Core.Services
         {
             var hasShownNotification = false;
             int notificationID = (int)notification;
-            ContextType type = context == NotificationContext.User ? ContextType.User : ContextType.Account;
+            ContextType type = context == NotificationContext.User ? ContextType.User : ContextType.Application;
 
             var flag = await _repository.GetAsync(notificationID, type);
 
@@ -59,7 +59,7 @@ namespace ChartBuilder.Core.Services
                 flag.Expiry = expiryDate;
             }
 
-            ContextType type = context == NotificationContext.User ? ContextType.User : ContextType.Account;
+            ContextType type = context == NotificationContext.User ? ContextType.User : ContextType.Application;
             await _repository.SaveAsync(flag, type);
         }
     }

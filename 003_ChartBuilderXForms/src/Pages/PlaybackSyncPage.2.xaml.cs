@@ -9,26 +9,26 @@ namespace ChartBuilder.XForms.Pages
     {
         private void BuildLayout()
         {
-            var offlineLabel = new Label();
+            var notConverter = (IValueConverter)Application.Current.Resources["bib"];
+            var offlineLabel = new Label { Text = AppResources.OfflineChartBuilderMessageText };
             offlineLabel.SetBinding(VisualElement.IsVisibleProperty, nameof(PlaybackSyncViewModel.IsOffline));
 
             var connectionLayout = new StackLayout();
-            connectionLayout.SetBinding(VisualElement.IsVisibleProperty, "SyncService.IsConnected");
+            connectionLayout.SetBinding(VisualElement.IsVisibleProperty, new Binding("SyncService.IsConnected", converter: notConverter));
 
             var noDevicesLayout = new StackLayout();
-            noDevicesLayout.SetBinding(VisualElement.IsVisibleProperty, nameof(PlaybackSyncViewModel.HasDevices));
-            var noDevicesHelpButton = new Button();
+            noDevicesLayout.SetBinding(VisualElement.IsVisibleProperty, new Binding(nameof(PlaybackSyncViewModel.HasDevices), converter: notConverter));
+            noDevicesLayout.Children.Add(new Label { Text = AppResources.NoPlaybackDevicesText });
+            var noDevicesHelpButton = new Button { Text = AppResources.HowToConnectText };
             noDevicesHelpButton.SetBinding(Button.CommandProperty, nameof(PlaybackSyncViewModel.OpenHowToConnectCommand));
             noDevicesLayout.Children.Add(noDevicesHelpButton);
 
             var devicesLayout = new StackLayout();
             devicesLayout.SetBinding(VisualElement.IsVisibleProperty, nameof(PlaybackSyncViewModel.HasDevices));
-            var devicesHelpButton = new Button();
+            var devicesHelpButton = new Button { Text = AppResources.HowToConnectText };
             devicesHelpButton.SetBinding(Button.CommandProperty, nameof(PlaybackSyncViewModel.OpenHowToConnectCommand));
-            var devicesHeader = new Label();
-            devicesHeader.SetBinding(VisualElement.IsVisibleProperty, "SyncService.IsConnected");
+            var devicesHeader = new Label { Text = AppResources.AvailablePlaybackDevicesText };
             var devicesList = new CollectionView();
-            devicesList.SetBinding(VisualElement.IsVisibleProperty, "SyncService.IsConnected");
             devicesList.SetBinding(ItemsView.ItemsSourceProperty, nameof(PlaybackSyncViewModel.PlaybackDevices));
             devicesList.ItemTemplate = new DataTemplate(() => new PlaybackDeviceTemplate().LoadDataTemplate());
             devicesLayout.Children.Add(devicesHelpButton);
@@ -43,7 +43,8 @@ namespace ChartBuilder.XForms.Pages
 
             var connectedLayout = new StackLayout();
             connectedLayout.SetBinding(VisualElement.IsVisibleProperty, "SyncService.IsConnected");
-            var disconnectButton = new Button();
+            connectedLayout.Children.Add(new Label { Text = AppResources.ConnectedDeviceText });
+            var disconnectButton = new Button { Text = AppResources.DisconnectText };
             disconnectButton.SetBinding(Button.CommandProperty, nameof(PlaybackSyncViewModel.DisconnectFromPlaybackDeviceCommand));
             disconnectButton.SetBinding(VisualElement.IsVisibleProperty, "SyncService.IsConnected");
 
@@ -71,7 +72,7 @@ namespace ChartBuilder.XForms.Pages
             refreshView.SetBinding(RefreshView.CommandProperty, nameof(PlaybackSyncViewModel.RefreshDevicesCommand));
             refreshView.SetBinding(RefreshView.IsRefreshingProperty, nameof(PlaybackSyncViewModel.IsBusy));
 
-            var openSetlistButton = new Button();
+            var openSetlistButton = new Button { Text = AppResources.OpenSetlistText };
             openSetlistButton.SetBinding(VisualElement.IsVisibleProperty, "SyncService.IsConnected");
             openSetlistButton.SetBinding(Button.CommandProperty, nameof(PlaybackSyncViewModel.OpenSetlistCommand));
 

@@ -19,6 +19,7 @@ namespace ChartBuilder.XForms.Pages
         public SetlistBuilderPage()
         {
             InitializeComponent();
+            ViewModel = GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.GetInstanceWithoutCaching<ISetlistBuilderViewModel>();
         }
 
         private void InitializeComponent()

@@ -52,8 +52,8 @@ namespace ChartBuilder.XForms.ViewModels
                 }
                 var page = new Page
                 {
-                    HeaderText = AppResources.OnboardingHeader1Text,
-                    DetailText = AppResources.OnboardingText1Text,
+                    HeaderText = AppResources.ResourceManager.GetString($"OnboardingHeader{imageResource.index + 1}Text"),
+                    DetailText = AppResources.ResourceManager.GetString($"OnboardingText{imageResource.index + 1}Text"),
                     ImageSource = language + "." + imageResource.value,
                     BackgroundImageSource = $"onboardingBackground{imageResource.index + 1}.svg"
                 };

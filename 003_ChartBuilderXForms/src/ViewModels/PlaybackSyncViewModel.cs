@@ -114,7 +114,7 @@ namespace ChartBuilder.XForms.ViewModels
 
         private async void SyncService_SetlistChanged(object sender, EventArgs e)
         {
-            if (SyncService.IsConnected && SyncService.ConnectedDevice != null && SyncService.ConnectedDevice.UserName == AppResources.IPAddressManualText)
+            if (SyncService.IsConnected && SyncService.ConnectedDevice != null && SyncService.ConnectedDevice.PlaybackHostDevice == AppResources.IPAddressManualText)
             {
                 await OpenSetlistAsync();
             }
@@ -139,7 +139,7 @@ namespace ChartBuilder.XForms.ViewModels
             await RunIsBusyTaskAsync(async () =>
             {
                 // Only discover if we aren't currently connected to anything
-                if (SyncService.ConnectionState == PlaybackSyncConnectionState.Disconnected)
+                if (SyncService.ConnectionState == PlaybackSyncConnectionState.NotConnected)
                 {
                     // If we're offline we can't really search for devices. We can't change connectivity state during sync anyway.
                     if (App.Connectivity.IsConnected)
@@ -190,12 +190,12 @@ namespace ChartBuilder.XForms.ViewModels
             _busyConnecting = true;
             try
             {
-                var connectDevice = device.ConnectionStatus == PlaybackSyncConnectionState.Disconnected;
+                var connectDevice = device.ConnectionStatus == PlaybackSyncConnectionState.NotConnected;
 
                 var connectedDevice = PlaybackDevices.FirstOrDefault(d => d.ConnectionStatus == PlaybackSyncConnectionState.Connected);
                 if (connectedDevice != null)
                 {
-                    connectedDevice.ConnectionStatus = PlaybackSyncConnectionState.Disconnected;
+                    connectedDevice.ConnectionStatus = PlaybackSyncConnectionState.NotConnected;
                 }
 
                 if (connectDevice)

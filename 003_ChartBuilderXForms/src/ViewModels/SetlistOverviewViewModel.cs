@@ -572,7 +572,7 @@ namespace ChartBuilder.XForms.ViewModels
 				return;
 			}
 
-			await FormsApp.Navigation.NavigateToAsync("setlistBuilder");
+			await FormsApp.Navigation.NavigateToAsync("setlistBuilder", null, true);
 		}
 
 		async Task ViewSetlistAsync(SetlistSong song)
@@ -697,7 +697,7 @@ namespace ChartBuilder.XForms.ViewModels
 			}
 			else
 			{
-				await FormsApp.Navigation.NavigateToAsync("setlistDetails");
+				await FormsApp.Navigation.NavigateToAsync("setlistDetails", null, true);
 			}
 		}
 
@@ -726,7 +726,7 @@ namespace ChartBuilder.XForms.ViewModels
 			else
 			{
 				var args = new SetlistDetailsPageNavigationArgs(true, Setlist.ID);
-				await FormsApp.Navigation.NavigateToAsync("setlistDetails", args.ToNavigationArgs());
+				await FormsApp.Navigation.NavigateToAsync("setlistDetails", args.ToNavigationArgs(), true);
 				_didDuplicateSetlist = true;
 			}
 		}
@@ -841,7 +841,7 @@ namespace ChartBuilder.XForms.ViewModels
 			}
 
 			var args = new SetlistNotePageNavigationArgs(mode, Setlist.ID);
-			await FormsApp.Navigation.NavigateToAsync("setlistNote", args.ToNavigationArgs());
+			await FormsApp.Navigation.NavigateToAsync("setlistNote", args.ToNavigationArgs(), true);
 		}
 
 		async Task HandleSetlistNotFoundMessageAsync(SetlistNotFoundMessage message)

@@ -1740,7 +1740,7 @@ namespace ChartBuilder.XForms.ViewModels
             var invokedFromChart = false;
             var args = new SetlistNotePageNavigationArgs(SetlistNoteMode.Save, Setlist.ID, invokedFromChart).ToNavigationArgs();
 
-            await FormsApp.Navigation.NavigateToAsync("setlistNote", args);
+            await FormsApp.Navigation.NavigateToAsync("setlistNote", args, true);
         }
 
         #endregion
