@@ -66,6 +66,17 @@ namespace ChartBuilder.Tests
         public static void Reset()
         {
             var app = App;
+            // a playback device followed by an earlier test would open its own setlist over this test's pages
+            OnMainThread(() =>
+            {
+                var sync = GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.GetInstance<ChartBuilder.Core.Services.IPlaybackSyncService>();
+                if (sync.IsActive || sync.IsConnected || sync.IsTryingToReconnect)
+                {
+                    sync.TogglePlaybackSync(false);
+                    sync.Disconnect();
+                }
+                return 0;
+            });
             for (var i = 0; i < 20; i++)
             {
                 while (Dialogs.Current is Dialogs.Dialog dialog && Dialogs.Choose(dialog.Choices.Length)) { }
