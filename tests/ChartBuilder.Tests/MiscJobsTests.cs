@@ -285,7 +285,7 @@ namespace ChartBuilder.Tests
             AppFixture.OnMainThread(() => { AppFixture.App.SendOnAppLinkRequestReceived(new Uri("chartbuilder://load-demo-setlist/")); return 0; });
 
             var page = await UntilAsync(() => Top, p => p is SetlistOverviewPage);
-            Assert.True(((SetlistOverviewViewModel)page.BindingContext).IsDemoSetlist);
+            Assert.True(await UntilAsync(() => ((SetlistOverviewViewModel)page.BindingContext).IsDemoSetlist, d => d));
             Assert.Empty(PopupNavigation.Instance.PopupStack);
         }
 
