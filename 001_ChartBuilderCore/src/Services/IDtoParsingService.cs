@@ -1,20 +1,5 @@
-using System;
 using System.Collections.Generic;
-using System.Linq;
-using Chordinator.Core;
-using Chordinator.Core.Domain;
-using Chordinator.Parsing;
 using ChartBuilder.Core.Annotations;
-using ChartBuilder.Core.API.DTO;
-using ChartBuilder.Core.API.DTO.Cloud;
-using ChartBuilder.Core.Domain;
-using ChartBuilder.Core.Enum;
-using ChartBuilder.Core.Interfaces;
-using ChartBuilder.Core.Utility;
-using Newtonsoft.Json;
-using ChartBuilder.Core.API.DTO.Dralalio;
-using ChordProLine = Chordinator.Core.Domain.ChordProLine;
-using Section = ChartBuilder.Core.Domain.Section;
 
 namespace ChartBuilder.Core.Services
 {

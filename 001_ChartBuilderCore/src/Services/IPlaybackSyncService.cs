@@ -1,21 +1,6 @@
 using System;
-using System.ComponentModel;
-using System.Net.WebSockets;
 using System.Threading.Tasks;
-using ChartBuilder.Core.Analytics;
-using ChartBuilder.Core.API;
-using ChartBuilder.Core.API.DTO;
-using ChartBuilder.Core.Domain;
-using ChartBuilder.Core.Enum;
 using ChartBuilder.Core.LogicResults;
-using ChartBuilder.Core.Managers;
-using ChartBuilder.Core.Messages;
-using ChartBuilder.Core.Resources;
-using GalaSoft.MvvmLight.Messaging;
-using Newtonsoft.Json;
-using PropertyChanged;
-using Timer = System.Timers.Timer;
-using System.Collections.Generic;
 
 namespace ChartBuilder.Core.Services
 {

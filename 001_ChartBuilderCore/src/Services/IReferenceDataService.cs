@@ -1,15 +1,5 @@
-using ChartBuilder.Core.API;
-using ChartBuilder.Core.API.DTO;
-using ChartBuilder.Core.Domain;
-using ChartBuilder.Core.Enum;
-using ChartBuilder.Core.Interfaces;
-using ChartBuilder.Core.LogicResults;
-using ChartBuilder.Core.Resources;
-using ChartBuilder.Core.Utility;
-using System;
-using System.Collections.Generic;
-using System.Linq;
 using System.Threading.Tasks;
+using ChartBuilder.Core.LogicResults;
 
 namespace ChartBuilder.Core.Services
 {

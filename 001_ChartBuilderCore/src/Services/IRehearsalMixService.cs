@@ -1,18 +1,8 @@
-using Newtonsoft.Json;
-using ChartBuilder.Core.Data;
-using ChartBuilder.Core.Resources;
-using ChartBuilder.Core.API;
-using ChartBuilder.Core.API.DTO.RehearsalMix;
-using ChartBuilder.Core.Domain.RehearsalMix;
-using ChartBuilder.Core.Enum;
-using ChartBuilder.Core.Interfaces;
-using ChartBuilder.Core.LogicResults;
 using System;
-using System.IO;
+using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Linq;
-using System.Collections.Generic;
+using ChartBuilder.Core.LogicResults;
 
 namespace ChartBuilder.Core.Services
 {

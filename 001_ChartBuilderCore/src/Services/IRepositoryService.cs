@@ -1,9 +1,3 @@
-using ChartBuilder.Core.Data;
-using ChartBuilder.Core.Domain;
-using ChartBuilder.Core.Enum;
-using System;
-using System.Collections.Generic;
-using System.Linq;
 using System.Threading.Tasks;
 
 namespace ChartBuilder.Core.Services

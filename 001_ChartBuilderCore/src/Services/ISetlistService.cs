@@ -1,17 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using System.Net.Http;
-using System.Threading;
 using System.Threading.Tasks;
-using ChartBuilder.Core.API;
-using ChartBuilder.Core.API.DTO;
-using ChartBuilder.Core.Data;
 using ChartBuilder.Core.Domain;
-using ChartBuilder.Core.Enum;
 using ChartBuilder.Core.LogicResults;
-using ChartBuilder.Core.Messages;
-using ChartBuilder.Core.Resources;
 
 namespace ChartBuilder.Core.Services
 {
