@@ -14,6 +14,7 @@ using ChartBuilder.XForms.Pages;
 using GalaSoft.MvvmLight.Ioc;
 using System;
 using System.Diagnostics;
+using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -93,11 +94,13 @@ namespace ChartBuilder.XForms
                 Xamarin.Forms.Page page;
 
                 // The pop has not happened yet, so the top modal page is the one closing if any
-                // modal is open. Otherwise it is the last page in the navigation stack.
+                // modal is open. Otherwise it is the last page in the navigation stack of the tab
+                // popped, which is not the current one when every tab is reset on an account change.
+                var navigation = _tabBar.Items.FirstOrDefault(t => args.Target?.Location.OriginalString == $"//{_tabBar.Route}/{t.Route}")?.Navigation ?? Shell.Current.Navigation;
                 if (Shell.Current.Navigation.ModalStack.Count > 0)
                     page = Shell.Current.Navigation.ModalStack[Shell.Current.Navigation.ModalStack.Count - 1];
                 else
-                    page = Shell.Current.Navigation.NavigationStack[Shell.Current.Navigation.NavigationStack.Count - 1];
+                    page = navigation.NavigationStack[navigation.NavigationStack.Count - 1];
 
                 // Only MvvmContentPage instances are disposed. Other page types are left alone.
                 if (page is MvvmContentPage contentPageVm)

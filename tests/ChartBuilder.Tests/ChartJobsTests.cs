@@ -62,6 +62,9 @@ namespace ChartBuilder.Tests
             var vm = (SetlistViewModel)page.ViewModel;
             await Until(() => vm.SetlistCharts?.Count == titles.Length && vm.ChartPages?.Count > 0 && !vm.IsBusy);
             AppFixture.Present();
+            // the page hands the laid-out chart height to its view model 300 ms after a size change; a chart replaced before that is not drawn
+            var height = typeof(SetlistViewModel).GetField("_currentChartContainerHeight", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            await Until(() => (double)height.GetValue(vm) > 0);
             return (page, vm);
         }
 
@@ -98,7 +101,7 @@ namespace ChartBuilder.Tests
             return 0;
         });
 
-        [Fact(Skip = "Unreliable when run after other tests: the key chosen is not always shown within 20 s; cause not found yet")]
+        [Fact]
         public async Task TheKeyAndCapoTransposeTheChart()
         {
             var (page, vm) = await OpenSetlistAsync("Amazing Grace");
@@ -187,8 +190,9 @@ namespace ChartBuilder.Tests
             var recipient = new object();
             ChartBuilder.Core.App.Messenger.Register<RehearsalMixSectionPushMessage>(recipient, m => pushed = m);
             var list = AppFixture.OnMainThread(() => page.Descendants().OfType<ListView>().First(l => l.ItemsSource is System.Collections.IEnumerable items && items.Cast<object>().Contains(section)));
-            object scrolledTo = null;
-            list.ScrollToRequested += (sender, e) => scrolledTo = ((ITemplatedItemsListScrollToRequestedEventArgs)e).Item;
+            // other scrolls (the page's first section when it opened, or a delayed repeat) may come after this one: record only whether it came
+            var scrolled = false;
+            list.ScrollToRequested += (sender, e) => scrolled |= ((ITemplatedItemsListScrollToRequestedEventArgs)e).Item == section;
             var player = FormsApp.ChartCustomizations.IsRehearsalMixPlayerEnabled;
             try
             {
@@ -197,8 +201,8 @@ namespace ChartBuilder.Tests
                 Assert.Equal(section.ID, pushed?.SongSectionID);
 
                 FormsApp.ChartCustomizations.IsRehearsalMixPlayerEnabled = false;
-                AppFixture.OnMainThread(() => { vm.SectionTappedCommand.Execute(section); return 0; });
-                await Until(() => scrolledTo == section);
+                AppFixture.OnMainThread(() => { scrolled = false; vm.SectionTappedCommand.Execute(section); return 0; });
+                await Until(() => scrolled);
             }
             finally
             {
@@ -258,7 +262,7 @@ namespace ChartBuilder.Tests
                 Assert.Equal(new[] { 101, 102, 103, 104 }, Backend.Store.Current.Data.Arrangements.Single(a => a.ID == id && a.Title == "Short version").Sections.Select(x => x.SongSectionID));
         }
 
-        [Fact(Skip = "Unreliable when run after other tests: the sheet music chosen is not always shown within 20 s; cause not found yet")]
+        [Fact]
         public async Task SheetMusicIsChosenInsteadOfTheChordChart()
         {
             var (page, vm) = await OpenSetlistAsync("Amazing Grace");

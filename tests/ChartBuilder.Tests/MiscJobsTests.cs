@@ -59,7 +59,14 @@ namespace ChartBuilder.Tests
 
         static string Location => AppFixture.OnMainThread(() => Shell.Current.CurrentState.Location.OriginalString);
 
-        /// <summary>Leaves no device connected, popup or modal page open for the next test.</summary>
+        /// <summary>Closes the pages pushed on the current tab as the back button does, so the shell disposes each.</summary>
+        static async Task PopPagesAsync()
+        {
+            while (Shell.Current.Navigation.NavigationStack.Count > 1)
+                await Shell.Current.Navigation.PopAsync(false);
+        }
+
+        /// <summary>Leaves no device connected, popup, modal or pushed page open for the next test.</summary>
         public void Dispose()
         {
             Get<IPlaybackSyncService>().Disconnect();
@@ -68,6 +75,7 @@ namespace ChartBuilder.Tests
                 await PopupNavigation.Instance.PopAllAsync();
                 while (Shell.Current.Navigation.ModalStack.Count > 0)
                     await Shell.Current.Navigation.PopModalAsync(false);
+                await PopPagesAsync();
                 await Shell.Current.GoToAsync("//main/accountSettings");
             }).GetAwaiter().GetResult();
             Show();
@@ -173,17 +181,20 @@ namespace ChartBuilder.Tests
             Assert.Equal(address, Xamarin.Essentials.Preferences.Get("lastConnectedAddress", ""));
         }
 
-        [Fact(Skip = "Unreliable when run after other tests: the page does not always follow the device within 40 s; cause not found yet")]
+        [Fact]
         public async Task AnOpenedSetlistFollowsTheDevice()
         {
             await ServerJobsTests.SignInNewUserAsync();
-            // a setlist page another test left open would end the sync when it is closed
-            await Run(async () => { await Shell.Current.GoToAsync("//main/setlists"); await Shell.Current.Navigation.PopToRootAsync(false); await Shell.Current.GoToAsync("//main/accountSettings"); });
+            // signing in closed the pages other tests left open, as the app resets every tab when the account changes
+            await Run(() => Shell.Current.GoToAsync("//main/accountSettings"));
             Show();
             var sync = await PlaybackSyncPageAsync();
             AppFixture.OnMainThread(() => { sync.ConnectToPlaybackDeviceCommand.Execute(sync.PlaybackDevices.Single()); return 0; });
             await UntilAsync(() => sync.SyncService.IsConnected, c => c);
 
+            // the sync turns the rehearsal mix player off once it is on; on earlier, the player could still jump to its
+            // first section as the page loads, a jump the page passes on as the user's and so ends the sync
+            AppFixture.OnMainThread(() => FormsApp.ChartCustomizations.IsRehearsalMixPlayerEnabled = false);
             AppFixture.OnMainThread(() => { sync.OpenSetlistCommand.Execute(null); return 0; });
             var page = await UntilAsync(() => Shell.Current.CurrentPage, p => p is SetlistPage);
             var vm = (SetlistViewModel)page.BindingContext;
