@@ -12,10 +12,10 @@ using ChartBuilder.XForms.Pages;
 using ChartBuilder.XForms.Resources;
 using ChartBuilder.XForms.Utility;
 using ChartBuilder.XForms.ViewModels;
-using GalaSoft.MvvmLight.Ioc;
 using Xamarin.Forms;
 using Page = Xamarin.Forms.Page;
 using Xunit;
+using static ChartBuilder.Tests.Steps;
 using Backend = ChartBuilder.Server;
 
 namespace ChartBuilder.Tests
@@ -25,8 +25,6 @@ namespace ChartBuilder.Tests
     public class AccountJobsTests
     {
         public AccountJobsTests() => AppFixture.Reset();
-
-        static T Get<T>() where T : class => SimpleIoc.Default.GetInstance<T>();
 
         /// <summary>Runs the app's queued work, shows the page navigated to and returns it.</summary>
         static Page Show() => AppFixture.OnMainThread(() =>

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Windows.Input;
 using ChartBuilder.Host;
 using ChartBuilder.XForms;
 using Xamarin.Forms;
@@ -116,6 +117,21 @@ namespace ChartBuilder.Tests
         }
 
         public static Page Present() => OnMainThread(() => _presenter.Present());
+    }
+
+    /// <summary>The steps every job's test takes on the running app.</summary>
+    public static class Steps
+    {
+        public static T Get<T>() where T : class => GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.GetInstance<T>();
+
+        public static void Execute(ICommand command, object parameter = null) => AppFixture.OnMainThread(() => { command.Execute(parameter); return 0; });
+
+        public static async Task Until(Func<bool> condition, int seconds = 20)
+        {
+            for (var i = 0; i < seconds * 20 && !AppFixture.OnMainThread(condition); i++)
+                await Task.Delay(50);
+            Assert.True(AppFixture.OnMainThread(condition), AppFixture.Present()?.GetType().Name + " " + Dialogs.Current?.Title + " " + Dialogs.Current?.Message);
+        }
     }
 
     /// <summary>Tests that share the one running app and its signed-in account run one after another.</summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Windows.Input;
 using ChartBuilder.Core.Domain;
 using ChartBuilder.Core.Messages;
 using ChartBuilder.Core.Resources;
@@ -12,10 +11,10 @@ using ChartBuilder.XForms;
 using ChartBuilder.XForms.Messages;
 using ChartBuilder.XForms.Pages;
 using ChartBuilder.XForms.ViewModels;
-using GalaSoft.MvvmLight.Ioc;
 using Xamarin.Forms;
 using Page = Xamarin.Forms.Page;
 using Xunit;
+using static ChartBuilder.Tests.Steps;
 using Backend = ChartBuilder.Server;
 
 namespace ChartBuilder.Tests
@@ -26,23 +25,12 @@ namespace ChartBuilder.Tests
     {
         public BrowseJobsTests() => AppFixture.Reset();
 
-        static T Get<T>() where T : class => SimpleIoc.Default.GetInstance<T>();
-
         // The navigation service drops a navigation asked for within 200 ms of the last one, so each starts after that.
         static async Task<Page> GoAsync(string route, Dictionary<string, string> args = null, bool modal = false)
         {
             await Task.Delay(250);
             await AppFixture.Run(async () => { await FormsApp.Navigation.NavigateToAsync(route, args, modal); return 0; });
             return AppFixture.Present();
-        }
-
-        static void Execute(ICommand command, object parameter = null) => AppFixture.OnMainThread(() => { command.Execute(parameter); return 0; });
-
-        static async Task Until(Func<bool> condition, int seconds = 20)
-        {
-            for (var i = 0; i < seconds * 20 && !AppFixture.OnMainThread(condition); i++)
-                await Task.Delay(50);
-            Assert.True(AppFixture.OnMainThread(condition));
         }
 
         /// <summary>The page the app shows once it has navigated there.</summary>

@@ -14,10 +14,10 @@ using ChartBuilder.XForms.Pages;
 using ChartBuilder.XForms.ViewModels;
 using ChartBuilder.XForms.Utility;
 using ChartBuilder.XForms.Views;
-using GalaSoft.MvvmLight.Ioc;
 using PanCardView;
 using Xamarin.Forms;
 using Xunit;
+using static ChartBuilder.Tests.Steps;
 using Backend = ChartBuilder.Server;
 
 namespace ChartBuilder.Tests
@@ -35,8 +35,6 @@ namespace ChartBuilder.Tests
                 await Shell.Current.Navigation.PopAsync();
             return 0;
         }).GetAwaiter().GetResult();
-
-        static T Get<T>() where T : class => SimpleIoc.Default.GetInstance<T>();
 
         /// <summary>A new user's new setlist of these catalogue songs, saved to the cloud, open on the setlist page.</summary>
         static Task<(SetlistPage Page, SetlistViewModel VM)> OpenSetlistAsync(params string[] titles) => OpenSetlistAsync(true, titles);
@@ -66,13 +64,6 @@ namespace ChartBuilder.Tests
             var height = typeof(SetlistViewModel).GetField("_currentChartContainerHeight", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             await Until(() => (double)height.GetValue(vm) > 0);
             return (page, vm);
-        }
-
-        static async Task Until(Func<bool> condition, int seconds = 20)
-        {
-            for (var i = 0; i < seconds * 20 && !AppFixture.OnMainThread(condition); i++)
-                await Task.Delay(50);
-            Assert.True(AppFixture.OnMainThread(condition));
         }
 
         [Fact]

@@ -17,6 +17,7 @@ using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
 using Xunit;
+using static ChartBuilder.Tests.Steps;
 using Backend = ChartBuilder.Server;
 
 namespace ChartBuilder.Tests
@@ -27,7 +28,6 @@ namespace ChartBuilder.Tests
     {
         public MediaJobsTests() => AppFixture.Reset();
 
-        static T Get<T>() where T : class => SimpleIoc.Default.GetInstance<T>();
         static string _userName;
 
         /// <summary>A paid user and the chart of Amazing Grace, as the chart page loads it.</summary>

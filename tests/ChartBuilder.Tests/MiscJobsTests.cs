@@ -18,6 +18,7 @@ using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Page = Xamarin.Forms.Page;
 using Xunit;
+using static ChartBuilder.Tests.Steps;
 using Backend = ChartBuilder.Server;
 
 namespace ChartBuilder.Tests
@@ -27,8 +28,6 @@ namespace ChartBuilder.Tests
     public class MiscJobsTests : IDisposable
     {
         public MiscJobsTests() => AppFixture.Reset();
-
-        static T Get<T>() where T : class => SimpleIoc.Default.GetInstance<T>();
 
         static Page Show() => AppFixture.OnMainThread(() =>
         {

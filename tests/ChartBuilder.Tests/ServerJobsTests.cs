@@ -6,8 +6,8 @@ using ChartBuilder.Core.Domain;
 using ChartBuilder.Core.Enum;
 using ChartBuilder.Core.Interfaces;
 using ChartBuilder.Core.Services;
-using GalaSoft.MvvmLight.Ioc;
 using Xunit;
+using static ChartBuilder.Tests.Steps;
 using Backend = ChartBuilder.Server;
 
 namespace ChartBuilder.Tests
@@ -17,8 +17,6 @@ namespace ChartBuilder.Tests
     public class ServerJobsTests
     {
         public ServerJobsTests() => AppFixture.Reset();
-
-        static T Get<T>() where T : class => SimpleIoc.Default.GetInstance<T>();
 
         /// <summary>Registers a new user through the app and leaves it signed in; paid is set on the server by this test code only.</summary>
         internal static async Task<string> SignInNewUserAsync(bool paid = false)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Windows.Input;
 using ChartBuilder.Core.Domain;
 using ChartBuilder.Core.Services;
 using ChartBuilder.Host;
@@ -10,10 +9,10 @@ using ChartBuilder.XForms;
 using ChartBuilder.XForms.Pages;
 using ChartBuilder.Core.Resources;
 using ChartBuilder.XForms.ViewModels;
-using GalaSoft.MvvmLight.Ioc;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xunit;
+using static ChartBuilder.Tests.Steps;
 using Page = Xamarin.Forms.Page;
 using Backend = ChartBuilder.Server;
 
@@ -25,22 +24,11 @@ namespace ChartBuilder.Tests
     {
         public SetlistJobsTests() => AppFixture.Reset();
 
-        static T Get<T>() where T : class => SimpleIoc.Default.GetInstance<T>();
-
         // The navigation service drops a navigation asked for within 200 ms of the last one, so each starts after that.
         static async Task GoAsync(string route, Dictionary<string, string> args = null, bool modal = false)
         {
             await Task.Delay(250);
             await AppFixture.Run(async () => { await FormsApp.Navigation.NavigateToAsync(route, args, modal); return 0; });
-        }
-
-        static void Execute(ICommand command, object parameter = null) => AppFixture.OnMainThread(() => { command.Execute(parameter); return 0; });
-
-        static async Task Until(Func<bool> condition, int seconds = 20)
-        {
-            for (var i = 0; i < seconds * 20 && !AppFixture.OnMainThread(condition); i++)
-                await Task.Delay(50);
-            Assert.True(AppFixture.OnMainThread(condition), AppFixture.Present()?.GetType().Name + " " + Dialogs.Current?.Title + " " + Dialogs.Current?.Message);
         }
 
         static async Task<T> PageAsync<T>() where T : MvvmContentPage
@@ -85,6 +73,8 @@ namespace ChartBuilder.Tests
         {
             await GoAsync("///main/setlists");
             var vm = (SetlistsViewModel)(await PageAsync<SetlistsPage>()).ViewModel;
+            // a new page's view model filters nothing before its first load has begun
+            await Until(() => vm.SetlistList != null);
             await AppFixture.Run(async () => { vm.SearchCommand.Execute(""); vm.SelectedTabIndex = 0; vm.RefreshSetlistListCommand.Execute(null); await Task.Delay(1); return 0; });
             return vm;
         }
