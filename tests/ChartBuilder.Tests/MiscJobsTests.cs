@@ -58,13 +58,6 @@ namespace ChartBuilder.Tests
 
         static string Location => AppFixture.OnMainThread(() => Shell.Current.CurrentState.Location.OriginalString);
 
-        /// <summary>Closes the pages pushed on the current tab as the back button does, so the shell disposes each.</summary>
-        static async Task PopPagesAsync()
-        {
-            while (Shell.Current.Navigation.NavigationStack.Count > 1)
-                await Shell.Current.Navigation.PopAsync(false);
-        }
-
         /// <summary>Leaves no device connected, popup, modal or pushed page open for the next test.</summary>
         public void Dispose()
         {
@@ -74,7 +67,9 @@ namespace ChartBuilder.Tests
                 await PopupNavigation.Instance.PopAllAsync();
                 while (Shell.Current.Navigation.ModalStack.Count > 0)
                     await Shell.Current.Navigation.PopModalAsync(false);
-                await PopPagesAsync();
+                // pushed pages are closed as the back button does, so the shell disposes each
+                while (Shell.Current.Navigation.NavigationStack.Count > 1)
+                    await Shell.Current.Navigation.PopAsync(false);
                 await Shell.Current.GoToAsync("//main/accountSettings");
             }).GetAwaiter().GetResult();
             Show();
