@@ -297,8 +297,16 @@ namespace ChartBuilder.Host
                     if (swipeItem is SwipeItem menuItem && menuItem.IsVisible)
                         Add($"swipe: {menuItem.Text}", menuItem.OnInvoked);
                     else if (swipeItem is SwipeItemView itemView && itemView.IsVisible)
-                        Add($"swipe: {Summary(itemView)}", itemView.OnInvoked);
+                        Add($"swipe: {Summary(itemView)}", () => Tap(itemView));
                 }
+        }
+
+        // A tap on a revealed swipe item: as on the phone, its content's tap gestures fire as well as the item.
+        public static void Tap(SwipeItemView itemView)
+        {
+            itemView.OnInvoked();
+            foreach (var gesture in itemView.Content?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList() ?? new List<TapGestureRecognizer>())
+                gesture.SendTapped(itemView.Content);
         }
 
         private void Input(InputView input)

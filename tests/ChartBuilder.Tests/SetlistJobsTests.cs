@@ -247,7 +247,9 @@ namespace ChartBuilder.Tests
             await Until(() => vm.IsEditing);
             Execute(vm.MoveSongDownCommand, AppFixture.OnMainThread(() => vm.SetlistSongs[0]));
             await Until(() => vm.HasLocalChanges);
-            Execute(vm.RemoveSetlistSongCommand, AppFixture.OnMainThread(() => vm.SetlistSongs.Last()));
+            // the swipe item revealed under the last song, tapped on the Host's screen
+            var page = AppFixture.Present();
+            AppFixture.OnMainThread(() => { TextScreen.Tap((SwipeItemView)page.Descendants().OfType<SwipeView>().Single(v => v.BindingContext == vm.SetlistSongs.Last()).RightItems[0]); return 0; });
 
             await Until(() => vm.SetlistSongs.Count == 2);
             var local = await LocalAsync(id);
