@@ -6,6 +6,7 @@ using ChartBuilder.Core.Domain;
 using ChartBuilder.Core.Services;
 using ChartBuilder.Host;
 using ChartBuilder.XForms;
+using ChartBuilder.XForms.Controls;
 using ChartBuilder.XForms.Pages;
 using ChartBuilder.Core.Resources;
 using ChartBuilder.XForms.ViewModels;
@@ -273,14 +274,16 @@ namespace ChartBuilder.Tests
 
             await Task.Delay(250);
             Execute(vm.AddSongsCommand);
-            var builder = (SetlistBuilderViewModel)(await PageAsync<SetlistBuilderPage>()).ViewModel;
+            var page = await PageAsync<SetlistBuilderPage>();
+            var builder = (SetlistBuilderViewModel)page.ViewModel;
             await Until(() => builder.AllSongs?.Any(s => s.Name == "Holy, Holy, Holy") == true);
             Execute(builder.AddSongToSetlistCommand, AppFixture.OnMainThread(() => builder.AllSongs.First(s => s.Name == "Holy, Holy, Holy")));
 
             await Until(() => vm.SetlistSongs.Any(s => s.Title == "Holy, Holy, Holy"), 30);
             Assert.Equal("Holy, Holy, Holy", Assert.Single((await LocalAsync(id)).Songs).Title);
             await Task.Delay(250);
-            Execute(builder.CloseCommand);
+            // the header's close icon
+            AppFixture.OnMainThread(() => { var close = page.Descendants().OfType<CustomSvgImage>().Single(i => i.GestureRecognizers.Any()); ((TapGestureRecognizer)close.GestureRecognizers[0]).SendTapped(close); return 0; });
             await ClosedAsync<SetlistBuilderPage>();
         }
 

@@ -18,8 +18,8 @@ namespace ChartBuilder.XForms.Pages
 
         public SetlistBuilderPage()
         {
-            InitializeComponent();
             ViewModel = GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.GetInstanceWithoutCaching<ISetlistBuilderViewModel>();
+            InitializeComponent();
         }
 
         private void InitializeComponent()
