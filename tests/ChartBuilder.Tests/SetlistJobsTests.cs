@@ -366,7 +366,7 @@ namespace ChartBuilder.Tests
         }
 
         [Fact]
-        public async Task AMemberIsAddedToTheTeamButTheLastAdminStays()
+        public async Task AMemberIsAddedToTheTeamAndRemovedWhenFoundBySearchButTheLastAdminStays()
         {
             var id = await SetlistAsync("None", DateTime.Today.AddDays(2));
             lock (Backend.Store.Current.Lock)
@@ -384,8 +384,12 @@ namespace ChartBuilder.Tests
             await Until(() => OnServer(id).People.Count == 2);
             Execute(team.ToggleSetlistViewerCommand, AppFixture.OnMainThread(() => team.ViewingPeople.Single(p => p.IsAdmin)));
             await ChooseAsync(AppResources.OKText);
-
             Assert.Equal(2, OnServer(id).People.Count);
+
+            Execute(team.SearchCommand, "sing");
+            await Until(() => team.ViewingPeople.Count == 1 && !team.IsBusy);
+            Execute(team.ToggleSetlistViewerCommand, AppFixture.OnMainThread(() => team.ViewingPeople.Single()));
+            await Until(() => OnServer(id).People.Count == 1);
             AppFixture.OnMainThread(() => vm.TabIndex = 0);
         }
 

@@ -237,17 +237,14 @@ namespace ChartBuilder.XForms.ViewModels
 
             if (person.IsViewer)
             {
-                if (!setlistTeam.Contains(person))
+                if (!setlistTeam.Any(x => x.ID == person.ID))
                 {
                     setlistTeam.Add(person);
                 }
             }
             else
             {
-                if (setlistTeam.Contains(person))
-                {
-                    setlistTeam.Remove(person);
-                }
+                setlistTeam.RemoveAll(x => x.ID == person.ID);
             }
 
             var wasSaved = await SaveUpdatedSetlistTeamAsync(setlistTeam);
