@@ -11,6 +11,7 @@ using ChartBuilder.XForms;
 using ChartBuilder.XForms.Messages;
 using ChartBuilder.XForms.Pages;
 using ChartBuilder.XForms.ViewModels;
+using ChartBuilder.XForms.Views;
 using Xamarin.Forms;
 using Page = Xamarin.Forms.Page;
 using Xunit;
@@ -110,9 +111,18 @@ namespace ChartBuilder.Tests
         }
 
         [Fact]
-        public async Task SearchFindsSongsArtistsAndAlbumsAndARetapClearsIt()
+        public async Task SearchFindsSongsArtistsAndAlbumsOrShowsNoneFoundAndARetapClearsIt()
         {
             var vm = await BrowseAsync();
+            var page = (BrowsePage)AppFixture.Present();
+            var all = AppFixture.OnMainThread(() => page.FindByName<ScrollView>("_allView"));
+            var bar = AppFixture.OnMainThread(() => page.Descendants().OfType<SearchBar>().First());
+
+            Execute(vm.SearchCommand, "xyzzy");
+            await Until(() => vm.ShowSearchEmptyState);
+            // the All tab shows the empty state, and no result heading above the discovery lists
+            await Until(() => all.Descendants().OfType<EmptyStateView>().Single().IsVisible
+                && !all.Descendants().OfType<Label>().Any(l => l.Text == AppResources.SongsText && ((VisualElement)l.Parent).IsVisible));
 
             Execute(vm.SearchCommand, "cedar");
             await Until(() => vm.ArtistResults?.Count > 0 && !vm.IsBusy);
@@ -128,6 +138,16 @@ namespace ChartBuilder.Tests
             await Task.Delay(1000);
             Assert.Equal(0, vm.SelectedTabIndex);
             Assert.True(string.IsNullOrEmpty(vm.SearchText));
+
+            // a search typed on a sub-tab is gone too once the tab is tapped again
+            Execute(vm.AllArtistsCommand);
+            var artists = (ArtistBrowseViewModel)vm.ArtistBrowseViewModel;
+            await Until(() => artists.Artists?.Count == 3 && !artists.IsBusy);
+            AppFixture.OnMainThread(() => bar.Text = "folk");
+            await Until(() => artists.Artists?.Count == 1 && !artists.IsBusy);
+            AppFixture.OnMainThread(() => { Core.App.Messenger.Send(new ResetBrowsePageMessage()); return 0; });
+            await Until(() => vm.SelectedTabIndex == 0 && !vm.IsBusy && string.IsNullOrEmpty(bar.Text));
+            Assert.True(string.IsNullOrEmpty(vm.SearchText) && vm.SongsResults?.Any() != true);
         }
     
         [Fact]

@@ -311,7 +311,9 @@ namespace ChartBuilder.XForms.ViewModels
 
 		private void HandleResetBrowsePageMessage(ResetBrowsePageMessage message)
 		{
+			_searchForAllTabsText = null;
 			SearchText = null;
+			RaisePropertyChanged(() => SearchText); // the search bar may still hold text searched on another tab
 			SelectedTabIndex = 0;
 		}
 
