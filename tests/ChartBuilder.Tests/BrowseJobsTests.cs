@@ -196,6 +196,13 @@ namespace ChartBuilder.Tests
             await Until(() => album.Songs?.Count == 4);
             Assert.Equal("Cedar Hill Choir", album.Album.Artist);
             Assert.Contains(album.Songs, s => s.Title == "Rock of Ages");
+
+            // unpaid, its tracks preview as the placeholder a song row shows
+            Execute(album.PreviewSongChartCommand, album.Songs.First(s => s.Title == "Rock of Ages"));
+            var preview = (ChartPreviewViewModel)(await PageAsync<ChartPreviewPage>()).ViewModel;
+            await Until(() => preview.Chart != null && !preview.IsBusy);
+            Assert.True(preview.Chart.IsPlaceholder && preview.Chart.Unlockable);
+            await LeavePreviewAsync();
         }
 
         [Fact]

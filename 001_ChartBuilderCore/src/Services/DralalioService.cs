@@ -344,6 +344,9 @@ namespace ChartBuilder.Core.Services
                             {
                                 albumSong.Status = status;
                             }
+                            // as DtoParsingService.ParseSong does for songs
+                            albumSong.ShowPlaceholder |= !albumSong.HasChartAvailable || albumSong.Status != SongStatus.Released
+                                || _accountProvider.CurrentAccount?.SubscriptionState.HasActiveSubscription() != true;
 
                             if (song.Languages?.Count > 0)
                             {

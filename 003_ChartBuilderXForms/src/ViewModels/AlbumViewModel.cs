@@ -123,7 +123,7 @@ namespace ChartBuilder.XForms.ViewModels
                 chartID: chartLanguageID,
                 version: songLanguageVersion,
                 ChartContentType.DralalioChart,
-                isPlaceholder: !(albumSong.HasChartAvailable && chartLanguageID != 0) || albumSong.Status == SongStatus.RemoteOnly,
+                isPlaceholder: albumSong.ShowPlaceholder || !(albumSong.HasChartAvailable && chartLanguageID != 0) || albumSong.Status == SongStatus.RemoteOnly,
                 placeholderAlbumUrl: Album.ImageURLFull,
                 placeholderSongID: albumSong.SongID,
                 isSongContentBlocked: !albumSong.CanAddToSetlist)
