@@ -307,7 +307,7 @@ namespace ChartBuilder.Server
             var cloud = filter == 2 ? Enumerable.Empty<CloudChart>() : c.User.CloudCharts.Where(x => Catalog.Matches(r.Str("search"), x.Title, x.Artist));
             var items = songs.Concat(cloud.Select(x => (Name: x.Title, Popularity: 0, Added: x.DateCreation, Dto: (object)new
             {
-                contentID = x.ID, chartLanguageID = 0, originalLanguageID = 1, contentType = 18, song = x.Title, artistID = 0, artist = x.Artist, albumID = 0, album = "",
+                contentID = x.ID, chartLanguageID = x.ID, originalLanguageID = 1, contentType = 18, song = x.Title, artistID = 0, artist = x.Artist, albumID = 0, album = "",
                 keyID = _catalog.KeyID(x.Key), key = x.Key, chartAvailable = true, status = 1, placeHolder = false, purchased = false,
                 timeSignature = x.TimeSignature, bpm = x.Bpm, imageUrlThumb = Catalog.Image(c.Base, "cloud", x.ID, 120), imageUrlFull = Catalog.Image(c.Base, "cloud", x.ID, 600), duration = 0
             })));

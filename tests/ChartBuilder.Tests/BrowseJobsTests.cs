@@ -314,9 +314,15 @@ namespace ChartBuilder.Tests
         }
 
         [Fact]
-        public async Task TheLibraryListsTheSongsOfSavedSetlistsButNoneBought()
+        public async Task TheLibraryListsTheSongsOfSavedSetlistsAndCloudUploadsButNoneBought()
         {
             await BrowseAsync();
+            lock (Backend.Store.Current.Lock)
+                Backend.Store.Current.FindUser(_userName).CloudCharts.Add(new Backend.CloudChart
+                {
+                    ID = Backend.Store.Current.NewID(), Title = "Upload", Artist = "Ada", Key = "G", Bpm = 90, TimeSignature = "4/4", DateCreation = DateTime.UtcNow,
+                    Sections = { new[] { "Verse", "[G]Hello" }, new[] { "Chorus", "[C]World" } }
+                });
             var setlists = Get<ISetlistService>();
             var id = (await AppFixture.Run(() => setlists.CreateSetlistAsync("Library run", DateTime.Today, false, false, false, 0, new List<ServiceTime>()))).Payload.ID;
             foreach (var title in new[] { "Shenandoah", "Doxology" })
@@ -329,8 +335,14 @@ namespace ChartBuilder.Tests
             AppFixture.OnMainThread(() => { var tabs = Shell.Current.CurrentItem; tabs.CurrentItem = tabs.Items[1]; return 0; });
             var library = (LibraryViewModel)(await PageAsync<LibraryPage>()).ViewModel;
 
-            await Until(() => library.AllCharts?.Count == 2 && library.PurchasedCharts?.Count == 0 && library.CloudCharts?.Count == 0);
-            Assert.Equal(new[] { "Doxology", "Shenandoah" }, library.AllCharts.Select(s => s.Name).OrderBy(t => t));
+            await Until(() => library.AllCharts?.Count == 3 && library.PurchasedCharts?.Count == 0 && library.CloudCharts?.Count == 1);
+            Assert.Equal(new[] { "Doxology", "Shenandoah", "Upload" }, library.AllCharts.Select(s => s.Name).OrderBy(t => t));
+
+            Execute(library.PreviewChartCommand, library.CloudCharts[0]);
+            var preview = (ChartPreviewViewModel)(await PageAsync<ChartPreviewPage>()).ViewModel;
+            await Until(() => preview.Chart?.Sections.Count == 2 && !preview.IsBusy);
+            Assert.Equal("Upload", preview.Chart.Title);
+            await LeavePreviewAsync();
 
             Execute(library.SearchCommand, "dox");
             await Until(() => library.AllCharts?.Count == 1 && !library.IsBusy);
