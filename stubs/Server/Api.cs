@@ -269,7 +269,7 @@ namespace ChartBuilder.Server
             var songs = _catalog.Songs.Where(s => s.AlbumID == album.ID).Select((s, i) => new
             {
                 songID = s.ID, order = i + 1, title = s.Title, duration = Catalog.Duration(s), languages = _catalog.LanguagesOf(s),
-                originalKeyID = _catalog.KeyID(s.Keys[0]), originalKey = s.Keys[0], bpm = s.Bpm, timeSignature = s.Time, status = 1,
+                originalKeyID = _catalog.KeyID(s.Keys[0]), originalKey = s.Keys[0], bpm = s.Bpm, timeSignature = s.Time, status = s.Status,
                 chartAvailable = s.HasChart, placeHolder = !s.HasChart
             });
             return Program.Ok(new
@@ -299,7 +299,7 @@ namespace ChartBuilder.Server
                 {
                     contentID = s.ID, chartLanguageID = s.ID + Catalog.ChartLanguageOffset, originalLanguageID = 1, contentType = 28, song = s.Title,
                     artistID = album.ArtistID, artist = _catalog.ArtistOf(s).Name, albumID = album.ID, album = album.Title,
-                    keyID = _catalog.KeyID(s.Keys[0]), key = s.Keys[0], chartAvailable = s.HasChart, status = 1, placeHolder = !s.HasChart || !c.Sub.HasContent,
+                    keyID = _catalog.KeyID(s.Keys[0]), key = s.Keys[0], chartAvailable = s.HasChart, status = s.Status, placeHolder = !s.HasChart || !c.Sub.HasContent,
                     purchased = c.User.PurchasedSongIDs.Contains(s.ID), timeSignature = s.Time, bpm = s.Bpm,
                     imageUrlThumb = Catalog.Image(c.Base, "album", album.ID, 120), imageUrlFull = Catalog.Image(c.Base, "album", album.ID, 600), duration = Catalog.Duration(s)
                 });

@@ -68,6 +68,7 @@ namespace ChartBuilder.Server
         public string Added { get; set; }
         public bool Pdf { get; set; }
         public int Version { get; set; }
+        public int Status { get; set; } = 1; // 5: a placeholder, which may lack its key, tempo or time signature
         public List<string> Keys { get; set; }
         public List<SongSection> Sections { get; set; }
         public List<List<string>> Charts { get; set; }
@@ -155,7 +156,7 @@ namespace ChartBuilder.Server
         public DateTime Added(Song song) => Utc(song.Added);
 
         /// <summary>Two bars a section at the song's tempo.</summary>
-        public static double SectionSeconds(Song song) => 2 * BeatsPerBar(song.Time) * 60.0 / (double)song.Bpm;
+        public static double SectionSeconds(Song song) => song.Bpm == 0 ? 0 : 2 * BeatsPerBar(song.Time) * 60.0 / (double)song.Bpm;
         public static double Duration(Song song) => Math.Round(song.Sections.Count * SectionSeconds(song), 1);
 
         public List<SetlistSection> DefaultSections(int contentID, int contentType)
@@ -180,7 +181,7 @@ namespace ChartBuilder.Server
                 originalKeyID = KeyID(song.Keys[0]), originalKey = song.Keys[0],
                 image = Image(baseUrl, "album", album.ID, 120), image2x = Image(baseUrl, "album", album.ID, 240),
                 imageUrlThumb = Image(baseUrl, "album", album.ID, 120), imageUrlFull = Image(baseUrl, "album", album.ID, 600),
-                languages = LanguagesOf(song), chartAvailable = song.HasChart, status = 1, timeID = TimeID(song.Time),
+                languages = LanguagesOf(song), chartAvailable = song.HasChart, status = song.Status, timeID = TimeID(song.Time),
                 timeSignature = song.Time, bpm = song.Bpm, duration = Duration(song), placeHolder = !song.HasChart
             };
         }

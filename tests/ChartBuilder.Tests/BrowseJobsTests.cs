@@ -298,6 +298,33 @@ namespace ChartBuilder.Tests
         }
 
         [Fact]
+        public async Task APlaceholderSongTakesTheValuesTypedForItsMissingTempo()
+        {
+            var vm = await BrowseAsync();
+            var setlists = Get<ISetlistService>();
+            var id = (await AppFixture.Run(() => setlists.CreateSetlistAsync("Placeholder", DateTime.Today, false, false, false, 0, new List<ServiceTime>()))).Payload.ID;
+            Execute(vm.SearchCommand, "shepherd");
+            await Until(() => vm.SongsResults?.Count == 1 && !vm.IsBusy);
+
+            Execute(vm.AddSongCommand, vm.SongsResults[0]);
+            await Until(() => Dialogs.Current?.Title == AppResources.ChartUnavailableText);
+            Dialogs.Choose(1);
+            var picker = (SetlistsViewModel)(await PageAsync<SetlistPickerPage>()).ViewModel;
+            await Until(() => picker.SetlistList?.Any(s => s.ID == id) == true);
+            Execute(picker.SetlistTappedCommand, picker.SetlistList.First(s => s.ID == id));
+            var settings = (PlaceholderSettingsViewModel)(await PageAsync<PlaceholderSettingsPopupPage>()).BindingContext;
+            Assert.True(settings.ShowBpmSelection);
+            AppFixture.OnMainThread(() => settings.Bpm = settings.Bpms.First(b => b.Value == 80));
+            Execute(settings.DoneCommand);
+
+            for (var i = 0; i < 100 && (await AppFixture.Run(() => setlists.GetSetlistAsync(id))).Payload.Songs.Count == 0; i++)
+                await Task.Delay(50);
+            var song = Assert.Single((await AppFixture.Run(() => setlists.GetSetlistAsync(id))).Payload.Songs);
+            Assert.Equal(("The Lord's My Shepherd", 80m), (song.Title, song.Bpm));
+            await ClosedAsync<PlaceholderSettingsPopupPage>();
+        }
+
+        [Fact]
         public async Task ASongWithoutAChartIsRequestedAndAddedOnlyIfTheUserAgrees()
         {
             var vm = await BrowseAsync();
