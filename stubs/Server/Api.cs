@@ -269,7 +269,7 @@ namespace ChartBuilder.Server
             var songs = _catalog.Songs.Where(s => s.AlbumID == album.ID).Select((s, i) => new
             {
                 songID = s.ID, order = i + 1, title = s.Title, duration = Catalog.Duration(s), languages = _catalog.LanguagesOf(s),
-                originalKeyID = _catalog.KeyID(s.Keys[0]), originalKey = s.Keys[0], bpm = s.Bpm, timeSignature = s.Time, status = 1,
+                originalKeyID = _catalog.KeyID(s.Keys[0]), originalKey = s.Keys[0], bpm = s.Bpm, timeSignature = s.Time, status = s.Status,
                 chartAvailable = s.HasChart, placeHolder = !s.HasChart
             });
             return Program.Ok(new
@@ -299,7 +299,7 @@ namespace ChartBuilder.Server
                 {
                     contentID = s.ID, chartLanguageID = s.ID + Catalog.ChartLanguageOffset, originalLanguageID = 1, contentType = 28, song = s.Title,
                     artistID = album.ArtistID, artist = _catalog.ArtistOf(s).Name, albumID = album.ID, album = album.Title,
-                    keyID = _catalog.KeyID(s.Keys[0]), key = s.Keys[0], chartAvailable = s.HasChart, status = 1, placeHolder = !s.HasChart || !c.Sub.HasContent,
+                    keyID = _catalog.KeyID(s.Keys[0]), key = s.Keys[0], chartAvailable = s.HasChart, status = s.Status, placeHolder = !s.HasChart || !c.Sub.HasContent,
                     purchased = c.User.PurchasedSongIDs.Contains(s.ID), timeSignature = s.Time, bpm = s.Bpm,
                     imageUrlThumb = Catalog.Image(c.Base, "album", album.ID, 120), imageUrlFull = Catalog.Image(c.Base, "album", album.ID, 600), duration = Catalog.Duration(s)
                 });
@@ -307,7 +307,7 @@ namespace ChartBuilder.Server
             var cloud = filter == 2 ? Enumerable.Empty<CloudChart>() : c.User.CloudCharts.Where(x => Catalog.Matches(r.Str("search"), x.Title, x.Artist));
             var items = songs.Concat(cloud.Select(x => (Name: x.Title, Popularity: 0, Added: x.DateCreation, Dto: (object)new
             {
-                contentID = x.ID, chartLanguageID = 0, originalLanguageID = 1, contentType = 18, song = x.Title, artistID = 0, artist = x.Artist, albumID = 0, album = "",
+                contentID = x.ID, chartLanguageID = x.ID, originalLanguageID = 1, contentType = 18, song = x.Title, artistID = 0, artist = x.Artist, albumID = 0, album = "",
                 keyID = _catalog.KeyID(x.Key), key = x.Key, chartAvailable = true, status = 1, placeHolder = false, purchased = false,
                 timeSignature = x.TimeSignature, bpm = x.Bpm, imageUrlThumb = Catalog.Image(c.Base, "cloud", x.ID, 120), imageUrlFull = Catalog.Image(c.Base, "cloud", x.ID, 600), duration = 0
             })));

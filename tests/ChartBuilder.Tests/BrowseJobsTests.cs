@@ -11,6 +11,7 @@ using ChartBuilder.XForms;
 using ChartBuilder.XForms.Messages;
 using ChartBuilder.XForms.Pages;
 using ChartBuilder.XForms.ViewModels;
+using ChartBuilder.XForms.Views;
 using Xamarin.Forms;
 using Page = Xamarin.Forms.Page;
 using Xunit;
@@ -110,9 +111,18 @@ namespace ChartBuilder.Tests
         }
 
         [Fact]
-        public async Task SearchFindsSongsArtistsAndAlbumsAndARetapClearsIt()
+        public async Task SearchFindsSongsArtistsAndAlbumsOrShowsNoneFoundAndARetapClearsIt()
         {
             var vm = await BrowseAsync();
+            var page = (BrowsePage)AppFixture.Present();
+            var all = AppFixture.OnMainThread(() => page.FindByName<ScrollView>("_allView"));
+            var bar = AppFixture.OnMainThread(() => page.Descendants().OfType<SearchBar>().First());
+
+            Execute(vm.SearchCommand, "xyzzy");
+            await Until(() => vm.ShowSearchEmptyState);
+            // the All tab shows the empty state, and no result heading above the discovery lists
+            await Until(() => all.Descendants().OfType<EmptyStateView>().Single().IsVisible
+                && !all.Descendants().OfType<Label>().Any(l => l.Text == AppResources.SongsText && ((VisualElement)l.Parent).IsVisible));
 
             Execute(vm.SearchCommand, "cedar");
             await Until(() => vm.ArtistResults?.Count > 0 && !vm.IsBusy);
@@ -128,6 +138,16 @@ namespace ChartBuilder.Tests
             await Task.Delay(1000);
             Assert.Equal(0, vm.SelectedTabIndex);
             Assert.True(string.IsNullOrEmpty(vm.SearchText));
+
+            // a search typed on a sub-tab is gone too once the tab is tapped again
+            Execute(vm.AllArtistsCommand);
+            var artists = (ArtistBrowseViewModel)vm.ArtistBrowseViewModel;
+            await Until(() => artists.Artists?.Count == 3 && !artists.IsBusy);
+            AppFixture.OnMainThread(() => bar.Text = "folk");
+            await Until(() => artists.Artists?.Count == 1 && !artists.IsBusy);
+            AppFixture.OnMainThread(() => { Core.App.Messenger.Send(new ResetBrowsePageMessage()); return 0; });
+            await Until(() => vm.SelectedTabIndex == 0 && !vm.IsBusy && string.IsNullOrEmpty(bar.Text));
+            Assert.True(string.IsNullOrEmpty(vm.SearchText) && vm.SongsResults?.Any() != true);
         }
     
         [Fact]
@@ -176,6 +196,13 @@ namespace ChartBuilder.Tests
             await Until(() => album.Songs?.Count == 4);
             Assert.Equal("Cedar Hill Choir", album.Album.Artist);
             Assert.Contains(album.Songs, s => s.Title == "Rock of Ages");
+
+            // unpaid, its tracks preview as the placeholder a song row shows
+            Execute(album.PreviewSongChartCommand, album.Songs.First(s => s.Title == "Rock of Ages"));
+            var preview = (ChartPreviewViewModel)(await PageAsync<ChartPreviewPage>()).ViewModel;
+            await Until(() => preview.Chart != null && !preview.IsBusy);
+            Assert.True(preview.Chart.IsPlaceholder && preview.Chart.Unlockable);
+            await LeavePreviewAsync();
         }
 
         [Fact]
@@ -271,6 +298,33 @@ namespace ChartBuilder.Tests
         }
 
         [Fact]
+        public async Task APlaceholderSongTakesTheValuesTypedForItsMissingTempo()
+        {
+            var vm = await BrowseAsync();
+            var setlists = Get<ISetlistService>();
+            var id = (await AppFixture.Run(() => setlists.CreateSetlistAsync("Placeholder", DateTime.Today, false, false, false, 0, new List<ServiceTime>()))).Payload.ID;
+            Execute(vm.SearchCommand, "shepherd");
+            await Until(() => vm.SongsResults?.Count == 1 && !vm.IsBusy);
+
+            Execute(vm.AddSongCommand, vm.SongsResults[0]);
+            await Until(() => Dialogs.Current?.Title == AppResources.ChartUnavailableText);
+            Dialogs.Choose(1);
+            var picker = (SetlistsViewModel)(await PageAsync<SetlistPickerPage>()).ViewModel;
+            await Until(() => picker.SetlistList?.Any(s => s.ID == id) == true);
+            Execute(picker.SetlistTappedCommand, picker.SetlistList.First(s => s.ID == id));
+            var settings = (PlaceholderSettingsViewModel)(await PageAsync<PlaceholderSettingsPopupPage>()).BindingContext;
+            Assert.True(settings.ShowBpmSelection);
+            AppFixture.OnMainThread(() => settings.Bpm = settings.Bpms.First(b => b.Value == 80));
+            Execute(settings.DoneCommand);
+
+            for (var i = 0; i < 100 && (await AppFixture.Run(() => setlists.GetSetlistAsync(id))).Payload.Songs.Count == 0; i++)
+                await Task.Delay(50);
+            var song = Assert.Single((await AppFixture.Run(() => setlists.GetSetlistAsync(id))).Payload.Songs);
+            Assert.Equal(("The Lord's My Shepherd", 80m), (song.Title, song.Bpm));
+            await ClosedAsync<PlaceholderSettingsPopupPage>();
+        }
+
+        [Fact]
         public async Task ASongWithoutAChartIsRequestedAndAddedOnlyIfTheUserAgrees()
         {
             var vm = await BrowseAsync();
@@ -287,9 +341,15 @@ namespace ChartBuilder.Tests
         }
 
         [Fact]
-        public async Task TheLibraryListsTheSongsOfSavedSetlistsButNoneBought()
+        public async Task TheLibraryListsTheSongsOfSavedSetlistsAndCloudUploadsButNoneBought()
         {
             await BrowseAsync();
+            lock (Backend.Store.Current.Lock)
+                Backend.Store.Current.FindUser(_userName).CloudCharts.Add(new Backend.CloudChart
+                {
+                    ID = Backend.Store.Current.NewID(), Title = "Upload", Artist = "Ada", Key = "G", Bpm = 90, TimeSignature = "4/4", DateCreation = DateTime.UtcNow,
+                    Sections = { new[] { "Verse", "[G]Hello" }, new[] { "Chorus", "[C]World" } }
+                });
             var setlists = Get<ISetlistService>();
             var id = (await AppFixture.Run(() => setlists.CreateSetlistAsync("Library run", DateTime.Today, false, false, false, 0, new List<ServiceTime>()))).Payload.ID;
             foreach (var title in new[] { "Shenandoah", "Doxology" })
@@ -302,8 +362,14 @@ namespace ChartBuilder.Tests
             AppFixture.OnMainThread(() => { var tabs = Shell.Current.CurrentItem; tabs.CurrentItem = tabs.Items[1]; return 0; });
             var library = (LibraryViewModel)(await PageAsync<LibraryPage>()).ViewModel;
 
-            await Until(() => library.AllCharts?.Count == 2 && library.PurchasedCharts?.Count == 0 && library.CloudCharts?.Count == 0);
-            Assert.Equal(new[] { "Doxology", "Shenandoah" }, library.AllCharts.Select(s => s.Name).OrderBy(t => t));
+            await Until(() => library.AllCharts?.Count == 3 && library.PurchasedCharts?.Count == 0 && library.CloudCharts?.Count == 1);
+            Assert.Equal(new[] { "Doxology", "Shenandoah", "Upload" }, library.AllCharts.Select(s => s.Name).OrderBy(t => t));
+
+            Execute(library.PreviewChartCommand, library.CloudCharts[0]);
+            var preview = (ChartPreviewViewModel)(await PageAsync<ChartPreviewPage>()).ViewModel;
+            await Until(() => preview.Chart?.Sections.Count == 2 && !preview.IsBusy);
+            Assert.Equal("Upload", preview.Chart.Title);
+            await LeavePreviewAsync();
 
             Execute(library.SearchCommand, "dox");
             await Until(() => library.AllCharts?.Count == 1 && !library.IsBusy);
