@@ -786,12 +786,12 @@ namespace ChartBuilder.Server
 
         bool IsDemoSong(int demoSetlistSongID) => demoSetlistSongID > 0 && _store.DemoSetlist().Songs.Any(s => s.ID == demoSetlistSongID);
 
-        /// <summary>The preview window of an unpaid account: the song's second section, or its first.</summary>
+        /// <summary>The preview window of an unpaid account in whole seconds, as the client reads it: inside the song's second section (or its first), so no neighbouring section falls in it.</summary>
         public static (int Start, int End) PreviewWindow(Song song)
         {
-            var length = (int)(Catalog.SectionSeconds(song) * 1000);
+            var length = Catalog.SectionSeconds(song);
             var start = song.Sections.Count > 1 ? length : 0;
-            return (start, start + length);
+            return ((int)start + (start > 0 ? 1 : 0), (int)Math.Ceiling(start + length) - 1);
         }
 
         JsonObject Player(Call c)

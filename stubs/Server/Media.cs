@@ -47,7 +47,7 @@ namespace ChartBuilder.Server
 
         /// <summary>
         /// The reference track has every part alike; "up" puts one part over the others, "minus" leaves it out.
-        /// A preview is silent outside its window (milliseconds), so section times still line up.
+        /// A preview is cut to its window (whole seconds): the client plays it from the window's start.
         /// </summary>
         public static byte[] Mix(Song song, int keyIndex, IEnumerable<Part> parts, int partID, string mixType, IList<int> sectionOrder, int previewStart = 0, int previewEnd = 0)
         {
@@ -61,11 +61,7 @@ namespace ChartBuilder.Server
                     sum[i] += samples[i] * gain;
             }
             if (previewEnd > previewStart)
-            {
-                for (var i = 0; i < sum.Length; i++)
-                    if (i * 1000L / SampleRate < previewStart || i * 1000L / SampleRate > previewEnd)
-                        sum[i] = 0;
-            }
+                sum = sum.Skip(previewStart * SampleRate).Take((previewEnd - previewStart) * SampleRate).ToArray();
             return Wav(sum);
         }
 

@@ -142,7 +142,12 @@ namespace ChartBuilder.Tests
 
             Assert.True(details.IsSuccess, details.Message);
             Assert.True(details.Payload.IsPreview);
-            Assert.NotEmpty(details.Payload.Stems);
+            // the window in seconds, as RehearsalMixViewModel reads it, and the file cut to it
+            var stem = details.Payload.Stems.First();
+            Assert.InRange(stem.PreviewEnd, stem.PreviewStart + 1, details.Payload.SecondDuration);
+            var (path, sampleRate) = await AppFixture.Run(() => Get<IRehearsalMixService>().GetStemFilePathAsync(stem.StemID, stem.KeyID, stem.RehearsalMixKeyID,
+                "up", 1, 0, 0, false, default, true, null));
+            Assert.Equal((stem.PreviewEnd - stem.PreviewStart) * sampleRate * 2, new System.IO.FileInfo(path).Length);
         }
     }
 }
