@@ -146,12 +146,23 @@ namespace ChartBuilder.Tests
         [Fact]
         public async Task TheRehearsalMixPlaysThePartAndMixChosen()
         {
-            var chart = await OpenChartAsync();
+            var first = await OpenChartAsync();
+            var well = (await AppFixture.Run(() => Get<IDralalioService>().SearchAsync("well"))).Payload.Songs.First(s => s.Name == "It Is Well with My Soul");
+            var chart = (await AppFixture.Run(() => Get<IChartService>().GetChartAsync(well.Languages.First().ChartLanguageID, songID: well.ID))).Payload;
             var enabled = FormsApp.ChartCustomizations.IsRehearsalMixPlayerEnabled;
             FormsApp.ChartCustomizations.IsRehearsalMixPlayerEnabled = true;
             var vm = (RehearsalMixViewModel)SimpleIoc.Default.GetInstanceWithoutCaching<IRehearsalMixViewModel>();
-            AppFixture.OnMainThread(() => { ChartBuilder.Core.App.Messenger.Send(new UpdateRehearsalMixMessage(chart, 0, 0, 20, chart.OriginalKeyID, 0, true, true)); return 0; });
+            var firstShown = false;
+            vm.PropertyChanged += (s, e) => firstShown |= e.PropertyName == nameof(vm.Title) && vm.Title == first.Title;
+            // as a setlist moved on from its first song: that song's update is still under way when the second's comes
+            AppFixture.OnMainThread(() =>
+            {
+                foreach (var song in new[] { first, chart })
+                    ChartBuilder.Core.App.Messenger.Send(new UpdateRehearsalMixMessage(song, 0, 0, 20, song.OriginalKeyID, 0, true, true));
+                return 0;
+            });
             await Until(() => !vm.IsBusy);
+            Assert.False(firstShown);
             var rhythm = vm.PartCategories.First(c => c.Title == "Rhythm");
 
             AppFixture.OnMainThread(() => { vm.PartCategorySelectedCommand.Execute(rhythm); return 0; });
@@ -165,7 +176,8 @@ namespace ChartBuilder.Tests
             AppFixture.OnMainThread(() => { vm.PlayPauseCommand.Execute(null); return 0; });
             await Until(() => !vm.IsPlaying);
 
-            Assert.Contains(Directory.EnumerateFiles(Path.Combine(AppFixture.DataFolder, "Cache", "RehearsalMix")), f => f.EndsWith("-minus"));
+            // the second song's stem (the stand-in's stem IDs are song * 100 + part and key)
+            Assert.Contains(Directory.EnumerateFiles(Path.Combine(AppFixture.DataFolder, "Cache", "RehearsalMix")), f => f.EndsWith("-minus") && int.Parse(Path.GetFileName(f).Split('-')[0]) / 100 == chart.SongID);
             vm.Dispose();
             FormsApp.ChartCustomizations.IsRehearsalMixPlayerEnabled = enabled;
         }

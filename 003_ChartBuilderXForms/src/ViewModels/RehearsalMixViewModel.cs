@@ -1308,7 +1308,7 @@ namespace ChartBuilder.XForms.ViewModels
                     _setlistSongID = message.SetlistSongID;
                     _demoSetlistSongID = message.DemoSetlistSongID;
                     _isFileLoaded = false;
-                    var audioSongID = _savedUpdateRehearsalMixMessage.SongID;
+                    var audioSongID = message.SongID;
                     var songDetailsResult = await _rehearsalMixService.GetSongDetailsAsync(message.SongID, message.SetlistSongID, message.DemoSetlistSongID);
 
                     // handle network call returning after we've switched songs
