@@ -123,12 +123,29 @@ namespace ChartBuilder.Tests
             var vm = (SubscriptionsViewModel)(await GoAsync("subscriptions")).BindingContext;
             await UntilAsync(() => vm.InactiveSubscriptions.Count, n => n > 0);
             Assert.Empty(vm.ActiveSubscriptions);
+            Assert.All(vm.InactiveSubscriptions, s => Assert.False(string.IsNullOrEmpty(s.Name)));
 
             AppFixture.OnMainThread(() => { vm.RestorePurchasesCommand.Execute(null); return 0; });
             // restoring tells what the store holds (nothing, the billing stand-in answers unpaid); the dialog is answered
             Assert.NotNull(await UntilAsync(() => Dialogs.Current, d => d != null));
             Dialogs.Choose(1);
             Assert.Empty(vm.ActiveSubscriptions);
+        }
+
+        [Fact]
+        public async Task APaidAccountsPlanShowsAsActiveWithItsManageLink()
+        {
+            await ServerJobsTests.SignInNewUserAsync(paid: true);
+            var vm = (SubscriptionsViewModel)(await GoAsync("subscriptions")).BindingContext;
+            var plan = await UntilAsync(() => vm.ActiveSubscriptions.FirstOrDefault(), p => p != null);
+            Assert.Equal(ChartBuilder.Core.Resources.AppResources.BillingIndividualProductName, plan.Name);
+
+            var console = Console.Out;
+            var printed = new System.IO.StringWriter();
+            Console.SetOut(printed);
+            try { AppFixture.OnMainThread(() => { vm.SubscriptionActionCommand.Execute(plan); HostPlatform.Loop.Settle(); return 0; }); }
+            finally { Console.SetOut(console); }
+            Assert.Contains("/premium/subscriptions/", printed.ToString());
         }
 
         // Playback sync: the stand-in server is also the playback device

@@ -12,12 +12,6 @@ namespace ChartBuilder.Core.Enum
         RehearsalMix=5,
         Cloud=6,
         ChurchStreamingLicense=7,
-        ChartBuilderOrganizationSubscription=8,
-        SubscriptionPro=9,
-        SubscriptionPlus=10,
-        SubscriptionPro_Abroad=11,
-        SubscriptionPlus_Abroad=12,
-        SubscriptionPro_Content=13,
-        SubscriptionPro_Ongoing=14
+        ChartBuilderOrganizationSubscription=8
     }
 }

@@ -53,16 +53,16 @@ namespace ChartBuilder.XForms.ViewModels
 
             _possibleSubscriptionTypes = new List<Core.Enum.ChartBuilderSubscriptionType>
             {
-                Core.Enum.ChartBuilderSubscriptionType.SubscriptionPro,
-                Core.Enum.ChartBuilderSubscriptionType.SubscriptionPlus,
-                Core.Enum.ChartBuilderSubscriptionType.SubscriptionPro_Abroad,
-                Core.Enum.ChartBuilderSubscriptionType.SubscriptionPlus_Abroad,
-                Core.Enum.ChartBuilderSubscriptionType.SubscriptionPro_Content,
+                Core.Enum.ChartBuilderSubscriptionType.ChartPro,
+                Core.Enum.ChartBuilderSubscriptionType.ChartBuilderApp,
+                Core.Enum.ChartBuilderSubscriptionType.Individual,
+                Core.Enum.ChartBuilderSubscriptionType.RehearsalMix,
+                Core.Enum.ChartBuilderSubscriptionType.DralalioContent,
             };
 
             if (AccountProvider.CurrentAccount.SiteID == 1 || AccountProvider.CurrentAccount.SiteID == 3)
             {
-                _possibleSubscriptionTypes.Add(Core.Enum.ChartBuilderSubscriptionType.SubscriptionPro_Ongoing);
+                _possibleSubscriptionTypes.Add(Core.Enum.ChartBuilderSubscriptionType.ChurchStreamingLicense);
             }
         }
         #endregion
@@ -189,8 +189,8 @@ namespace ChartBuilder.XForms.ViewModels
                 ChartbuilderSubscriptionProduct subscriptionProduct = _chartBuilderBillingProductInfoProvider.GetSubscriptionProduct(subscriptionType, billingInfo);
                 //Content and ongoing subscriptions are not currently supported on iOS
                 if (Device.IsiOS && 
-                    (subscriptionProduct.SubscriptionType == Core.Enum.ChartBuilderSubscriptionType.SubscriptionPro_Content || 
-                    subscriptionProduct.SubscriptionType == Core.Enum.ChartBuilderSubscriptionType.SubscriptionPro_Ongoing))
+                    (subscriptionProduct.SubscriptionType == Core.Enum.ChartBuilderSubscriptionType.DralalioContent || 
+                    subscriptionProduct.SubscriptionType == Core.Enum.ChartBuilderSubscriptionType.ChurchStreamingLicense))
                     continue;
 
                 if (AccountProvider.CurrentAccount != null)
