@@ -178,7 +178,7 @@ namespace ChartBuilder.Tests
         [Fact]
         public async Task AnOpenedSetlistFollowsTheDevice()
         {
-            await ServerJobsTests.SignInNewUserAsync();
+            await ServerJobsTests.SignInNewUserAsync(paid: true);
             // signing in closed the pages other tests left open, as the app resets every tab when the account changes
             await Run(() => Shell.Current.GoToAsync("//main/accountSettings"));
             Show();
@@ -195,10 +195,26 @@ namespace ChartBuilder.Tests
             Assert.True(await UntilAsync(() => sync.SyncService.IsActive, active => active));
 
             // the device moves on a section every 4 s and to the next song after the song's sections
-            var followed = await UntilAsync(() => (Device: sync.SyncService.PlaybackSetlistSongID, Shown: vm.Setlist?.Songs[vm.CurrentChartIndex].ID ?? 0),
-                s => s.Device != vm.Setlist?.Songs[0].ID && s.Shown == s.Device, 40);
-            Assert.Equal(followed.Device, followed.Shown);
-            Assert.NotEqual(vm.Setlist.Songs[0].ID, followed.Shown);
+            async Task FollowsTheDeviceAsync()
+            {
+                var followed = await UntilAsync(() => (Active: sync.SyncService.IsActive, Device: sync.SyncService.PlaybackSetlistSongID, Shown: vm.Setlist?.Songs.ElementAtOrDefault(vm.CurrentChartIndex)?.ID ?? 0),
+                    s => s.Active && s.Device != vm.Setlist?.Songs[0].ID && s.Shown == s.Device, 40);
+                Assert.True(followed.Active);
+                Assert.Equal(followed.Device, followed.Shown);
+                Assert.NotEqual(vm.Setlist.Songs[0].ID, followed.Shown);
+            }
+            await FollowsTheDeviceAsync();
+
+            // the device moves to another saved setlist: the app opens it and stays in sync
+            var setlists = Get<ISetlistService>();
+            var second = (await AppFixture.Run(() => setlists.CreateSetlistAsync("Second set", DateTime.Today, false, false, false, 0, new System.Collections.Generic.List<ServiceTime>()))).Payload.ID;
+            foreach (var contentID in new[] { 3, 6 })
+                await AppFixture.Run(() => setlists.AddSetlistSongAsync(second, new SetlistSong { Title = "Hymn", ContentID = contentID, ContentType = ChartContentType.DralalioChart, KeyID = 6, OriginalKeyID = 6 }));
+            await AppFixture.Run(() => setlists.UploadModifiedSetlistAsync(second, "Two hymns", true));
+            lock (Backend.Store.Current.Lock)
+                Backend.Store.Current.Data.DeviceSetlistID = second;
+            await UntilAsync(() => vm.Setlist?.ID, id => id == second, 30);
+            await FollowsTheDeviceAsync();
         }
 
         // External controllers: the platform sends each key press as a NavigationDeviceActionMessage

@@ -1198,7 +1198,7 @@ namespace ChartBuilder.XForms.ViewModels
 
         private async void HandleRehearsalMixPlayerToggleUpdatedMessage(RehearsalMixPlayerToggleUpdatedMessage message)
         {
-            _isEnabled = message.IsEnabled;
+            _isEnabled = FormsApp.ChartCustomizations.IsRehearsalMixPlayerEnabled;
 
             if (_isEnabled)
             {
