@@ -44,7 +44,8 @@ namespace ChartBuilder.Host
 
         public ApplicationTheme GetOperatingSystemTheme() => ApplicationTheme.Light;
 
-        public string GetResourceFolderPath() => new Uri(FileSystem.AppDataDirectory + Path.DirectorySeparatorChar).AbsoluteUri;
+        // The Android head's assets (004_ChartBuilderXFormsDroid/Assets, file:///android_asset/ there), copied beside the program.
+        public string GetResourceFolderPath() => new Uri(Path.Combine(AppContext.BaseDirectory, "Assets") + Path.DirectorySeparatorChar).AbsoluteUri;
     }
 
     public class FriendlyDeviceModelNameService : IFriendlyDeviceModelNameService

@@ -267,6 +267,10 @@ namespace ChartBuilder.Host
                 case ItemsView items:
                     Items(items);
                     return;
+                case WebView web:
+                    foreach (var (text, link) in HostWebView.Read(web))
+                        Add(link == null ? text : $"link: {text}", link == null ? null : () => HostWebView.Open(web, link));
+                    return;
             }
             if (element is RefreshView refresh && refresh.IsEnabled)
                 Add(refresh.IsRefreshing ? "(refreshing)" : "(pull to refresh)", () => refresh.IsRefreshing = true);

@@ -56,6 +56,8 @@ namespace ChartBuilder.Tests
 
         static Page Top => Shell.Current.Navigation.ModalStack.LastOrDefault() ?? Shell.Current.CurrentPage;
 
+        static Page Popup => PopupNavigation.Instance.PopupStack.LastOrDefault();
+
         static string Location => AppFixture.OnMainThread(() => Shell.Current.CurrentState.Location.OriginalString);
 
         /// <summary>Leaves no device connected, popup, modal or pushed page open for the next test.</summary>
@@ -280,18 +282,54 @@ namespace ChartBuilder.Tests
 
         // Demo mode and deep links: links reach the app as Android hands them on, through SendOnAppLinkRequestReceived
 
+        /// <summary>Taps a link of the page a popup's web view shows, as on the screen.</summary>
+        static void TapLink(Page popup, string link) => AppFixture.OnMainThread(() =>
+        {
+            var web = popup.FindByName<WebView>("_webView");
+            HostWebView.Open(web, HostWebView.Read(web).Single(l => l.Link == "chartbuilder://" + link).Link);
+            return 0;
+        });
+
+        /// <summary>Logs in on the login page as a user does.</summary>
+        static async Task LogInAsync(string userName)
+        {
+            var vm = (LoginViewModel)(await UntilAsync(AppFixture.Present, p => p is LoginPage)).BindingContext;
+            Show();
+            vm.Username = userName;
+            vm.Password = "secret1";
+            Execute(vm.LoginCommand);
+        }
+
         [Fact]
-        public async Task DemoModeShowsTheAdThenItsLinkOpensTheDemoSetlist()
+        public async Task DemoModeShowsItsPageWhoseLinkOpensTheDemoSetlist()
         {
             await ServerJobsTests.SignInNewUserAsync();
             await AccountMenuAsync(AccountMenuOption.DemoMode);
-            await UntilAsync(() => Top, p => p is AdsPage);
+            var popup = await UntilAsync(() => Popup, p => p is AdsPage);
+            Show(); // the demo setlist is fetched while the page shows
 
-            AppFixture.OnMainThread(() => { AppFixture.App.SendOnAppLinkRequestReceived(new Uri("chartbuilder://load-demo-setlist/")); return 0; });
+            TapLink(popup, "load-demo-setlist/");
 
             var page = await UntilAsync(() => Top, p => p is SetlistOverviewPage);
             Assert.True(await UntilAsync(() => ((SetlistOverviewViewModel)page.BindingContext).IsDemoSetlist, d => d));
             Assert.Empty(PopupNavigation.Instance.PopupStack);
+        }
+
+        [Fact]
+        public async Task AFirstLogInShowsWhatsNewWhichItsLinkCloses()
+        {
+            var userName = await ServerJobsTests.SignInNewUserAsync();
+            // as on a device that hasn't shown what's new yet
+            await Run(() => Get<IUserNotificationFlagService>().SetFlagForNotificationAsync(UserNotification.WhatsNew, false, TimeSpan.FromDays(-1), NotificationContext.Application));
+            await Run(() => Get<IAuthenticationService>().LogOutAsync());
+            await GoAsync("///login");
+
+            await LogInAsync(userName);
+            var popup = await UntilAsync(() => Popup, p => p is AdsPage);
+            Assert.Contains(AppFixture.OnMainThread(() => HostWebView.Read(popup.FindByName<WebView>("_webView"))), l => l.Text == "What's New");
+            TapLink(popup, "close-ads-window/");
+
+            Assert.Null(await UntilAsync(() => Popup, p => p == null));
         }
 
         [Fact]
