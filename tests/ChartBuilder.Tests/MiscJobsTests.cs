@@ -333,6 +333,18 @@ namespace ChartBuilder.Tests
         }
 
         [Fact]
+        public async Task ALinkToAMissingSetlistSaysSoAndGoesBack()
+        {
+            await ServerJobsTests.SignInNewUserAsync();
+
+            AppFixture.OnMainThread(() => { AppFixture.App.SendOnAppLinkRequestReceived(new Uri("chartbuilder://setlist?setlistid=999&version=1")); return 0; });
+
+            Assert.Equal(ChartBuilder.Core.Resources.AppResources.SetlistNotFoundText, (await UntilAsync(() => Dialogs.Current, d => d != null)).Title);
+            Dialogs.Choose(1);
+            Assert.IsNotType<SetlistOverviewPage>(await UntilAsync(() => Top, p => !(p is SetlistOverviewPage)));
+        }
+
+        [Fact]
         public async Task ASetlistLinkOpensThatSetlist()
         {
             await ServerJobsTests.SignInNewUserAsync();

@@ -846,7 +846,7 @@ namespace ChartBuilder.XForms.ViewModels
 
 		async Task HandleSetlistNotFoundMessageAsync(SetlistNotFoundMessage message)
 		{
-			if (Setlist.ID == message.SetlistID)
+			if (Setlist?.ID == message.SetlistID)
 			{
 				await App.UserNotifier.ShowOptionsDialogAsync(
 					AppResources.SetlistDeletedText, 
