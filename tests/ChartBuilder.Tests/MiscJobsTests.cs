@@ -345,6 +345,21 @@ namespace ChartBuilder.Tests
         }
 
         [Fact]
+        public async Task ASetlistLinkOpenedLoggedOutOpensThatSetlistAfterLogIn()
+        {
+            var userName = await ServerJobsTests.SignInNewUserAsync();
+            var created = await AppFixture.Run(() => Get<ISetlistService>().CreateSetlistAsync("Linked later", DateTime.Today, false, false, false, 0, new System.Collections.Generic.List<ServiceTime>()));
+            await Run(() => Get<IAuthenticationService>().LogOutAsync());
+
+            AppFixture.OnMainThread(() => { AppFixture.App.SendOnAppLinkRequestReceived(new Uri($"chartbuilder://setlist?setlistid={created.Payload.ID}&version={created.Payload.Version}")); return 0; });
+            GC.Collect(); // as the runtime may while the user types
+            await LogInAsync(userName);
+
+            var page = await UntilAsync(() => { AppFixture.Present(); return Shell.Current.CurrentPage; }, p => p is SetlistOverviewPage);
+            Assert.Equal(created.Payload.ID, (await UntilAsync(() => ((SetlistOverviewViewModel)page.BindingContext).Setlist, s => s != null)).ID);
+        }
+
+        [Fact]
         public async Task ASetlistLinkOpensThatSetlist()
         {
             await ServerJobsTests.SignInNewUserAsync();

@@ -116,7 +116,7 @@ namespace ChartBuilder.XForms.Services
                             App.Messenger.Unregister<LoggedInMessage>(this);
                             App.Logger(nameof(DeepLinkingService), nameof(RouteToSetlistAsync)).Trace($"Navigating to setlist from deep link now that user is authenticated");
                             NavigateToSetlist(setlistID, version);
-                        });
+                        }, keepTargetAlive: true);
                         await ShowLoginAsync();
                     }
                 }

@@ -152,9 +152,9 @@ namespace ChartBuilder.XForms.ViewModels
                 var result = await _authenticationService.AuthenticateAsync(Username, Password);
                 if (result.IsAuthenticated)
                 {
-                    MessengerInstance.Send<LoggedInMessage>(new LoggedInMessage());
                     _autofillManager.Commit();
                     await FormsApp.Navigation.NavigateToAsync("///main");
+                    MessengerInstance.Send<LoggedInMessage>(new LoggedInMessage());
                     ResetState();
                 }
                 else if (result.Type == Core.Enum.AuthenticationResultType.OrganizationSelectionRequired)
