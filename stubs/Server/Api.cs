@@ -190,7 +190,7 @@ namespace ChartBuilder.Server
                 rehearsalMixLicenseID = s.RehearsalMixLicenseID, rehearsalMixDateExpiration = s.RehearsalMixDateExpiration,
                 hasCloud = s.HasCloud, chartPro = false, cloudDateExpiration = s.CloudDateExpiration, individual = c.Org?.Individual ?? true,
                 cloudType = s.CloudType, isAdmin = roleID == 1, roleID, countryID = 1, restricted = false, ownerUserID = c.Org?.OwnerUserID ?? 0,
-                @internal = false, churchStreamingLicense = false, churchStreamingLicenseDateExpiration = DateTime.MinValue
+                @internal = c.User.Internal, churchStreamingLicense = false, churchStreamingLicenseDateExpiration = DateTime.MinValue
             }).AsObject();
         }
 

@@ -44,6 +44,8 @@ namespace ChartBuilder.Server
         public Subscription Subscription { get; set; } = new Subscription();
         public List<int> PurchasedSongIDs { get; set; } = new List<int>();
         public List<CloudChart> CloudCharts { get; set; } = new List<CloudChart>();
+        // An internal (staff) account sees the developer tools; set in the state file by hand, never by the server.
+        public bool Internal { get; set; }
         public string Name => $"{FirstName} {LastName}".Trim();
     }
 

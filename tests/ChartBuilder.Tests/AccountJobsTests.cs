@@ -272,12 +272,17 @@ namespace ChartBuilder.Tests
         [Fact]
         public async Task DeveloperToolsAreOfferedToInternalUsersOnly()
         {
-            await ServerJobsTests.SignInNewUserAsync();
+            var userName = await ServerJobsTests.SignInNewUserAsync();
             var vm = await AccountTabAsync();
 
             Assert.False(Get<IAccountProvider>().CurrentAccount.IsInternalUser);
             Assert.DoesNotContain(vm.MenuItems, m => m.Option == AccountMenuOption.DeveloperTools);
-            var tools = (DeveloperToolsViewModel)AppFixture.OnMainThread(() => new DeveloperToolsPage()).BindingContext;
+
+            // marked internal in the server's state, as by hand; the Account tab refreshes the account as it appears
+            lock (Backend.Store.Current.Lock)
+                Backend.Store.Current.FindUser(userName).Internal = true;
+            await AppFixture.Run(async () => { await vm.InitializeAsync(null); return 0; });
+            var tools = (DeveloperToolsViewModel)Do(vm.AccountMenuActionCommand, vm.MenuItems.Single(m => m.Option == AccountMenuOption.DeveloperTools)).BindingContext;
             Do(tools.SelectEnvironmentCommand, "False");
             Assert.False(Get<IApiEnvironmentService>().IsProduction);
             Do(tools.SelectEnvironmentCommand, "True");
