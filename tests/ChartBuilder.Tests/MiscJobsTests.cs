@@ -377,16 +377,28 @@ namespace ChartBuilder.Tests
             Assert.IsNotType<SetlistOverviewPage>(await UntilAsync(() => Top, p => !(p is SetlistOverviewPage)));
         }
 
-        [Fact]
-        public async Task ASetlistLinkOpenedLoggedOutOpensThatSetlistAfterLogIn()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)] // a member of several organizations chooses one after logging in
+        public async Task ASetlistLinkOpenedLoggedOutOpensThatSetlistAfterLogIn(bool severalOrganizations)
         {
             var userName = await ServerJobsTests.SignInNewUserAsync();
             var created = await AppFixture.Run(() => Get<ISetlistService>().CreateSetlistAsync("Linked later", DateTime.Today, false, false, false, 0, new System.Collections.Generic.List<ServiceTime>()));
             await Run(() => Get<IAuthenticationService>().LogOutAsync());
+            if (severalOrganizations)
+                lock (Backend.Store.Current.Lock)
+                    Backend.Store.Current.AddOrganization(Backend.Store.Current.FindUser(userName), "Choir", false);
 
+            // the app asks for a log-in once in 15 seconds at most: the link's request must not fall in an earlier one's
+            await Until(() => !(bool)typeof(ChartBuilder.XForms.Utility.ReauthenticateMessageNotifier).GetField("_isLockedByTimer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Get<ChartBuilder.XForms.Utility.ReauthenticateMessageNotifier>()));
             AppFixture.OnMainThread(() => { AppFixture.App.SendOnAppLinkRequestReceived(new Uri($"chartbuilder://setlist?setlistid={created.Payload.ID}&version={created.Payload.Version}")); return 0; });
             GC.Collect(); // as the runtime may while the user types
             await LogInAsync(userName);
+            if (severalOrganizations)
+            {
+                var organizations = (OrganizationSelectionViewModel)(await UntilAsync(AppFixture.Present, p => p is OrganizationSelectionPage)).BindingContext;
+                Execute(organizations.SelectOrganizationCommand, organizations.Organizations.Single(o => o.Title != "Choir"));
+            }
 
             var page = await UntilAsync(() => { AppFixture.Present(); return Shell.Current.CurrentPage; }, p => p is SetlistOverviewPage);
             Assert.Equal(created.Payload.ID, (await UntilAsync(() => ((SetlistOverviewViewModel)page.BindingContext).Setlist, s => s != null)).ID);

@@ -113,9 +113,9 @@ namespace ChartBuilder.XForms.ViewModels
                         selectableOrg.IsSelected = selectableOrg.ID == org.ID;
                     }
 
-                    MessengerInstance.Send(new LoggedInMessage());
-
                     await FormsApp.Navigation.NavigateToAsync("///main", null, false);
+
+                    MessengerInstance.Send(new LoggedInMessage());
                 }
                 else
                 {
