@@ -791,7 +791,7 @@ namespace ChartBuilder.Server
         {
             var length = Catalog.SectionSeconds(song);
             var start = song.Sections.Count > 1 ? length : 0;
-            return ((int)start + (start > 0 ? 1 : 0), (int)Math.Ceiling(start + length) - 1);
+            return ((int)Math.Ceiling(start), (int)Math.Floor(start + length));
         }
 
         JsonObject Player(Call c)
