@@ -397,6 +397,8 @@ namespace ChartBuilder.Tests
             if (severalOrganizations)
             {
                 var organizations = (OrganizationSelectionViewModel)(await UntilAsync(AppFixture.Present, p => p is OrganizationSelectionPage)).BindingContext;
+                // a user's tap comes after the page's navigation is through (the app drops a navigation begun within 200 ms of another)
+                await Until(() => !(bool)typeof(ChartBuilder.XForms.Navigation.NavigationService).GetField("_isNavigating", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null));
                 Execute(organizations.SelectOrganizationCommand, organizations.Organizations.Single(o => o.Title != "Choir"));
             }
 
