@@ -16,7 +16,13 @@ namespace ChartBuilder.Host
         public Presenter(Application app)
         {
             _app = app;
-            _app.DescendantAdded += (sender, e) => Realize(e.Element);
+            _app.DescendantAdded += (sender, e) =>
+            {
+                Realize(e.Element);
+                // as the phone lays a pushed page out in its next frame
+                if (e.Element is Page)
+                    Device.BeginInvokeOnMainThread(() => Present());
+            };
         }
 
         public static IReadOnlyList<Page> ModalStack(Application app) =>

@@ -53,13 +53,17 @@ namespace ChartBuilder.Tests
             }
             var saved = await AppFixture.Run(() => setlists.UploadModifiedSetlistAsync(id, "songs", true));
             Assert.True(saved.IsSuccess, saved.Message);
+            return await ShowSetlistAsync(id, saved.Payload.Version, titles.Length);
+        }
 
-            var args = new SetlistPageNavigationArgs(id, saved.Payload.Version).ToNavigationArgs();
+        static async Task<(SetlistPage Page, SetlistViewModel VM)> ShowSetlistAsync(int id, int version, int songs)
+        {
+            var args = new SetlistPageNavigationArgs(id, version).ToNavigationArgs();
             await AppFixture.Run(async () => { await FormsApp.Navigation.NavigateToAsync("///main/setlists"); await FormsApp.Navigation.NavigateToAsync("setlist", args, false); return 0; });
-            var page = (SetlistPage)AppFixture.Present();
+            // laid out as it is shown, by the Host's presenter
+            var page = AppFixture.OnMainThread(() => (SetlistPage)Shell.Current.CurrentPage);
             var vm = (SetlistViewModel)page.ViewModel;
-            await Until(() => vm.SetlistCharts?.Count == titles.Length && vm.ChartPages?.Count > 0 && !vm.IsBusy);
-            AppFixture.Present();
+            await Until(() => vm.SetlistCharts?.Count == songs && vm.ChartPages?.Count > 0 && !vm.IsBusy);
             // the page hands the laid-out chart height to its view model 300 ms after a size change; a chart replaced before that is not drawn
             var height = typeof(SetlistViewModel).GetField("_currentChartContainerHeight", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             await Until(() => (double)height.GetValue(vm) > 0);
@@ -78,6 +82,25 @@ namespace ChartBuilder.Tests
             await Until(() => vm.CurrentChart.Title == "Be Thou My Vision");
             Assert.Equal(vm.ChartPages.Count - 1, vm.AllChartsPagePosition);
             Assert.DoesNotContain("G7", Chords(vm));
+        }
+
+        [Fact]
+        public async Task AfterARestartInThePagingLayoutCachedChartsOpenInPages()
+        {
+            var (_, first) = await OpenSetlistAsync("Amazing Grace", "Be Thou My Vision");
+            await AppFixture.Run(async () => { await Shell.Current.Navigation.PopAsync(); return 0; });
+            var layout = FormsApp.ChartCustomizations.ChartLayout;
+            FormsApp.ChartCustomizations.ChartLayout = ChartCustomizationCollections.Layouts.First(l => l.Type == ChartLayout.Paging);
+            try
+            {
+                var (_, vm) = await ShowSetlistAsync(first.Setlist.ID, first.Setlist.Version, 2);
+                Assert.All(vm.ChartPages, p => Assert.IsType<PagedChartPage>(p));
+                Assert.Equal(new int?[] { 0, 1 }, vm.ChartPages.Select(p => p.ChartIndex).Distinct());
+            }
+            finally
+            {
+                FormsApp.ChartCustomizations.ChartLayout = layout;
+            }
         }
 
         static string Chords(SetlistViewModel vm) => AppFixture.OnMainThread(() => string.Join(" ", vm.CurrentMeasuredChart.MeasuredSections
