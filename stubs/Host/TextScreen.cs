@@ -296,7 +296,7 @@ namespace ChartBuilder.Host
             foreach (var child in ((IElementController)element).LogicalChildren.ToList())
                 Walk(child, inTappable || tappable);
             if (element is SwipeView swipe)
-                foreach (var swipeItem in new[] { swipe.LeftItems, swipe.RightItems, swipe.TopItems, swipe.BottomItems }.Where(i => i != null).SelectMany(i => i))
+                foreach (var swipeItem in SwipeItems(swipe))
                 {
                     if (swipeItem is SwipeItem menuItem && menuItem.IsVisible)
                         Add($"swipe: {menuItem.Text}", menuItem.OnInvoked);
@@ -304,6 +304,10 @@ namespace ChartBuilder.Host
                         Add($"swipe: {Summary(itemView)}", () => Tap(itemView));
                 }
         }
+
+        // The items a swipe reveals; a disabled swipe view can't be swiped, as on the phone.
+        public static IEnumerable<ISwipeItem> SwipeItems(SwipeView swipe) => !swipe.IsEnabled ? Enumerable.Empty<ISwipeItem>()
+            : new[] { swipe.LeftItems, swipe.RightItems, swipe.TopItems, swipe.BottomItems }.Where(i => i != null).SelectMany(i => i);
 
         // A tap on a revealed swipe item: as on the phone, its content's tap gestures fire as well as the item.
         public static void Tap(SwipeItemView itemView)

@@ -243,14 +243,17 @@ namespace ChartBuilder.Tests
         {
             var id = await SetlistAsync("Evensong", DateTime.Today.AddDays(6), "Abide with Me", "Rock of Ages", "Shenandoah");
             var vm = await OverviewAsync(id);
+            var page = AppFixture.Present();
+            SwipeView LastRow() => page.Descendants().OfType<SwipeView>().Single(v => v.BindingContext == vm.SetlistSongs.Last());
+            // outside edit mode the Host's screen offers no swipe on a song
+            Assert.Empty(AppFixture.OnMainThread(() => TextScreen.SwipeItems(LastRow()).ToList()));
 
             Execute(vm.ToggleEditModeCommand);
             await Until(() => vm.IsEditing);
             Execute(vm.MoveSongDownCommand, AppFixture.OnMainThread(() => vm.SetlistSongs[0]));
             await Until(() => vm.HasLocalChanges);
             // the swipe item revealed under the last song, tapped on the Host's screen
-            var page = AppFixture.Present();
-            AppFixture.OnMainThread(() => { TextScreen.Tap((SwipeItemView)page.Descendants().OfType<SwipeView>().Single(v => v.BindingContext == vm.SetlistSongs.Last()).RightItems[0]); return 0; });
+            AppFixture.OnMainThread(() => { TextScreen.Tap((SwipeItemView)TextScreen.SwipeItems(LastRow()).Single()); return 0; });
 
             await Until(() => vm.SetlistSongs.Count == 2);
             var local = await LocalAsync(id);
