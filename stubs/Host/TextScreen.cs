@@ -278,11 +278,8 @@ namespace ChartBuilder.Host
             if (tappable)
             {
                 var tapped = (View)element;
-                Add(Summary(tapped) + Disabled(tapped), () =>
-                {
-                    foreach (var gesture in tapped.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
-                        gesture.SendTapped(tapped);
-                }, tapped);
+                foreach (var taps in new[] { 1, 2 }.Where(n => tapped.GestureRecognizers.OfType<TapGestureRecognizer>().Any(g => g.NumberOfTapsRequired == n)))
+                    Add((taps == 2 ? "double tap: " : "") + Summary(tapped) + Disabled(tapped), () => Tap(tapped, taps), tapped);
             }
             else if (element is Label label && !inTappable)
             {
@@ -309,12 +306,19 @@ namespace ChartBuilder.Host
         public static IEnumerable<ISwipeItem> SwipeItems(SwipeView swipe) => !swipe.IsEnabled ? Enumerable.Empty<ISwipeItem>()
             : new[] { swipe.LeftItems, swipe.RightItems, swipe.TopItems, swipe.BottomItems }.Where(i => i != null).SelectMany(i => i);
 
+        // As on the phone: a tap fires the view's one-tap recognizers, a double tap its two-tap ones.
+        public static void Tap(View view, int taps)
+        {
+            foreach (var gesture in view.GestureRecognizers.OfType<TapGestureRecognizer>().Where(g => g.NumberOfTapsRequired == taps).ToList())
+                gesture.SendTapped(view);
+        }
+
         // A tap on a revealed swipe item: as on the phone, its content's tap gestures fire as well as the item.
         public static void Tap(SwipeItemView itemView)
         {
             itemView.OnInvoked();
-            foreach (var gesture in itemView.Content?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList() ?? new List<TapGestureRecognizer>())
-                gesture.SendTapped(itemView.Content);
+            if (itemView.Content != null)
+                Tap(itemView.Content, 1);
         }
 
         private void Input(InputView input)

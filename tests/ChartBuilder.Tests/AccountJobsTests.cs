@@ -242,7 +242,9 @@ namespace ChartBuilder.Tests
             var userName = await ServerJobsTests.SignInNewUserAsync();
             var vm = await AccountTabAsync();
 
-            Do(vm.AddDiagnosticsToClipboardCommand);
+            // a double tap on the avatar, as the Host's screen offers it
+            var avatar = AppFixture.OnMainThread(() => Show().Descendants().OfType<ChartBuilder.XForms.Controls.CustomCachedImage>().Single(i => i.GestureRecognizers.Any()));
+            AppFixture.OnMainThread(() => { TextScreen.Tap(avatar, 2); return 0; });
             var printed = Printed(() => Do(vm.AccountMenuActionCommand, vm.MenuItems.Single(m => m.Option == AccountMenuOption.UserGuide)));
             var about = Do(vm.AccountMenuActionCommand, vm.MenuItems.Single(m => m.Option == AccountMenuOption.About));
 

@@ -177,10 +177,11 @@ namespace ChartBuilder.Tests
         {
             var (page, vm) = await OpenSetlistAsync("Amazing Grace");
             var section = AppFixture.OnMainThread(() => vm.CurrentMeasuredChart.MeasuredSections[2]);
-            RehearsalMixSectionPushMessage pushed = null;
+            var pushed = new List<RehearsalMixSectionPushMessage>();
             var recipient = new object();
-            ChartBuilder.Core.App.Messenger.Register<RehearsalMixSectionPushMessage>(recipient, m => pushed = m);
+            ChartBuilder.Core.App.Messenger.Register<RehearsalMixSectionPushMessage>(recipient, m => pushed.Add(m));
             var list = AppFixture.OnMainThread(() => page.Descendants().OfType<ListView>().First(l => l.ItemsSource is System.Collections.IEnumerable items && items.Cast<object>().Contains(section)));
+            var sectionView = AppFixture.OnMainThread(() => ((ITemplatedItemsView<Cell>)list).TemplatedItems.OfType<ViewCell>().First(c => c.BindingContext == section).View);
             // other scrolls (the page's first section when it opened, or a delayed repeat) may come after this one: record only whether it came
             var scrolled = false;
             list.ScrollToRequested += (sender, e) => scrolled |= ((ITemplatedItemsListScrollToRequestedEventArgs)e).Item == section;
@@ -188,8 +189,10 @@ namespace ChartBuilder.Tests
             try
             {
                 FormsApp.ChartCustomizations.IsRehearsalMixPlayerEnabled = true;
-                AppFixture.OnMainThread(() => { vm.SectionTappedCommand.Execute(section); return 0; });
-                Assert.Equal(section.ID, pushed?.SongSectionID);
+                // a single tap on the Host's screen seeks the player; the section's loop waits for a double tap
+                AppFixture.OnMainThread(() => { TextScreen.Tap(sectionView, 1); return 0; });
+                Assert.Equal(section.ID, pushed.Single().SongSectionID);
+                Assert.False(pushed.Single().ToggleLoopSection);
 
                 FormsApp.ChartCustomizations.IsRehearsalMixPlayerEnabled = false;
                 AppFixture.OnMainThread(() => { scrolled = false; vm.SectionTappedCommand.Execute(section); return 0; });
