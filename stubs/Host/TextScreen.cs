@@ -300,11 +300,25 @@ namespace ChartBuilder.Host
                     else if (swipeItem is SwipeItemView itemView && itemView.IsVisible)
                         Add($"swipe: {Summary(itemView)}", () => Tap(itemView));
                 }
+            if (element is PanCardView.CardsView cards)
+                foreach (var (text, step) in new[] { ("swipe: back", -1), ("swipe: next", 1) })
+                    if (Swipe(cards, step) is Action swipeCards)
+                        Add(text, swipeCards, cards);
         }
 
         // The items a swipe reveals; a disabled swipe view can't be swiped, as on the phone.
         public static IEnumerable<ISwipeItem> SwipeItems(SwipeView swipe) => !swipe.IsEnabled ? Enumerable.Empty<ISwipeItem>()
             : new[] { swipe.LeftItems, swipe.RightItems, swipe.TopItems, swipe.BottomItems }.Where(i => i != null).SelectMany(i => i);
+
+        // A finished pan on a carousel moves to the item before or after, where the view lets the user pan that way; else null.
+        public static Action Swipe(PanCardView.CardsView cards, int step)
+        {
+            var count = cards.ItemsSource?.Cast<object>().Count() ?? 0;
+            var index = cards.IsCyclical && count > 1 ? (cards.SelectedIndex + step + count) % count : cards.SelectedIndex + step;
+            var allowed = cards.IsUserInteractionEnabled && cards.IsPanInteractionEnabled
+                && (step > 0 ? cards.IsNextItemPanInteractionEnabled : cards.IsPrevItemPanInteractionEnabled);
+            return allowed && index >= 0 && index < count ? () => cards.SelectedIndex = index : (Action)null;
+        }
 
         // As on the phone: a tap fires the view's one-tap recognizers, a double tap its two-tap ones.
         public static void Tap(View view, int taps)

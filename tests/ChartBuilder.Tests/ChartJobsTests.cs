@@ -73,11 +73,17 @@ namespace ChartBuilder.Tests
             Assert.Equal("Amazing Grace", vm.CurrentChart.Title);
             Assert.Contains("G7", Chords(vm));
 
+            // swiped on the chart as the Host's screen offers it: on to the next song, no further than the last, and back
             var cards = AppFixture.OnMainThread(() => page.Descendants().OfType<CardsView>().First());
-            AppFixture.OnMainThread(() => cards.SelectedIndex = vm.ChartPages.Count - 1);
+            AppFixture.OnMainThread(() => { TextScreen.Swipe(cards, 1)(); return 0; });
             await Until(() => vm.CurrentChart.Title == "Be Thou My Vision");
             Assert.Equal(vm.ChartPages.Count - 1, vm.AllChartsPagePosition);
             Assert.DoesNotContain("G7", Chords(vm));
+            Assert.Null(AppFixture.OnMainThread(() => TextScreen.Swipe(cards, 1)));
+
+            AppFixture.OnMainThread(() => { TextScreen.Swipe(cards, -1)(); return 0; });
+            await Until(() => vm.CurrentChart.Title == "Amazing Grace");
+            Assert.Contains("G7", Chords(vm));
         }
 
         static string Chords(SetlistViewModel vm) => AppFixture.OnMainThread(() => string.Join(" ", vm.CurrentMeasuredChart.MeasuredSections
