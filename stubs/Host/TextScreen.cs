@@ -278,11 +278,8 @@ namespace ChartBuilder.Host
             if (tappable)
             {
                 var tapped = (View)element;
-                Add(Summary(tapped) + Disabled(tapped), () =>
-                {
-                    foreach (var gesture in tapped.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
-                        gesture.SendTapped(tapped);
-                }, tapped);
+                foreach (var taps in new[] { 1, 2 }.Where(n => tapped.GestureRecognizers.OfType<TapGestureRecognizer>().Any(g => g.NumberOfTapsRequired == n)))
+                    Add((taps == 2 ? "double tap: " : "") + Summary(tapped) + Disabled(tapped), () => Tap(tapped, taps), tapped);
             }
             else if (element is Label label && !inTappable)
             {
@@ -296,21 +293,46 @@ namespace ChartBuilder.Host
             foreach (var child in ((IElementController)element).LogicalChildren.ToList())
                 Walk(child, inTappable || tappable);
             if (element is SwipeView swipe)
-                foreach (var swipeItem in new[] { swipe.LeftItems, swipe.RightItems, swipe.TopItems, swipe.BottomItems }.Where(i => i != null).SelectMany(i => i))
+                foreach (var swipeItem in SwipeItems(swipe))
                 {
                     if (swipeItem is SwipeItem menuItem && menuItem.IsVisible)
                         Add($"swipe: {menuItem.Text}", menuItem.OnInvoked);
                     else if (swipeItem is SwipeItemView itemView && itemView.IsVisible)
                         Add($"swipe: {Summary(itemView)}", () => Tap(itemView));
                 }
+            if (element is PanCardView.CardsView cards)
+                foreach (var (text, step) in new[] { ("swipe: back", -1), ("swipe: next", 1) })
+                    if (Swipe(cards, step) is Action swipeCards)
+                        Add(text, swipeCards, cards);
+        }
+
+        // The items a swipe reveals; a disabled swipe view can't be swiped, as on the phone.
+        public static IEnumerable<ISwipeItem> SwipeItems(SwipeView swipe) => !swipe.IsEnabled ? Enumerable.Empty<ISwipeItem>()
+            : new[] { swipe.LeftItems, swipe.RightItems, swipe.TopItems, swipe.BottomItems }.Where(i => i != null).SelectMany(i => i);
+
+        // A finished pan on a carousel moves to the item before or after, where the view lets the user pan that way; else null.
+        public static Action Swipe(PanCardView.CardsView cards, int step)
+        {
+            var count = cards.ItemsSource?.Cast<object>().Count() ?? 0;
+            var index = cards.IsCyclical && count > 1 ? (cards.SelectedIndex + step + count) % count : cards.SelectedIndex + step;
+            var allowed = cards.IsUserInteractionEnabled && cards.IsPanInteractionEnabled
+                && (step > 0 ? cards.IsNextItemPanInteractionEnabled : cards.IsPrevItemPanInteractionEnabled);
+            return allowed && index >= 0 && index < count ? () => cards.SelectedIndex = index : (Action)null;
+        }
+
+        // As on the phone: a tap fires the view's one-tap recognizers, a double tap its two-tap ones.
+        public static void Tap(View view, int taps)
+        {
+            foreach (var gesture in view.GestureRecognizers.OfType<TapGestureRecognizer>().Where(g => g.NumberOfTapsRequired == taps).ToList())
+                gesture.SendTapped(view);
         }
 
         // A tap on a revealed swipe item: as on the phone, its content's tap gestures fire as well as the item.
         public static void Tap(SwipeItemView itemView)
         {
             itemView.OnInvoked();
-            foreach (var gesture in itemView.Content?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList() ?? new List<TapGestureRecognizer>())
-                gesture.SendTapped(itemView.Content);
+            if (itemView.Content != null)
+                Tap(itemView.Content, 1);
         }
 
         private void Input(InputView input)
