@@ -19,9 +19,9 @@ namespace ChartBuilder.Host
             _app.DescendantAdded += (sender, e) =>
             {
                 Realize(e.Element);
-                // as the phone lays a pushed page out in its next frame
-                if (e.Element is Page)
-                    Device.BeginInvokeOnMainThread(() => Present());
+                // a page is laid out as it is added, as the phone lays it out in the frame that shows it, before data loaded off the main thread comes back
+                if (e.Element is Page page)
+                    page.Layout(new Rectangle(0, 0, HostPlatform.ScreenWidth, HostPlatform.ScreenHeight));
             };
         }
 
