@@ -201,6 +201,17 @@ namespace ChartBuilder.Tests
             // signing in closed the pages other tests left open, as the app resets every tab when the account changes
             await Run(() => Shell.Current.GoToAsync("//main/accountSettings"));
             Show();
+            var setlists = Get<ISetlistService>();
+            async Task<int> SavedSetlistAsync(string title, params int[] contentIDs)
+            {
+                var id = (await AppFixture.Run(() => setlists.CreateSetlistAsync(title, DateTime.Today, false, false, false, 0, new System.Collections.Generic.List<ServiceTime>()))).Payload.ID;
+                foreach (var contentID in contentIDs)
+                    await AppFixture.Run(() => setlists.AddSetlistSongAsync(id, new SetlistSong { Title = "Hymn", ContentID = contentID, ContentType = ChartContentType.DralalioChart, KeyID = 6, OriginalKeyID = 6 }));
+                await AppFixture.Run(() => setlists.UploadModifiedSetlistAsync(id, "Two hymns", true));
+                return id;
+            }
+            // the device plays the user's next setlist
+            var first = await SavedSetlistAsync("First set", 1, 5);
             var sync = await PlaybackSyncPageAsync();
             AppFixture.OnMainThread(() => { sync.ConnectToPlaybackDeviceCommand.Execute(sync.PlaybackDevices.Single()); return 0; });
             await UntilAsync(() => sync.SyncService.IsConnected, c => c);
@@ -212,6 +223,7 @@ namespace ChartBuilder.Tests
             var page = await UntilAsync(() => Shell.Current.CurrentPage, p => p is SetlistPage);
             var vm = (SetlistViewModel)page.BindingContext;
             Assert.True(await UntilAsync(() => sync.SyncService.IsActive, active => active));
+            Assert.Equal(first, vm.Setlist.ID);
 
             // the device moves on a section every 4 s and to the next song after the song's sections
             async Task FollowsTheDeviceAsync()
@@ -225,14 +237,16 @@ namespace ChartBuilder.Tests
             await FollowsTheDeviceAsync();
 
             // the device moves to another saved setlist: the app opens it and stays in sync
-            var setlists = Get<ISetlistService>();
-            var second = (await AppFixture.Run(() => setlists.CreateSetlistAsync("Second set", DateTime.Today, false, false, false, 0, new System.Collections.Generic.List<ServiceTime>()))).Payload.ID;
-            foreach (var contentID in new[] { 3, 6 })
-                await AppFixture.Run(() => setlists.AddSetlistSongAsync(second, new SetlistSong { Title = "Hymn", ContentID = contentID, ContentType = ChartContentType.DralalioChart, KeyID = 6, OriginalKeyID = 6 }));
-            await AppFixture.Run(() => setlists.UploadModifiedSetlistAsync(second, "Two hymns", true));
+            var second = await SavedSetlistAsync("Second set", 3, 6);
             lock (Backend.Store.Current.Lock)
                 Backend.Store.Current.Data.DeviceSetlistID = second;
             await UntilAsync(() => vm.Setlist?.ID, id => id == second, 30);
+            await FollowsTheDeviceAsync();
+
+            // and back to the first, whose charts are kept: it stays in sync
+            lock (Backend.Store.Current.Lock)
+                Backend.Store.Current.Data.DeviceSetlistID = first;
+            await UntilAsync(() => vm.Setlist?.ID, id => id == first, 30);
             await FollowsTheDeviceAsync();
         }
 

@@ -144,6 +144,26 @@ namespace ChartBuilder.Tests
 
             Assert.Equal(new[] { "Amazing Grace", "Be Thou My Vision" }, AppFixture.OnMainThread(() => vm.SetlistSongs.Select(s => s.Title).ToArray()));
             Assert.Equal(id, Core.App.CurrentSetlist.ID);
+
+            // a song tapped opens the setlist at that song, and the rehearsal-mix player is sent that song alone
+            var mixes = new List<string>();
+            Core.App.Messenger.Register<Core.Messages.UpdateRehearsalMixMessage>(mixes, m => { lock (mixes) mixes.Add(m.Title); });
+            try
+            {
+                await Task.Delay(250);
+                Execute(vm.ViewSetlistCommand, AppFixture.OnMainThread(() => vm.SetlistSongs[1]));
+                var setlist = (SetlistViewModel)(await PageAsync<SetlistPage>()).ViewModel;
+                // the page hands its laid-out height to the view model once the first build of its pages is under way
+                var height = typeof(SetlistViewModel).GetField("_currentChartContainerHeight", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                await Until(() => !setlist.IsBusy && setlist.ChartPages?.Count > 0 && (double)height.GetValue(setlist) > 0 && mixes.Contains("Be Thou My Vision"));
+                Assert.Equal("Be Thou My Vision", setlist.CurrentChart.Title);
+                lock (mixes)
+                    Assert.All(mixes, title => Assert.Equal("Be Thou My Vision", title));
+            }
+            finally
+            {
+                Core.App.Messenger.Unregister<Core.Messages.UpdateRehearsalMixMessage>(mixes);
+            }
         }
 
         [Fact]

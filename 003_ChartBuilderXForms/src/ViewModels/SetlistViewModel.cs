@@ -518,6 +518,8 @@ namespace ChartBuilder.XForms.ViewModels
 
             if (updateChartInfo)
             {
+                // the first build of the pages is no swipe of the user's
+                _syncIsUpdatingChart = true;
                 await UpdateCurrentChartInfoFromIndexAsync();
                 PopulateDefaultArrangementSections(CurrentMeasuredChart);
             }
@@ -1000,6 +1002,9 @@ namespace ChartBuilder.XForms.ViewModels
 
                 var pdfsResult = await ChartService.GetPdfListAsync(chart.LibraryID, chart.ChartType);
                 var pdfs = pdfsResult.Payload.ToArray();
+                // another chart was chosen meanwhile (the first build of the pages runs beside the song selection): its own update shows it
+                if (chart != CurrentChart)
+                    return;
 
                 //Get default Pdf Settings
                 var firstPage = ChartPages.FirstOrDefault(p => p.ChartIndex == CurrentChartIndex);
@@ -1026,6 +1031,8 @@ namespace ChartBuilder.XForms.ViewModels
 
                     EnableAnnotationMenu = firstPage?.SupportsAnnotations ?? false;
                 });
+                if (chart != CurrentChart)
+                    return;
 
                 FormsApp.SetCurrentChart(chart);
 
