@@ -108,13 +108,15 @@ namespace ChartBuilder.Tests
             await Until(() => Chords(vm).StartsWith("G "));
             Assert.Equal(2, vm.ChartTitleCapoFret);
 
+            // the capo row's own choice beside the frets takes the capo off
             Settings(page, vm, () =>
             {
-                settings.SelectNoCapoCommand.Execute(null);
+                page.Descendants().OfType<ChartSettingsView>().First().Descendants().OfType<ChartBuilder.XForms.Controls.ToggleButton>().First(b => b.Text == AppResources.NoneText).SendClicked();
                 settings.SelectKeyCommand.Execute(settings.Keys.First(k => k.Value == "B"));
                 settings.ToggleIsFlatCommand.Execute(null);
             });
             await Until(() => Chords(vm).StartsWith("Bb ") && vm.CurrentChart.SetlistSong.Key == "Bb");
+            Assert.Null(vm.ChartTitleCapoFret);
         }
 
         [Fact]
