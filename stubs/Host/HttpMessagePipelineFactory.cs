@@ -16,18 +16,15 @@ namespace ChartBuilder.Host
 
         public static Uri Server => new Uri(Environment.GetEnvironmentVariable("CHARTBUILDER_SERVER") is string server && server.Length > 0 ? server : "http://127.0.0.1:5080");
 
-        public HttpMessageHandler Create() => new ToServerHandler(Server) { InnerHandler = new HttpClientHandler() };
+        public HttpMessageHandler Create() => new ToServerHandler { InnerHandler = new HttpClientHandler() };
 
-        // Keeps the path and query of each request and sends it to the server instead of the address in the code.
+        // Keeps the path and query of each request and sends it to the server set at the time instead of the address in the code.
         private class ToServerHandler : DelegatingHandler
         {
-            private readonly Uri _server;
-
-            public ToServerHandler(Uri server) => _server = server;
-
             protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
             {
-                request.RequestUri = new UriBuilder(request.RequestUri) { Scheme = _server.Scheme, Host = _server.Host, Port = _server.Port }.Uri;
+                var server = Server;
+                request.RequestUri = new UriBuilder(request.RequestUri) { Scheme = server.Scheme, Host = server.Host, Port = server.Port }.Uri;
                 Interlocked.Increment(ref _pending);
                 try
                 {

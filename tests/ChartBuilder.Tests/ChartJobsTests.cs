@@ -172,6 +172,18 @@ namespace ChartBuilder.Tests
             check();
             await Until(() => vm.CurrentChart.OriginalChart != outdated && !vm.IsBusy);
             Assert.Equal(1, vm.CurrentChart.OriginalChart.Version);
+
+            // with the server unreachable the check says it failed
+            try
+            {
+                Environment.SetEnvironmentVariable("CHARTBUILDER_SERVER", "http://127.0.0.1:1");
+                check();
+                await AnswerDialogAsync(AppResources.ErrorCheckingForChartUpdatesText, AppResources.OKText);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("CHARTBUILDER_SERVER", AppFixture.ServerAddress);
+            }
         }
 
         [Fact]

@@ -745,7 +745,7 @@ namespace ChartBuilder.XForms.ViewModels
                         await App.UserNotifier.ShowOptionsDialogAsync(AppResources.NoChartUpdatesAvailableText,
                                                                       AppResources.CheckForChartUpdatesText,
                                                                       AppResources.OKText);
-                });
+                }, null, true);
             }
             catch (Exception ex)
             {

@@ -115,9 +115,10 @@ namespace ChartBuilder.XForms.ViewModels
         /// <summary>
         /// Runs the task with IsBusy set, e.g. to show a loading view with the message and the
         /// progress the task sets. Afterwards both are cleared with IsBusy. An exception is logged
-        /// rather than passed on, so callers in commands are not torn down.
+        /// rather than passed on, so callers in commands are not torn down; with rethrow it is
+        /// passed on to a caller that shows its own error.
         /// </summary>
-        protected async Task RunIsBusyTaskAsync(Func<Task> task, string busyMessage = null)
+        protected async Task RunIsBusyTaskAsync(Func<Task> task, string busyMessage = null, bool rethrow = false)
         {
             if (busyMessage != null) BusyMessage = busyMessage;
             IsBusy = true;
@@ -125,7 +126,7 @@ namespace ChartBuilder.XForms.ViewModels
             {
                 await task();
             }
-            catch (Exception ex)
+            catch (Exception ex) when (!rethrow)
             {
                 App.Logger(this).Error(ex, "Busy task failed");
             }

@@ -1311,7 +1311,7 @@ namespace ChartBuilder.XForms.ViewModels
                             await App.UserNotifier.ShowOptionsDialogAsync(AppResources.NoChartUpdatesAvailableText, AppResources.CheckForChartUpdatesText, AppResources.OKText);
                         }
 
-                    }, null);
+                    }, null, true);
                 }
             }
             catch (Exception e)
