@@ -253,6 +253,7 @@ namespace ChartBuilder.Tests
         {
             var (page, vm) = await OpenSetlistAsync("Amazing Grace");
             var arrangements = (ArrangementsViewModel)vm.ArrangementsViewModel;
+            var sections = AppFixture.OnMainThread(() => vm.CurrentMeasuredChart.MeasuredSections.Count);
 
             AppFixture.OnMainThread(() => { vm.SaveArrangementAsNewCommand.Execute(null); return 0; });
             await AnswerPopupAsync("Short");
@@ -260,7 +261,20 @@ namespace ChartBuilder.Tests
             var id = arrangements.SelectedArrangement.ID;
             Assert.Equal(id, vm.CurrentChart.SetlistSong.ArrangementID);
 
-            AppFixture.OnMainThread(() => { arrangements.EditNameCommand.Execute(arrangements.SelectedArrangement); return 0; });
+            // the rows of My Arrangements: Default brings back the chart's own sections, kept in the setlist
+            var view = AppFixture.OnMainThread(() => page.Descendants().OfType<ArrangementsView>().First());
+            var tap = (Action<View>)(row => AppFixture.OnMainThread(() => { row.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(row); return 0; }));
+            tap(AppFixture.OnMainThread(() => view.Descendants().OfType<UneditableItemRowView>().Single()));
+            await Until(() => vm.CurrentChart.SetlistSong.ArrangementID == 0 && vm.CurrentMeasuredChart.MeasuredSections.Count == sections && !vm.IsBusy);
+            var local = await AppFixture.Run(() => Get<ISetlistService>().GetSetlistAsync(vm.Setlist.ID));
+            Assert.Equal(new[] { 101, 102, 103, 104 }, local.Payload.Songs[0].Sections.Select(x => x.SongSectionID));
+
+            var row = AppFixture.OnMainThread(() => view.Descendants().OfType<EditableItemRowView>().Single());
+            tap(row);
+            await Until(() => vm.CurrentChart.SetlistSong.ArrangementID == id && !vm.IsBusy);
+            AppFixture.OnMainThread(() => { view.Descendants().OfType<Button>().First(b => b.Text == AppResources.EditText).SendClicked(); return 0; });
+            await Until(() => row.IsEditing);
+            AppFixture.OnMainThread(() => { row.EditNameCommand.Execute(row.BindingContext); return 0; });
             await AnswerPopupAsync("Short version");
             await Until(() => arrangements.SelectedArrangement.Title == "Short version");
             lock (Backend.Store.Current.Lock)

@@ -1842,7 +1842,7 @@ namespace ChartBuilder.XForms.ViewModels
                 for (int i = 0; i < chart.DefaultArrangementSections.Count; i++)
                 {
                     Section section = chart.DefaultArrangementSections[i];
-                    arrangementSections.Add(new ArrangementSection(arrangementSectionID: 0, sectionID: section.ID, songSectionID: 0, order: i + 1));
+                    arrangementSections.Add(new ArrangementSection(arrangementSectionID: 0, sectionID: section.SectionID, songSectionID: section.ID, order: i + 1));
                 }
             }
             else

@@ -4,6 +4,7 @@ using ChartBuilder.XForms.ViewModels;
 using GalaSoft.MvvmLight.Ioc;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 using TranslateExtension = ChartBuilder.XForms.Extensions.TranslateExtension;
 using Xamarin.Essentials;
@@ -23,6 +24,8 @@ namespace ChartBuilder.XForms.Views
         private void InitializeComponent()
         {
             _arrangementsView = this;
+            NameScope.SetNameScope(this, new NameScope());
+            NameScope.GetNameScope(this).RegisterName("_arrangementsView", this);
 
             ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
             ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
