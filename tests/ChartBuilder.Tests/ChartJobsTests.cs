@@ -137,13 +137,15 @@ namespace ChartBuilder.Tests
             await Until(() => Chords(vm).StartsWith("G "));
             Assert.Equal(2, vm.ChartTitleCapoFret);
 
+            // the capo row's own choice beside the frets takes the capo off
             Settings(page, vm, () =>
             {
-                settings.SelectNoCapoCommand.Execute(null);
+                page.Descendants().OfType<ChartSettingsView>().First().Descendants().OfType<ChartBuilder.XForms.Controls.ToggleButton>().First(b => b.Text == AppResources.NoneText).SendClicked();
                 settings.SelectKeyCommand.Execute(settings.Keys.First(k => k.Value == "B"));
                 settings.ToggleIsFlatCommand.Execute(null);
             });
             await Until(() => Chords(vm).StartsWith("Bb ") && vm.CurrentChart.SetlistSong.Key == "Bb");
+            Assert.Null(vm.ChartTitleCapoFret);
         }
 
         [Fact]
@@ -199,6 +201,18 @@ namespace ChartBuilder.Tests
             check();
             await Until(() => vm.CurrentChart.OriginalChart != outdated && !vm.IsBusy);
             Assert.Equal(1, vm.CurrentChart.OriginalChart.Version);
+
+            // with the server unreachable the check says it failed
+            try
+            {
+                Environment.SetEnvironmentVariable("CHARTBUILDER_SERVER", "http://127.0.0.1:1");
+                check();
+                await AnswerDialogAsync(AppResources.ErrorCheckingForChartUpdatesText, AppResources.OKText);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("CHARTBUILDER_SERVER", AppFixture.ServerAddress);
+            }
         }
 
         [Fact]
@@ -271,6 +285,7 @@ namespace ChartBuilder.Tests
         {
             var (page, vm) = await OpenSetlistAsync("Amazing Grace");
             var arrangements = (ArrangementsViewModel)vm.ArrangementsViewModel;
+            var sections = AppFixture.OnMainThread(() => vm.CurrentMeasuredChart.MeasuredSections.Count);
 
             AppFixture.OnMainThread(() => { vm.SaveArrangementAsNewCommand.Execute(null); return 0; });
             await AnswerPopupAsync("Short");
@@ -278,7 +293,20 @@ namespace ChartBuilder.Tests
             var id = arrangements.SelectedArrangement.ID;
             Assert.Equal(id, vm.CurrentChart.SetlistSong.ArrangementID);
 
-            AppFixture.OnMainThread(() => { arrangements.EditNameCommand.Execute(arrangements.SelectedArrangement); return 0; });
+            // the rows of My Arrangements: Default brings back the chart's own sections, kept in the setlist
+            var view = AppFixture.OnMainThread(() => page.Descendants().OfType<ArrangementsView>().First());
+            var tap = (Action<View>)(row => AppFixture.OnMainThread(() => { row.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(row); return 0; }));
+            tap(AppFixture.OnMainThread(() => view.Descendants().OfType<UneditableItemRowView>().Single()));
+            await Until(() => vm.CurrentChart.SetlistSong.ArrangementID == 0 && vm.CurrentMeasuredChart.MeasuredSections.Count == sections && !vm.IsBusy);
+            var local = await AppFixture.Run(() => Get<ISetlistService>().GetSetlistAsync(vm.Setlist.ID));
+            Assert.Equal(new[] { 101, 102, 103, 104 }, local.Payload.Songs[0].Sections.Select(x => x.SongSectionID));
+
+            var row = AppFixture.OnMainThread(() => view.Descendants().OfType<EditableItemRowView>().Single());
+            tap(row);
+            await Until(() => vm.CurrentChart.SetlistSong.ArrangementID == id && !vm.IsBusy);
+            AppFixture.OnMainThread(() => { view.Descendants().OfType<Button>().First(b => b.Text == AppResources.EditText).SendClicked(); return 0; });
+            await Until(() => row.IsEditing);
+            AppFixture.OnMainThread(() => { row.EditNameCommand.Execute(row.BindingContext); return 0; });
             await AnswerPopupAsync("Short version");
             await Until(() => arrangements.SelectedArrangement.Title == "Short version");
             lock (Backend.Store.Current.Lock)
