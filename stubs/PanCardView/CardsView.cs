@@ -1,4 +1,4 @@
-// Stand-in for PanCardView: the view shows the selected item of ItemsSource through ItemTemplate, filling the layout, and tells ItemAppearedCommand each time an item appears; swiping is the platform's work, so SelectedIndex moves it.
+// Stand-in for PanCardView: the view shows the selected item of ItemsSource through ItemTemplate, filling the layout, and tells ItemAppearedCommand each time SelectedIndex brings another item (new items shown at the same index are not told); swiping is the platform's work, so SelectedIndex moves it.
 using System.Collections;
 using System.Collections.Specialized;
 using System.Linq;
@@ -19,7 +19,7 @@ namespace PanCardView
 
         public static readonly BindableProperty SelectedIndexProperty =
             BindableProperty.Create(nameof(SelectedIndex), typeof(int), typeof(CardsView), 0, BindingMode.TwoWay,
-                propertyChanged: (b, o, n) => ((CardsView)b).ShowSelectedItem(false));
+                propertyChanged: (b, o, n) => ((CardsView)b).ShowSelectedItem(false, true));
 
         public static readonly BindableProperty SelectedItemProperty =
             BindableProperty.Create(nameof(SelectedItem), typeof(object), typeof(CardsView), defaultBindingMode: BindingMode.TwoWay,
@@ -148,7 +148,7 @@ namespace PanCardView
         /// Builds the view of the item at SelectedIndex unless that item is shown already (or rebuild is set);
         /// an index outside the items leaves the view empty.
         /// </summary>
-        void ShowSelectedItem(bool rebuild)
+        void ShowSelectedItem(bool rebuild, bool selected = false)
         {
             var items = ItemsSource?.Cast<object>().ToList();
             var index = SelectedIndex;
@@ -170,7 +170,7 @@ namespace PanCardView
             }
 
             var args = new ItemAppearedEventArgs(index, item);
-            if (ItemAppearedCommand?.CanExecute(args) ?? false)
+            if (selected && (ItemAppearedCommand?.CanExecute(args) ?? false))
                 ItemAppearedCommand.Execute(args);
         }
     }
