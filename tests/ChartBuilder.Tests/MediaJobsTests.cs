@@ -122,6 +122,15 @@ namespace ChartBuilder.Tests
             await Until(() => !vm.AnnotationOptions.Contains(violas) && vm.SelectedAnnotationOption == strings);
 
             Assert.Equal(new[] { "Violins" }, CloudAnnotations(chart.SongID).Select(a => a.Title));
+
+            // the "None" row of the annotations view turns the set off
+            AppFixture.OnMainThread(() =>
+            {
+                var row = new AnnotationsView { BindingContext = vm }.Descendants().OfType<UneditableItemRowView>().Single();
+                row.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(row);
+                return 0;
+            });
+            await Until(() => vm.SelectedAnnotationOption == null);
         }
 
         [Fact]

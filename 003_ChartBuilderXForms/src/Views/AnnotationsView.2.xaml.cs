@@ -16,6 +16,8 @@ namespace ChartBuilder.XForms.Views
         {
             _annotationsView = this;
             StyleId = "_annotationsView";
+            NameScope.SetNameScope(this, new NameScope());
+            NameScope.GetNameScope(this).RegisterName("_annotationsView", this);
 
             ColumnDefinitions = new ColumnDefinitionCollection
             {
