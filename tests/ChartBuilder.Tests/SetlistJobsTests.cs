@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using ChartBuilder.Core.Domain;
+using ChartBuilder.Core.Interfaces;
 using ChartBuilder.Core.Services;
 using ChartBuilder.Host;
 using ChartBuilder.XForms;
@@ -420,12 +421,28 @@ namespace ChartBuilder.Tests
         public async Task ChartsOfASetlistAreCheckedForUpdates()
         {
             var id = await SetlistAsync("Prime", DateTime.Today.AddDays(2), "Amazing Grace");
+            // with a content subscription the checked chart is kept on the device
+            lock (Backend.Store.Current.Lock)
+                Backend.Store.Current.FindUser(Get<IAccountProvider>().CurrentAccount.UserName).Subscription = new Backend.Subscription { DralalioSubscriptionID = 1, DralalioDateInactive = DateTime.UtcNow.AddDays(30) };
             var vm = await OverviewAsync(id);
 
             await MenuAsync(vm, SetlistEditAction.CheckForChartUpdates);
 
             await Until(() => Dialogs.Current?.Message == AppResources.NoChartUpdatesAvailableText);
             Dialogs.Choose(1);
+
+            // with the server unreachable the check says it failed
+            try
+            {
+                Environment.SetEnvironmentVariable("CHARTBUILDER_SERVER", "http://127.0.0.1:1");
+                await MenuAsync(vm, SetlistEditAction.CheckForChartUpdates);
+                await Until(() => Dialogs.Current?.Message == AppResources.ErrorCheckingForChartUpdatesText);
+                Dialogs.Choose(1);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("CHARTBUILDER_SERVER", AppFixture.ServerAddress);
+            }
         }
     }
 }

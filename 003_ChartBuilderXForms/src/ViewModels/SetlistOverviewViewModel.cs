@@ -674,7 +674,7 @@ namespace ChartBuilder.XForms.ViewModels
 							if (cachedChart != null && cachedChart.Version < chartResult.Payload.Version)
 								updatesFound = true;
 						}
-					});
+					}, null, true);
 
 					if (!updatesFound)
 						await App.UserNotifier.ShowOptionsDialogAsync(
