@@ -132,6 +132,10 @@ namespace ChartBuilder.Tests
                 await Task.Delay(50);
             Assert.True(AppFixture.OnMainThread(condition), AppFixture.Present()?.GetType().Name + " " + Dialogs.Current?.Title + " " + Dialogs.Current?.Message);
         }
+
+        /// <summary>Waits until the navigation service takes a navigation again, as a user's next tap comes: it drops one begun within 200 ms of the last.</summary>
+        public static Task Navigated() =>
+            Until(() => !(bool)typeof(ChartBuilder.XForms.Navigation.NavigationService).GetField("_isNavigating", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null));
     }
 
     /// <summary>Tests that share the one running app and its signed-in account run one after another.</summary>

@@ -24,12 +24,19 @@ namespace ChartBuilder.Tests
     [Collection("App")]
     public class BrowseJobsTests
     {
-        public BrowseJobsTests() => AppFixture.Reset();
+        // the short notifications this test has seen appear
+        static int _notifications;
+        static BrowseJobsTests() => AppFixture.OnMainThread(() => { AppFixture.App.PageAppearing += (s, p) => _notifications += p is NotificationPage ? 1 : 0; return 0; });
 
-        // The navigation service drops a navigation asked for within 200 ms of the last one, so each starts after that.
+        public BrowseJobsTests()
+        {
+            AppFixture.Reset();
+            _notifications = 0;
+        }
+
         static async Task<Page> GoAsync(string route, Dictionary<string, string> args = null, bool modal = false)
         {
-            await Task.Delay(250);
+            await Navigated();
             await AppFixture.Run(async () => { await FormsApp.Navigation.NavigateToAsync(route, args, modal); return 0; });
             return AppFixture.Present();
         }
@@ -39,22 +46,20 @@ namespace ChartBuilder.Tests
         {
             for (var i = 0; i < 200 && !(AppFixture.Present() is T); i++)
                 await Task.Delay(50);
-            await Task.Delay(250);
+            await Navigated();
             return Assert.IsType<T>(AppFixture.Present());
         }
 
         /// <summary>Waits for the page to close and for the short notification shown after it to go.</summary>
         static async Task ClosedAsync<T>() where T : Page
         {
-            await Until(() => !(AppFixture.Present() is T));
-            await Task.Delay(1200);
-            await Until(() => !(AppFixture.Present() is Rg.Plugins.Popup.Pages.PopupPage));
+            await Until(() => !(AppFixture.Present() is T) && _notifications > 0 && !(AppFixture.Present() is Rg.Plugins.Popup.Pages.PopupPage));
         }
 
         /// <summary>Leaves a chart preview once its rehearsal mix has answered, as the page turns the app's error dialogs off only while it shows.</summary>
         static async Task LeavePreviewAsync()
         {
-            await Task.Delay(1000);
+            AppFixture.OnMainThread(() => { HostPlatform.Loop.Settle(); return 0; });
             await Until(() => !HttpMessagePipelineFactory.Pending);
             await AppFixture.Run(async () => { await FormsApp.Navigation.GoBackAsync(); return 0; });
             AppFixture.Present();
@@ -135,9 +140,7 @@ namespace ChartBuilder.Tests
             Assert.All(songs.Songs, s => Assert.Equal("Cedar Hill Choir", s.ArtistName));
 
             AppFixture.OnMainThread(() => { Core.App.Messenger.Send(new ResetBrowsePageMessage()); return 0; });
-            await Task.Delay(1000);
-            Assert.Equal(0, vm.SelectedTabIndex);
-            Assert.True(string.IsNullOrEmpty(vm.SearchText));
+            await Until(() => vm.SelectedTabIndex == 0 && string.IsNullOrEmpty(vm.SearchText));
 
             // a search typed on a sub-tab is gone too once the tab is tapped again
             Execute(vm.AllArtistsCommand);
@@ -336,7 +339,7 @@ namespace ChartBuilder.Tests
             Assert.Equal(13, Assert.Single(Requests(_userName)).SongID);
             Dialogs.Choose(2);
 
-            await Task.Delay(500);
+            AppFixture.OnMainThread(() => { HostPlatform.Loop.Settle(); return 0; });
             Assert.IsNotType<SetlistPickerPage>(AppFixture.Present());
         }
 

@@ -113,7 +113,6 @@ namespace ChartBuilder.Tests
             await ServerJobsTests.SignInNewUserAsync(paid: true);
 
             AppFixture.OnMainThread(() => { App.ShowInAppPurchase(); return 0; });
-            await Task.Delay(1000);
 
             Assert.IsNotType<InAppPurchasePage>(AppFixture.OnMainThread(() => { HostPlatform.Loop.Settle(); return Top; }));
         }
@@ -276,9 +275,10 @@ namespace ChartBuilder.Tests
             var vm = await MapMidiKeyAsync(NavigationDeviceAction.SongNext, "64");
 
             Assert.Equal("64", await UntilAsync(() => vm.SongNextMapping, k => k != null));
-            await Task.Delay(500);
-            var saved = await AppFixture.Run(() => Get<INavigationDeviceManager>().GetMappedDevicesAsync());
-            Assert.Contains(saved, d => d.Type == NavigationDeviceType.Midi && d.SongNextMapping == "64");
+            Func<NavigationDevice, bool> saved = d => d.Type == NavigationDeviceType.Midi && d.SongNextMapping == "64";
+            for (var i = 0; i < 100 && !(await AppFixture.Run(() => Get<INavigationDeviceManager>().GetMappedDevicesAsync())).Any(saved); i++)
+                await Task.Delay(50);
+            Assert.Contains(await AppFixture.Run(() => Get<INavigationDeviceManager>().GetMappedDevicesAsync()), d => saved(d));
             AppFixture.OnMainThread(() => { vm.ResetMappingCommand.Execute(null); return 0; });
             Assert.Null(vm.SongNextMapping);
         }
@@ -412,7 +412,7 @@ namespace ChartBuilder.Tests
             {
                 var organizations = (OrganizationSelectionViewModel)(await UntilAsync(AppFixture.Present, p => p is OrganizationSelectionPage)).BindingContext;
                 // a user's tap comes after the page's navigation is through (the app drops a navigation begun within 200 ms of another)
-                await Until(() => !(bool)typeof(ChartBuilder.XForms.Navigation.NavigationService).GetField("_isNavigating", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null));
+                await Navigated();
                 Execute(organizations.SelectOrganizationCommand, organizations.Organizations.Single(o => o.Title != "Choir"));
             }
 

@@ -26,10 +26,9 @@ namespace ChartBuilder.Tests
     {
         public SetlistJobsTests() => AppFixture.Reset();
 
-        // The navigation service drops a navigation asked for within 200 ms of the last one, so each starts after that.
         static async Task GoAsync(string route, Dictionary<string, string> args = null, bool modal = false)
         {
-            await Task.Delay(250);
+            await Navigated();
             await AppFixture.Run(async () => { await FormsApp.Navigation.NavigateToAsync(route, args, modal); return 0; });
         }
 
@@ -86,7 +85,7 @@ namespace ChartBuilder.Tests
         {
             var list = await SetlistsTabAsync();
             await Until(() => list.SetlistList?.Any(s => s.ID == id) == true);
-            await Task.Delay(250);
+            await Navigated();
             Execute(list.SetlistTappedCommand, AppFixture.OnMainThread(() => list.SetlistList.First(s => s.ID == id)));
             var vm = (SetlistOverviewViewModel)(await PageAsync<SetlistOverviewPage>()).ViewModel;
             await Until(() => vm.Setlist?.ID == id && vm.SetlistSongs != null && !vm.IsBusy);
@@ -98,22 +97,28 @@ namespace ChartBuilder.Tests
         {
             var vm = (SetlistDetailsViewModel)(await PageAsync<SetlistDetailsPage>()).ViewModel;
             await Until(() => vm.SelectedServiceType != null && !vm.IsFetchingServiceTimeAndType && !vm.IsBusy && (vm.SetlistName ?? "") == name);
-            await Task.Delay(250);
+            await Navigated();
             return vm;
         }
 
         static async Task MenuAsync(SetlistOverviewViewModel vm, SetlistEditAction action)
         {
-            await Task.Delay(250);
+            await Navigated();
             Execute(vm.SetlistMenuOptionSelectedCommand, AppFixture.OnMainThread(() => vm.SetlistMenuOptions.Append(vm.EditSetlistMenuOption).OfType<SetlistEditDropdownOption>().First(o => o.Action == action)));
         }
 
-        static async Task<SetlistNoteViewModel> NotePageAsync()
+        /// <summary>The note page opened from the overview's menu, once it has loaded the setlist, a moment after it appears.</summary>
+        static async Task<SetlistNoteViewModel> NotePageAsync(SetlistOverviewViewModel overview, SetlistEditAction action)
         {
-            var vm = (SetlistNoteViewModel)(await PageAsync<SetlistNotePage>()).ViewModel;
-            // one view model serves every note page: it loads the setlist a moment after the page appears
-            await Task.Delay(500);
-            await Until(() => !vm.IsBusy && vm.ButtonCommand.CanExecute(null));
+            // one view model serves every note page, so the setlist it holds may be an earlier page's
+            var vm = (SetlistNoteViewModel)Get<ISetlistNoteViewModel>();
+            var loading = false;
+            System.ComponentModel.PropertyChangedEventHandler busy = (s, e) => loading |= e.PropertyName == nameof(vm.IsBusy) && vm.IsBusy;
+            vm.PropertyChanged += busy;
+            await MenuAsync(overview, action);
+            await PageAsync<SetlistNotePage>();
+            await Until(() => loading && !vm.IsBusy && vm.ButtonCommand.CanExecute(null));
+            vm.PropertyChanged -= busy;
             return vm;
         }
 
@@ -151,7 +156,7 @@ namespace ChartBuilder.Tests
             Core.App.Messenger.Register<Core.Messages.UpdateRehearsalMixMessage>(mixes, m => { lock (mixes) mixes.Add(m.Title); });
             try
             {
-                await Task.Delay(250);
+                await Navigated();
                 Execute(vm.ViewSetlistCommand, AppFixture.OnMainThread(() => vm.SetlistSongs[1]));
                 var setlist = (SetlistViewModel)(await PageAsync<SetlistPage>()).ViewModel;
                 // the page hands its laid-out height to the view model once the first build of its pages is under way
@@ -215,7 +220,7 @@ namespace ChartBuilder.Tests
             AppFixture.OnMainThread(() => time.StartTime = new TimeSpan(9, 30, 0));
             Execute(time.SaveCommand);
             await PageAsync<ServiceTimesPage>();
-            await Task.Delay(250);
+            await Navigated();
             Execute(times.BackCommand);
             await PageAsync<SetlistDetailsPage>();
             AppFixture.OnMainThread(() => details.SetlistName = "Two services");
@@ -284,7 +289,6 @@ namespace ChartBuilder.Tests
             Assert.Equal(3, OnServer(id).Songs.Count);
 
             // leaving edit mode with changes offers to save them
-            await Task.Delay(250);
             Execute(vm.ToggleEditModeCommand);
             await ChooseAsync(AppResources.NotNowText);
             await Until(() => !vm.IsEditing);
@@ -296,7 +300,7 @@ namespace ChartBuilder.Tests
             var id = await SetlistAsync("Rehearsal", DateTime.Today.AddDays(2));
             var vm = await OverviewAsync(id);
 
-            await Task.Delay(250);
+            await Navigated();
             Execute(vm.AddSongsCommand);
             var page = await PageAsync<SetlistBuilderPage>();
             var builder = (SetlistBuilderViewModel)page.ViewModel;
@@ -305,7 +309,7 @@ namespace ChartBuilder.Tests
 
             await Until(() => vm.SetlistSongs.Any(s => s.Title == "Holy, Holy, Holy"), 30);
             Assert.Equal("Holy, Holy, Holy", Assert.Single((await LocalAsync(id)).Songs).Title);
-            await Task.Delay(250);
+            await Navigated();
             // the header's close icon
             AppFixture.OnMainThread(() => { var close = page.Descendants().OfType<CustomSvgImage>().Single(i => i.GestureRecognizers.Any()); ((TapGestureRecognizer)close.GestureRecognizers[0]).SendTapped(close); return 0; });
             await ClosedAsync<SetlistBuilderPage>();
@@ -319,8 +323,7 @@ namespace ChartBuilder.Tests
             Execute(vm.RemoveSetlistSongCommand, AppFixture.OnMainThread(() => vm.SetlistSongs[0]));
             await Until(() => vm.HasLocalChanges);
 
-            await MenuAsync(vm, SetlistEditAction.SaveToCloud);
-            var note = await NotePageAsync();
+            var note = await NotePageAsync(vm, SetlistEditAction.SaveToCloud);
             AppFixture.OnMainThread(() => note.Note = "Dropped the opening song");
             Execute(note.ButtonCommand);
 
@@ -329,8 +332,7 @@ namespace ChartBuilder.Tests
             Assert.Single(OnServer(id).Songs);
             await Until(() => !vm.HasLocalChanges);
 
-            await MenuAsync(vm, SetlistEditAction.ViewNote);
-            var read = await NotePageAsync();
+            var read = await NotePageAsync(vm, SetlistEditAction.ViewNote);
             await Until(() => read.Note == "Dropped the opening song");
             Assert.True(read.IsReadOnly);
             Execute(read.ButtonCommand);
@@ -350,8 +352,7 @@ namespace ChartBuilder.Tests
                 OnServer(id).Comment = "Saved on another device";
             }
 
-            await MenuAsync(vm, SetlistEditAction.SaveToCloud);
-            var note = await NotePageAsync();
+            var note = await NotePageAsync(vm, SetlistEditAction.SaveToCloud);
             Execute(note.ButtonCommand);
             await ChooseAsync(AppResources.OverwriteText);
 
@@ -368,8 +369,7 @@ namespace ChartBuilder.Tests
             Execute(vm.RemoveSetlistSongCommand, AppFixture.OnMainThread(() => vm.SetlistSongs[0]));
             await Until(() => vm.HasLocalChanges);
 
-            await MenuAsync(vm, SetlistEditAction.Restore);
-            var note = await NotePageAsync();
+            var note = await NotePageAsync(vm, SetlistEditAction.Restore);
             Execute(note.ButtonCommand);
 
             await ClosedAsync<SetlistNotePage>();
