@@ -136,6 +136,10 @@ namespace ChartBuilder.Tests
         /// <summary>Waits until the navigation service takes a navigation again, as a user's next tap comes: it drops one begun within 200 ms of the last.</summary>
         public static Task Navigated() =>
             Until(() => !(bool)typeof(ChartBuilder.XForms.Navigation.NavigationService).GetField("_isNavigating", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null));
+
+        /// <summary>The chart height the setlist page has handed its view model (300 ms after a size change); a chart replaced before that is not drawn.</summary>
+        public static double ChartHeight(ChartBuilder.XForms.ViewModels.SetlistViewModel vm) =>
+            (double)typeof(ChartBuilder.XForms.ViewModels.SetlistViewModel).GetField("_currentChartContainerHeight", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(vm);
     }
 
     /// <summary>Tests that share the one running app and its signed-in account run one after another.</summary>

@@ -64,9 +64,7 @@ namespace ChartBuilder.Tests
             var page = AppFixture.OnMainThread(() => (SetlistPage)Shell.Current.CurrentPage);
             var vm = (SetlistViewModel)page.ViewModel;
             await Until(() => vm.SetlistCharts?.Count == songs && vm.ChartPages?.Count > 0 && !vm.IsBusy);
-            // the page hands the laid-out chart height to its view model 300 ms after a size change; a chart replaced before that is not drawn
-            var height = typeof(SetlistViewModel).GetField("_currentChartContainerHeight", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-            await Until(() => (double)height.GetValue(vm) > 0);
+            await Until(() => ChartHeight(vm) > 0);
             return (page, vm);
         }
 
@@ -295,7 +293,7 @@ namespace ChartBuilder.Tests
 
             // the rows of My Arrangements: Default brings back the chart's own sections, kept in the setlist
             var view = AppFixture.OnMainThread(() => page.Descendants().OfType<ArrangementsView>().First());
-            var tap = (Action<View>)(row => AppFixture.OnMainThread(() => { row.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(row); return 0; }));
+            var tap = (Action<View>)(row => AppFixture.OnMainThread(() => { TextScreen.Tap(row, 1); return 0; }));
             tap(AppFixture.OnMainThread(() => view.Descendants().OfType<UneditableItemRowView>().Single()));
             await Until(() => vm.CurrentChart.SetlistSong.ArrangementID == 0 && vm.CurrentMeasuredChart.MeasuredSections.Count == sections && !vm.IsBusy);
             var local = await AppFixture.Run(() => Get<ISetlistService>().GetSetlistAsync(vm.Setlist.ID));

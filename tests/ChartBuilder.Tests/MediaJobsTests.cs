@@ -126,8 +126,7 @@ namespace ChartBuilder.Tests
             // the "None" row of the annotations view turns the set off
             AppFixture.OnMainThread(() =>
             {
-                var row = new AnnotationsView { BindingContext = vm }.Descendants().OfType<UneditableItemRowView>().Single();
-                row.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(row);
+                ChartBuilder.Host.TextScreen.Tap(new AnnotationsView { BindingContext = vm }.Descendants().OfType<UneditableItemRowView>().Single(), 1);
                 return 0;
             });
             await Until(() => vm.SelectedAnnotationOption == null);

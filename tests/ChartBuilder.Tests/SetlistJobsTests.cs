@@ -160,8 +160,7 @@ namespace ChartBuilder.Tests
                 Execute(vm.ViewSetlistCommand, AppFixture.OnMainThread(() => vm.SetlistSongs[1]));
                 var setlist = (SetlistViewModel)(await PageAsync<SetlistPage>()).ViewModel;
                 // the page hands its laid-out height to the view model once the first build of its pages is under way
-                var height = typeof(SetlistViewModel).GetField("_currentChartContainerHeight", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-                await Until(() => !setlist.IsBusy && setlist.ChartPages?.Count > 0 && (double)height.GetValue(setlist) > 0 && mixes.Contains("Be Thou My Vision"));
+                await Until(() => !setlist.IsBusy && setlist.ChartPages?.Count > 0 && ChartHeight(setlist) > 0 && mixes.Contains("Be Thou My Vision"));
                 Assert.Equal("Be Thou My Vision", setlist.CurrentChart.Title);
                 lock (mixes)
                     Assert.All(mixes, title => Assert.Equal("Be Thou My Vision", title));
