@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using ChartBuilder.Core.Enum;
@@ -302,6 +303,45 @@ namespace ChartBuilder.Tests
 
             Assert.True(await AppFixture.Run(() => flags.HasShownNotificationAsync(UserNotification.WhatsNew, NotificationContext.Application)));
             Assert.False(await AppFixture.Run(() => flags.HasShownNotificationAsync(UserNotification.DemoSetlist)));
+        }
+
+        [Fact]
+        public async Task AnAccountSaveThatWaitedForItsLockNeedsNoMainThreadToFinish()
+        {
+            await ServerJobsTests.SignInNewUserAsync();
+            var provider = Get<IAccountProvider>();
+            var account = provider.CurrentAccount;
+            var mutex = (SemaphoreSlim)typeof(AccountProvider).GetField("_currentAccountMutex", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            var main = HostPlatform.Loop.Thread;
+            var entered = new ManualResetEventSlim();
+            var held = new ManualResetEventSlim();
+            var saving = new ManualResetEventSlim();
+            var returned = new ManualResetEventSlim();
+            var queued = new ManualResetEventSlim();
+            var released = new ManualResetEventSlim();
+            var read = new ManualResetEventSlim();
+
+            // the main thread saves the account while another thread holds the lock for a moment, as the account's getter does
+            HostPlatform.Loop.Post(_ => { entered.Set(); held.Wait(); saving.Set(); provider.SaveAsync(account, false); returned.Set(); }, null);
+            entered.Wait();
+            mutex.Wait();
+            held.Set();
+            Assert.True(SpinWait.SpinUntil(() => returned.IsSet || saving.IsSet && main.ThreadState.HasFlag(ThreadState.WaitSleepJoin), 20000));
+            // a binding that reads the account is queued on the main thread before the lock is handed on
+            HostPlatform.Loop.Post(_ => { queued.Set(); released.Wait(); _ = provider.CurrentAccount; read.Set(); }, null);
+            if (returned.IsSet)
+                queued.Wait();
+            mutex.Release();
+            released.Set();
+            try
+            {
+                Assert.True(read.Wait(20000), "the main thread froze reading the account");
+            }
+            finally
+            {
+                if (!read.IsSet)
+                    mutex.Release();
+            }
         }
     }
 }

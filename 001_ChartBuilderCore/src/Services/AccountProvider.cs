@@ -87,7 +87,7 @@ namespace ChartBuilder.Core.Services
             await LazyInitialize();
 
             App.Logger().Trace("Save account mutex wait");
-            await _currentAccountMutex.WaitAsync();
+            _currentAccountMutex.Wait();
 
             bool success = true;
             try
