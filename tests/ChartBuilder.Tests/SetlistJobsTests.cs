@@ -162,6 +162,9 @@ namespace ChartBuilder.Tests
                 // the page hands its laid-out height to the view model once the first build of its pages is under way
                 await Until(() => !setlist.IsBusy && setlist.ChartPages?.Count > 0 && ChartHeight(setlist) > 0 && mixes.Contains("Be Thou My Vision"));
                 Assert.Equal("Be Thou My Vision", setlist.CurrentChart.Title);
+                // and the title and the chart settings show its own key (D), not the first song's
+                Assert.Equal("D", setlist.ChartTitleKey);
+                Assert.Equal("D", ((ChartSettingsViewModel)setlist.ChartSettingsViewModel).CurrentKey);
                 lock (mixes)
                     Assert.All(mixes, title => Assert.Equal("Be Thou My Vision", title));
             }

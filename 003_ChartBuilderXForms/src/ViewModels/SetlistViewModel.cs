@@ -1002,7 +1002,8 @@ namespace ChartBuilder.XForms.ViewModels
 
                 var pdfsResult = await ChartService.GetPdfListAsync(chart.LibraryID, chart.ChartType);
                 var pdfs = pdfsResult.Payload.ToArray();
-                // another chart was chosen meanwhile (the first build of the pages runs beside the song selection): its own update shows it
+                // another chart was chosen meanwhile (the first build of the pages runs beside the song selection): its own update shows it,
+                // whichever of the two updates' awaits finish first
                 if (chart != CurrentChart)
                     return;
 
@@ -1014,17 +1015,25 @@ namespace ChartBuilder.XForms.ViewModels
                 {
                     _chartPreferencesViewModel.IsActivePagePdf = selectedPdfID.HasValue;
                     var arrangementsForChart = await GetArrangementsForChartAsync(chart, chart.SetlistSong.ArrangementID);
+                    if (chart != CurrentChart)
+                        return;
                     await ChartSettingsViewModel.InitializeAsync(chart, chart.SetlistSong, null, pdfs, arrangementsForChart, selectedPdfID, IsDemoMode, _updateAvailable, CanEditArrangement);
+                    if (chart != CurrentChart)
+                        return;
 
                     CurrentKey = ChartSettingsViewModel.CurrentKey;
                     ChartTitleKey = ChartSettingsViewModel.CurrentKey;
                     ChartTitleCapoFret = ChartSettingsViewModel.CapoFret;
 
                     await AnnotationsViewModel.ChartSelected(chart);
+                    if (chart != CurrentChart)
+                        return;
 
                     await ArrangementsViewModel.ChartSelectedAsync(chart, chart.SetlistSong.ArrangementID, chart.SetlistSong.ArrangementVersion);
 
                     var annotations = await GetAnnotationsForChartAsync(chart);
+                    if (chart != CurrentChart)
+                        return;
                     ChartSettingsViewModel.SetAnnotations(annotations);
 
                     UpdateDoesChartExistInKey(chart, firstPage, pdfs, CurrentKey);
