@@ -224,10 +224,9 @@ namespace ChartBuilder.Server
             var sections = song.Sections.Select((s, i) =>
             {
                 var type = Type(s.Type);
-                var number = Regex.Match(s.Title, @"\d+$").Value;
                 return new
                 {
-                    songSectionID = SongSectionID(song, i), parentID = 0, title = s.Title, abbreviation = type.Abbr + number,
+                    songSectionID = SongSectionID(song, i), parentID = 0, title = s.Title, abbreviation = type.Abbr,
                     colorCircleLight = type.Light, colorCircleDark = type.Dark, colorText = "255,255,255", colorBg = type.Light, colorBorder = type.Dark,
                     songMapRepeat = false, songMapRepeatCount = 0, chordProRepeat = false, chordProRepeatCount = 0, mdRepeat = false, mdRepeatCount = 0,
                     rhythmOnly = false, mdNotes = "", key, keyID = KeyID(key), sectionID = s.Type,

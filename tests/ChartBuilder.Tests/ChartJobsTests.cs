@@ -107,6 +107,8 @@ namespace ChartBuilder.Tests
             }
         }
 
+        static string[] Abbreviations(SetlistViewModel vm) => AppFixture.OnMainThread(() => vm.CurrentChart.Sections.Select(s => s.Abbreviation).ToArray());
+
         static string Chords(SetlistViewModel vm) => AppFixture.OnMainThread(() => string.Join(" ", vm.CurrentMeasuredChart.MeasuredSections
             .SelectMany(s => s.MeasuredLines).SelectMany(l => l.MeasuredBlocks).Where(b => b.MeasuredChord != null).Select(b => b.MeasuredChord.Text)));
 
@@ -250,6 +252,8 @@ namespace ChartBuilder.Tests
         public async Task TheSongMapIsEditedAndKeptInTheSetlist()
         {
             var (page, vm) = await OpenSetlistAsync("Amazing Grace");
+            // the setlist saved to the cloud names each section by its own type, as the song's preview does
+            Assert.Equal(new[] { "I", "V1", "V2", "E" }, Abbreviations(vm));
             var sections = AppFixture.OnMainThread(() => vm.CurrentMeasuredChart.MeasuredSections.Count);
             var ending = AppFixture.OnMainThread(() => vm.DefaultArrangementSections.Last());
 
@@ -302,6 +306,7 @@ namespace ChartBuilder.Tests
             var row = AppFixture.OnMainThread(() => view.Descendants().OfType<EditableItemRowView>().Single());
             tap(row);
             await Until(() => vm.CurrentChart.SetlistSong.ArrangementID == id && !vm.IsBusy);
+            Assert.Equal(new[] { "I", "V1", "V2", "E" }, Abbreviations(vm));
             AppFixture.OnMainThread(() => { view.Descendants().OfType<Button>().First(b => b.Text == AppResources.EditText).SendClicked(); return 0; });
             await Until(() => row.IsEditing);
             AppFixture.OnMainThread(() => { row.EditNameCommand.Execute(row.BindingContext); return 0; });
