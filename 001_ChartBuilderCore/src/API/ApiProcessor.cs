@@ -280,7 +280,7 @@ namespace ChartBuilder.Core.API
 			where TResponse : ApiResultDTO, new()
 		{
 			var uri = new Uri(resource, UriKind.Relative);
-			var requestMessage = new HttpRequestMessage(HttpMethod.Post, uri) { Content = content };
+			using var requestMessage = new HttpRequestMessage(HttpMethod.Post, uri) { Content = content };
 
 			HttpResponseMessage response = null;
 			try
@@ -297,7 +297,11 @@ namespace ChartBuilder.Core.API
 				return authError;
 			}
 
-			var result = await ProcessResponse<TResponse>(response);
+			TResponse result;
+			using (response)
+			{
+				result = await ProcessResponse<TResponse>(response);
+			}
 			if (result.Type != ApiResultType.Authenticated)
 			{
 				App.Messenger.Send(new Messages.ApiServiceCallFailedMessage(resource, result));
