@@ -31,7 +31,8 @@ namespace ChartBuilder.Core.Annotations
 
     public override int GetHashCode()
     {
-      return (X, Y).GetHashCode();
+      // Equality uses a tolerance, so only a constant hash stays consistent with it.
+      return 0;
     }
 
     public override string ToString()
