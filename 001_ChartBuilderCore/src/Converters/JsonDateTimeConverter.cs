@@ -8,7 +8,7 @@ namespace ChartBuilder.Core.Converters
     {
         public override object ReadJson(
             JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer) =>
-            DateTime.Parse(reader.Value.ToString());
+            DateTime.Parse(Convert.ToString(reader.Value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
 
         public override void WriteJson(
             JsonWriter writer, object value, JsonSerializer serializer) =>
