@@ -77,7 +77,7 @@ namespace ChartBuilder.Core.Data
                     blobs.Add(blob);
                 });
 
-                await Task.Factory.StartNew(async () =>
+                await Task.Run(async () =>
                 {
                     var connection = await GetConnectionAsync(context);
                     var con = connection.GetConnection();
@@ -167,16 +167,16 @@ namespace ChartBuilder.Core.Data
                 return;
             }
 
-            await AttemptAndRetry(async () =>
+            await WithExceptionHandlingAsync(async () =>
             {
-                var stringIDs = ids.ToCommaSeparatedList();
-                await WithExceptionHandlingAsync(async () =>
+                await AttemptAndRetry(async () =>
                 {
+                    var stringIDs = ids.ToCommaSeparatedList();
                     var connection = await GetConnectionAsync(context);
                     var query = $"DELETE FROM {typeof(B).Name} WHERE ID IN ({stringIDs})";
                     await connection.ExecuteAsync(query);
-                });
-            }).ConfigureAwait(false);
+                }).ConfigureAwait(false);
+            });
         }
     }
 }
