@@ -9,9 +9,9 @@ namespace ChartBuilder.Core.Domain
 
         public override bool Equals(object obj)
         {
-            var otherKey = (Key)obj;
+            var otherKey = obj as Key;
 
-            return otherKey.ID == ID && otherKey.Name == Name;
+            return otherKey != null && otherKey.ID == ID && otherKey.Name == Name;
         }
 
         public override int GetHashCode()
