@@ -325,9 +325,14 @@ namespace ChartBuilder.Core.Domain
             section.Abbreviation = Abbreviation;
             section.ChordProRepeat = ChordProRepeat;
             section.ChordProRepeatCount = ChordProRepeatCount;
-            // CodaLines is assigned by reference, so the copy and this section share one coda list
-            // and its line objects; only Lines gets new ChordProLine objects.
-            section.CodaLines = CodaLines;
+            // CodaLines gets a new list of new ChordProLine objects, like Lines; a null coda list
+            // stays null.
+            section.CodaLines = CodaLines?.Select(line => new ChordProLine()
+            {
+                IsRhythmOnly = line.IsRhythmOnly,
+                LineNumber = line.LineNumber,
+                Blocks = line.Blocks.Copy()
+            }).ToList();
             section.ColorBg = ColorBg;
             section.ColorBorder = ColorBorder;
             section.ColorCircleDark = ColorCircleDark;
