@@ -75,7 +75,7 @@ namespace ChartBuilder.Core.Logging
             {
                 foreach(var arg in args)
                 {
-                    messageDetail += "- " + arg.ToString() + Environment.NewLine;
+                    messageDetail += "- " + arg?.ToString() + Environment.NewLine;
                 }
             }
 
