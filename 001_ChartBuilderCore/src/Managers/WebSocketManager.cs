@@ -118,6 +118,13 @@ namespace ChartBuilder.Core.Managers
                 return result;
             }
 
+            if (_connecting || State == WebSocketState.Open)
+            {
+                result = _connecting ? WebSocketConnectionResult.AlreadyConnecting : WebSocketConnectionResult.AlreadyOpen;
+                App.Logger(this).Warn("Trying to connect to websocket " + ipAddress + ", but connecting[" + _connecting + "] or websocket client is Open. CurrentState[" + State.ToString() + "]");
+                return result;
+            }
+
             try
             {
                 _connecting = true;
@@ -175,6 +182,7 @@ namespace ChartBuilder.Core.Managers
             }
             finally
             {
+                DisposeConnectionTimeoutTimer();
                 _connecting = false;
             }
 
@@ -324,6 +332,11 @@ namespace ChartBuilder.Core.Managers
                     if(receiveResult.MessageType == WebSocketMessageType.Close)
                     {
                         App.Logger(this).Info("Server requested websocket connection to close");
+
+                        if (_client.State == WebSocketState.CloseReceived)
+                        {
+                            await _client.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, string.Empty, token);
+                        }
 
                         // Clean up our web socket client
                         OnStateChanged(WebSocketState.Closed);
