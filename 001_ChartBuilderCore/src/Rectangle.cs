@@ -52,7 +52,8 @@ namespace ChartBuilder.Core
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            // Equality allows a tolerance, so only a constant hash keeps equal rectangles together.
+            return 0;
         }
 
         public override string ToString()
