@@ -44,6 +44,10 @@ namespace ChartBuilder.Core.Services
             catch (Exception ex)
             {
                 App.Logger().Error(ex, "Exception occurred getting account settings.");
+                settings = new AccountSettings
+                {
+                    ApplicationTheme = ApplicationTheme.System
+                };
             }
 
             return settings;
