@@ -180,6 +180,10 @@ namespace ChartBuilder.Core.Services
                         Title = a.Title
                     }).ToList() ?? new List<AnnotationListItem>();
                 }
+                else
+                {
+                    result.Fail("Fetching annotation list from api failed");
+                }
             }
             else
             {
@@ -702,7 +706,7 @@ namespace ChartBuilder.Core.Services
                 await this._annotationRepository.SaveAsync(localAnnotation, ContextType.User);
             }
 
-            var annotationsForContent = allLocalAnnotations.Where(a => a.ContentID == contentID).ToArray();
+            var annotationsForContent = allLocalAnnotations.Where(a => a.ContentID == contentID && a.ChartLanguageID == chartLanguageID).ToArray();
 
             foreach (var chartAnnotation in annotationsForContent)
             {
