@@ -109,7 +109,14 @@ namespace ChartBuilder.Core.Services
         {
             if (App.Connectivity.IsConnected)
             {
-                await SyncAnnotations();
+                try
+                {
+                    await SyncAnnotations();
+                }
+                catch (Exception ex)
+                {
+                    App.Logger().Error(ex, "Auto sync of annotations on connectivity change failed");
+                }
             }
         }
 
