@@ -195,7 +195,7 @@ namespace ChartBuilder.Core.Services
                 return arrangementListItems;
             }
 
-            return new List<ArrangementListItem>();
+            return localArrangements.Select(a => new ArrangementListItem(a.ID, a.Title, a.IsDownloaded, a.Version)).ToList();
         }
 
         private async Task<IEnumerable<Arrangement>> GetLocalArrangementsList(int libraryID)
