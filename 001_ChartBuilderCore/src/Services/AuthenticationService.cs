@@ -95,7 +95,7 @@ namespace ChartBuilder.Core.Services
                 // If the selected org is different than the current account, purge data
                 if (_accountProvider.CurrentAccount.SelectedOrganization != null &&
                     _accountProvider.CurrentAccount.SelectedOrganization.ID != selectedOrg.ID)
-                    PurgeDataAsync();
+                    await PurgeDataAsync();
 
                 var state = ChartBuilderAppSubscriptionState.FromResultDTO(dto);
                 await _accountProvider.UpdateOrganizationAsync(selectedOrg, dto.Token, dto.IsAdmin, dto.SiteID, dto.UserRole, state);
@@ -126,7 +126,7 @@ namespace ChartBuilder.Core.Services
                 // If the selected org is different than the current account, purge data
                 if (_accountProvider.CurrentAccount.SelectedOrganization != null &&
                     _accountProvider.CurrentAccount.SelectedOrganization.ID != selectedOrg.ID)
-                    PurgeDataAsync();
+                    await PurgeDataAsync();
 
                 var state = ChartBuilderAppSubscriptionState.FromResultDTO(dto);
                 var orgs = dto.Organizations == null ? new List<Organization>()
