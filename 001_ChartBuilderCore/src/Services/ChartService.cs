@@ -530,7 +530,7 @@ namespace ChartBuilder.Core.Services
 
             Chart cachedChart = await GetChartFromRepositoryAsync(chartID, songID);
 
-            if (cachedChart?.Version <= version && !shouldForceUpdate)
+            if (cachedChart?.Version >= version && !shouldForceUpdate)
             {
                 App.Logger().Trace($"Got Chart [{chartID}] from Repository Cache - version match");
                 result.Payload = cachedChart;
@@ -549,6 +549,11 @@ namespace ChartBuilder.Core.Services
                 else
                 {
                     result = await GetChartFromApiAsync(contentType, false, chartID);
+                }
+
+                if (!result.IsSuccess && cachedChart != null)
+                {
+                    result.Payload = cachedChart;
                 }
             }
             // we know we are offline now, but we didn't find it in the repo
