@@ -21,6 +21,7 @@ namespace ChartBuilder.Core.Services
             Timeout = TimeSpan.FromSeconds(CONNECTION_CHECK_TIMEOUT_SECONDS)
         });
         private DateTime _lastInternetCheck { get; set; } = DateTime.MinValue;
+        private Task<Boolean> _pendingInternetCheck;
 
         public ConnectivityService()
         {
@@ -38,6 +39,11 @@ namespace ChartBuilder.Core.Services
                 return false;
             }
 
+            if (_pendingInternetCheck != null)
+            {
+                return await _pendingInternetCheck;
+            }
+
             if (DateTime.Now < _lastInternetCheck.AddSeconds(CONNECTION_CHECK_INTERVAL_SECONDS))
             {
                 App.Logger().Trace($"Returning previous connection status: {_hasInternetConnection}", Array.Empty<object>());
@@ -46,6 +52,8 @@ namespace ChartBuilder.Core.Services
 
             _lastInternetCheck = DateTime.Now;
             _hasInternetConnection = false;
+            var pendingCheck = new TaskCompletionSource<Boolean>();
+            _pendingInternetCheck = pendingCheck.Task;
 
             try
             {
@@ -58,6 +66,8 @@ namespace ChartBuilder.Core.Services
                 App.Logger().Error(e, "Error trying to determine connection status", Array.Empty<object>());
             }
 
+            _pendingInternetCheck = null;
+            pendingCheck.SetResult(_hasInternetConnection);
             return _hasInternetConnection;
         }
 
