@@ -209,9 +209,14 @@ namespace ChartBuilder.Core.Services
         /// </summary>
         public void Disconnect()
         {
+            if (IsActive)
+                TogglePlaybackSync(false);
+
             if (IsConnected)
             {
                 IsConnected = false;
+                if (ConnectedDevice != null)
+                    ConnectedDevice.ConnectionStatus = PlaybackSyncConnectionState.NotConnected;
                 ConnectedDevice = null;
                 ConnectionState = PlaybackSyncConnectionState.NotConnected;
                 ConnectivityChanged?.Invoke(this, EventArgs.Empty);
