@@ -692,6 +692,16 @@ namespace ChartBuilder.Core.Services
         {
             if (_reconnectIfConnectionLost && !IsConnected)
             {
+                lock (_timerSyncLock)
+                {
+                    if (_isConnecting)
+                    {
+                        return;
+                    }
+
+                    _isConnecting = true;
+                }
+
                 App.Logger().Trace("Trying to reconnect to playback...");
                 await ConnectAsync();
             }
@@ -699,6 +709,7 @@ namespace ChartBuilder.Core.Services
 
         private void StartHeartbeatCheckTimer()
         {
+            DisposeHeartbeatCheckTimer();
             _heartbeatCheckTimer = new Timer(TimeSpan.FromSeconds(HEARTBEAT_TIMEOUT_SECONDS).TotalMilliseconds);
             _heartbeatCheckTimer.Elapsed += HeartbeatCheckTimer_Elapsed;
             _lastHeartbeatTimeStamp = DateTime.MinValue;
