@@ -165,7 +165,14 @@ namespace ChartBuilder.Core.Services
             if (previousBuildAsInt < 24000 &&
                 Xamarin.Essentials.VersionTracking.IsFirstLaunchForCurrentBuild)
             {
-                await _stemFileInfoRepository.DeleteJSFilesAsync();
+                try
+                {
+                    await _stemFileInfoRepository.DeleteJSFilesAsync();
+                }
+                catch (Exception ex)
+                {
+                    App.Logger().Error(ex, "Error trying to delete JS RMix files");
+                }
             }
         }
     }
