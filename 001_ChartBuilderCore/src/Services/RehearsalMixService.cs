@@ -155,11 +155,13 @@ namespace ChartBuilder.Core.Services
                     var fileName = $"{stemID}-{rehearsalMixKeyID}-{mixType}{(hasGuide ? "" : "-Arrangements")}{(isPreview ? "-Preview" : "")}";
                     var path = Path.Combine(filePathDirectory, fileName);
                     bool success;
-                    // An existing file is reused without downloading, so sampleRate stays 0 on
-                    // this path and 0 is what gets stored and returned.
-                    if (_fileService.Exists(path))
+                    // An existing file is reused without downloading only when its stored record
+                    // supplies the sample rate; otherwise it is downloaded again.
+                    var existingInfo = _fileService.Exists(path) ? await _stemFileInfoRepository.GetAsync(stemID, rehearsalMixKeyID, mixType, isCustomArrangement, isPreview, ContextType.Account) : null;
+                    if (existingInfo != null && existingInfo.Path == path && existingInfo.SampleRate > 0)
                     {
                         success = true;
+                        sampleRate = existingInfo.SampleRate;
                     }
                     else
                     {
