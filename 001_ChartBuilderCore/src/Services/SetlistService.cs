@@ -324,6 +324,7 @@ namespace ChartBuilder.Core.Services
             catch (Exception ex)
             {
                 App.Logger().Error(ex, "Exception occurred while retrieving setlist cache");
+                result.Fail(AppResources.GenericErrorMessageText);
             }
             return result;
         }
@@ -456,6 +457,11 @@ namespace ChartBuilder.Core.Services
             var result = new LogicResultBase();
 
             var modifiedSetlist = await GetModifiedSetlistAsync(setlistID);
+            if (modifiedSetlist == null)
+            {
+                result.Fail(AppResources.GenericErrorMessageText);
+                return result;
+            }
 
             //Update Setlist Binding
             modifiedSetlist.Songs.Clear();
@@ -555,6 +561,8 @@ namespace ChartBuilder.Core.Services
         public async Task<LogicResultBase> RemoveSetlistSongAsync(int setlistID, int setlistSongID)
         {
             var modifiedSetlist = await GetModifiedSetlistAsync(setlistID);
+            if (modifiedSetlist == null)
+                return new LogicResultBase() { Type = LogicResultType.Failed };
 
             var existingSong = modifiedSetlist.Songs.FirstOrDefault(s => s.ID == setlistSongID);
 
@@ -586,6 +594,8 @@ namespace ChartBuilder.Core.Services
         public async Task ChangeSetlistSongArrangementAsync(int setlistID, SetlistSong setlistSong)
         {
             var modifiedSetlist = await GetModifiedSetlistAsync(setlistID);
+            if (modifiedSetlist == null)
+                return;
 
             var existingSong = modifiedSetlist.Songs.FirstOrDefault(s => s.ID == setlistSong.ID);
 
@@ -604,6 +614,8 @@ namespace ChartBuilder.Core.Services
         public async Task ChangeSetlistSongKeyAsync(int setlistID, int setlistSongID, int keyID)
         {
             var modifiedSetlist = await GetModifiedSetlistAsync(setlistID);
+            if (modifiedSetlist == null)
+                return;
 
             var existingSong = modifiedSetlist.Songs.FirstOrDefault(s => s.ID == setlistSongID);
             if (existingSong != null)
@@ -619,6 +631,8 @@ namespace ChartBuilder.Core.Services
         public async Task ChangeSetlistSongLanguageAsync(int setlistID, int setlistSongID, int chartID, string songTitle, int chartVersion, bool ignoreSetlistRebuild = true)
         {
             var modifiedSetlist = await GetModifiedSetlistAsync(setlistID);
+            if (modifiedSetlist == null)
+                return;
 
             var existingSong = modifiedSetlist.Songs.FirstOrDefault(s => s.ID == setlistSongID);
 
@@ -696,7 +710,8 @@ namespace ChartBuilder.Core.Services
             }
             if (setlistResult.ContentState == ApiResultContentState.NoContent)
             {
-                App.Messenger.Send(new SetlistNotFoundMessage(id));
+                if (setlistResult.Type != ApiResultType.Authenticated)
+                    App.Messenger.Send(new SetlistNotFoundMessage(id));
                 result.Fail(AppResources.SetlistUnavailableText);
             }
             return result;
