@@ -28,7 +28,7 @@ namespace ChartBuilder.Core.Services
             if (flag != null)
             {
                 var expiryDate = flag.Expiry;
-                hasShownNotification = DateTime.Now < expiryDate;
+                hasShownNotification = flag.Value && DateTime.Now < expiryDate;
             }
 
             return hasShownNotification;
@@ -40,7 +40,7 @@ namespace ChartBuilder.Core.Services
                                                       NotificationContext context = NotificationContext.User)
         {
             var notificationID = (int)notification;
-            var flag = await _repository.GetAsync(notificationID, ContextType.User);
+            var flag = await _repository.GetAsync(notificationID, context == NotificationContext.User ? ContextType.User : ContextType.Application);
 
             var expiryDate = expiry != null ? DateTime.Now.Add(expiry.Value) : DateTime.MaxValue; 
 
