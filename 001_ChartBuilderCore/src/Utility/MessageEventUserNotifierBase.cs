@@ -40,16 +40,22 @@ namespace ChartBuilder.Core.Utility
 
         protected async Task<string> ShowOptionsDialogAsync(string message, string title, string okOption, string destructiveOption = null)
         {
-            if (IsShowingUserMessage)
+            if (Interlocked.CompareExchange(ref _isShowingUserMessageLock, 1, 0) != 0)
             {
                 ChartBuilder.Core.App.Logger().Warn("Rejecting request to show message " + message + " because the dialog is already showing");
                 return null;
             }
             
             IsShowingUserMessage = true;
-            var result = await ChartBuilder.Core.App.UserNotifier.ShowOptionsDialogAsync(message, title, okOption, null, destructiveOption);
-            IsShowingUserMessage = false;
-            return result;
+            try
+            {
+                var result = await ChartBuilder.Core.App.UserNotifier.ShowOptionsDialogAsync(message, title, okOption, null, destructiveOption);
+                return result;
+            }
+            finally
+            {
+                IsShowingUserMessage = false;
+            }
         }
     }
 }
