@@ -28,7 +28,7 @@ namespace ChartBuilder.Core.Utility
             else
             {
                 connection.MigrateTable<T>();
-                return CreateTableResult.Created;
+                return CreateTableResult.Migrated;
             }
         }
 
