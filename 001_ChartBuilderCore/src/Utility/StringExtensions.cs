@@ -69,8 +69,9 @@ namespace ChartBuilder.Core.Utility
             }
             return Regex.Matches(query, "([^?=&]+)(=([^&]*))?")
                        .Cast<Match>()
-                       .ToDictionary(x => x.Groups[1].Value,
-                                     x => HttpUtility.UrlDecode(x.Groups[3].Value));
+                       .GroupBy(x => x.Groups[1].Value)
+                       .ToDictionary(g => g.Key,
+                                     g => HttpUtility.UrlDecode(g.First().Groups[3].Value));
         }
     }
 }
