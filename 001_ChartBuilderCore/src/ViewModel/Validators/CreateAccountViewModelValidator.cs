@@ -5,7 +5,7 @@ namespace ChartBuilder.Core.ViewModel.Validators
 {
     public class CreateAccountViewModelValidator : AbstractValidator<ICreateAccountViewModel>
     {
-        private const string EMAIL_REGEX = @"\w+([-+.']\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*";
+        private const string EMAIL_REGEX = @"^\s*\w+([-+.']\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*\s*$";
         private const string PASSWORD_REGEX = @"^(?=.*\d)(?=.*[a-z])(?=.*[A-Z]).{8,50}$";
 
         public CreateAccountViewModelValidator()
