@@ -147,7 +147,7 @@ namespace ChartBuilder.Core.Utility
             }
             transposedChord = chord.Clone();
 
-            if (startKey != endKey || chordDisplayType == ChordSystem.DoReMi)
+            if (startKey != endKey || chordDisplayType == ChordSystem.DoReMi || chordDisplayType == ChordSystem.Numbers || chordDisplayType == ChordSystem.Numerals)
             {
                 var startKeyNote = Notes.FirstOrDefault(n => n.Name == startKey.Replace("m", ""));
                 
@@ -159,6 +159,10 @@ namespace ChartBuilder.Core.Utility
 
                 if (startKeyNote == null || endKeyNote == null || chordRoot == null)
                 {
+                    if (failOnError)
+                    {
+                        throw new TransposingException(chord.Text, startKey, endKey);
+                    }
                     return new Chord("") { Root = "Error" };
                 }
 
@@ -247,9 +251,10 @@ namespace ChartBuilder.Core.Utility
                         }
                         if (!string.IsNullOrEmpty(transposedChord.Bass))
                         {
-                            transposedChord.Bass = chordDisplayType == ChordSystem.DoReMi
-                                ? GetDoReMiFromNote(TransposeNote(transposedChord.Bass, startKey, endKey, true))
-                                : TransposeNote(transposedChord.Bass, startKey, endKey, true);
+                            var transposedBass = TransposeNote(transposedChord.Bass, startKey, endKey, true);
+                            transposedChord.Bass = chordDisplayType == ChordSystem.DoReMi && transposedBass != "Error"
+                                ? GetDoReMiFromNote(transposedBass)
+                                : transposedBass;
                         }
                         break;
                     case ChordSystem.Numbers:
