@@ -122,12 +122,16 @@ namespace ChartBuilder.XForms.Behaviors
 
                         // Scheduled on the synchronization context captured when TextChanged
                         // fired, so the command runs there.
-                        searchBar.SearchCommand.Execute(text);
+                        searchBar.SearchCommand?.Execute(text);
                     }, CancellationToken.None, TaskContinuationOptions.OnlyOnRanToCompletion, TaskScheduler.FromCurrentSynchronizationContext());
             }
-            catch
+            catch (System.OperationCanceledException)
             {
                 // Do nothing
+            }
+            catch (System.Exception ex)
+            {
+                Core.App.Logger().Error(ex, "Search failed");
             }
         }
     }
