@@ -384,8 +384,8 @@ namespace ChartBuilder.XForms.Views
         protected virtual (float Width, float Height) GetTextAnnotationDimensions(TextAnnotation textAnnotation,
             float scale)
         {
-            var path = textAnnotation.GetPath(scale);
-            return (path.Bounds.Width, path.Bounds.Height);
+            using (var path = textAnnotation.GetPath(scale))
+                return (path.Bounds.Width, path.Bounds.Height);
         }
 
         protected virtual (double X, double Y) KeepTextAnnotationInBounds(double x, double y, double startY)

@@ -24,9 +24,11 @@ namespace ChartBuilder.Core.Annotations
         public static void Draw(this DrawingAnnotation annotation, SKCanvas canvas, double startY = 0d,
             float xScale = 1f, float yScale = 1f, float strokeScale = 1f)
         {
-            var path = annotation.Path.MovePoints(startY).ToSKPath(xScale, yScale);
-            var paint = annotation.ToSKPaint(strokeScale);
-            canvas.DrawPath(path, paint);
+            using (var path = annotation.Path.MovePoints(startY).ToSKPath(xScale, yScale))
+            using (var paint = annotation.ToSKPaint(strokeScale))
+            {
+                canvas.DrawPath(path, paint);
+            }
         }
 
         public static SKPath ToSKPath(this DrawingPath path, float xScale = 1f, float yScale = 1f)
@@ -37,6 +39,7 @@ namespace ChartBuilder.Core.Annotations
             // xScale or yScale, so only point-built paths are scaled here.
             if (!string.IsNullOrEmpty(path.SvgPathData))
             {
+                skPath.Dispose();
                 skPath = SKPath.ParseSvgPathData(path.SvgPathData);
             }
             else if (path.Points.Count > 0)
@@ -67,13 +70,15 @@ namespace ChartBuilder.Core.Annotations
         public static void Draw(this TextAnnotation annotation, SKCanvas canvas, double startY = 0d,
             float xScale = 1f, float yScale = 1f, float sizeScale = 1f)
         {
-            var paint = annotation.ToSKPaint(sizeScale);
-            float x = (float)(annotation.Position.X * xScale);
-            // Unlike x, y is offset by startY before scaling. For example, a note at Y 500 with
-            // startY 400 and yScale 2 is drawn at y 200.
-            float y = (float)(annotation.Position.Y - startY);
-            y *= yScale;
-            canvas.DrawText(annotation.Text, x, y, paint);
+            using (var paint = annotation.ToSKPaint(sizeScale))
+            {
+                float x = (float)(annotation.Position.X * xScale);
+                // Unlike x, y is offset by startY before scaling. For example, a note at Y 500 with
+                // startY 400 and yScale 2 is drawn at y 200.
+                float y = (float)(annotation.Position.Y - startY);
+                y *= yScale;
+                canvas.DrawText(annotation.Text, x, y, paint);
+            }
         }
 
         public static SKPath GetPath(this TextAnnotation annotation, float scale, double startY = 0d)
@@ -81,19 +86,23 @@ namespace ChartBuilder.Core.Annotations
             // The outline is built at font scale 1 from the unscaled position, and then the whole
             // path, including the startY offset, is multiplied by scale. Callers must therefore
             // pass touch points in that same scaled space.
-            var paint = annotation.ToSKPaint(1f);
-            double y = annotation.Position.Y - startY;
-            var path = paint.GetTextPath(annotation.Text, (float)annotation.Position.X, (float)y);
-            path.Transform(SKMatrix.CreateScale(scale, scale));
-            return path;
+            using (var paint = annotation.ToSKPaint(1f))
+            {
+                double y = annotation.Position.Y - startY;
+                var path = paint.GetTextPath(annotation.Text, (float)annotation.Position.X, (float)y);
+                path.Transform(SKMatrix.CreateScale(scale, scale));
+                return path;
+            }
         }
 
         public static bool Overlaps(this TextAnnotation annotation, float x, float y, float scale, double startY = 0d)
         {
-            var path = annotation.GetPath(scale, startY);
-            // Only the bounding rectangle is tested, so a point in the gap between letters still
-            // counts as a hit.
-            return path.Bounds.Contains(x, y);
+            using (var path = annotation.GetPath(scale, startY))
+            {
+                // Only the bounding rectangle is tested, so a point in the gap between letters still
+                // counts as a hit.
+                return path.Bounds.Contains(x, y);
+            }
         }
     }
 }

@@ -37,6 +37,7 @@ namespace ChartBuilder.Core.Annotations
                 // A transparency of 0.7 gives (byte)(255 * 0.3) = 76, because 76.5 truncates to
                 // 76.
                 byte alpha = (byte)(255d * (1d - transparency));
+                paint.Dispose();
                 paint = new SKPaint
                 {
                     IsAntialias = true,
