@@ -3,7 +3,7 @@
  * Each property's change callback reads the other two current values and calls ApplyCropToCircle,
  * so changing any one of them rebuilds the whole transformation list. When cropping is on, the
  * list is replaced with a single circle transformation built from the border size and the border
- * colour as hex. When cropping is off, the existing list is cleared.
+ * colour as hex. When cropping is off, the list is replaced with an empty one.
  */
 using FFImageLoading.Forms;
 using FFImageLoading.Work;
@@ -163,9 +163,9 @@ namespace ChartBuilder.XForms.Controls
 
             else
             {
-                // The null-conditional call handles a Transformations list that was never
-                // assigned. Clearing empties the existing list in place rather than replacing it.
-                Transformations?.Clear();
+                // Assigning a new empty list, rather than clearing the existing one in place,
+                // raises the property change so the image is reloaded without the crop.
+                Transformations = new List<ITransformation>();
             }
         }
 
