@@ -3,7 +3,8 @@
  * turns false; the markup binds a spinner's IsRunning to IsBusy. Every IsBusy change, from code or
  * from a binding, reaches OnIsBusyChanged, which starts AnimatePillButton. A one-slot semaphore
  * makes overlapping runs wait, so the shrink and grow animations never interleave. The full-size
- * bounds are recorded on the first shrink and reused for every later expansion.
+ * bounds are recorded on the first shrink after the button has been laid out and reused for every
+ * later expansion.
  */
 using System;
 using System.Threading;
@@ -103,7 +104,7 @@ namespace ChartBuilder.XForms.Controls
 	        // the one that started it.
 	        if (IsBusy)
             {
-                if (!_pillButtonFullSize.HasValue)
+                if (!_pillButtonFullSize.HasValue && _button.Bounds.Width > 0 && _button.Bounds.Height > 0)
 	                _pillButtonFullSize = _button.Bounds;
 
                 // Centres a circle of diameter 2 × CornerRadius on the old centre. For example, X
@@ -114,6 +115,10 @@ namespace ChartBuilder.XForms.Controls
                 // ms animation finishes.
                 _button.Text = String.Empty;
                 await _button.LayoutTo(new Rectangle(newX, _button.Y, _button.CornerRadius * 2, _button.CornerRadius * 2), 250, Easing.Linear);
+            }
+            else if (!_pillButtonFullSize.HasValue)
+            {
+                _button.Text = Text;
             }
             else
             {
