@@ -7,7 +7,7 @@ namespace ChartBuilder.XForms.Controls
         public static BindableProperty SourceProperty = BindableProperty.Create(
               "Source",
               typeof(ImageSource),
-              typeof(ToolbarTextButton),
+              typeof(ToolbarSvgButton),
               null,
               BindingMode.TwoWay);
 
