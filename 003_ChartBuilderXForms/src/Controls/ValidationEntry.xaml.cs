@@ -416,7 +416,7 @@ namespace ChartBuilder.XForms.Controls
         private static void LabelFontFamilyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var validationEntry = (ValidationEntry)bindable;
-            validationEntry.Label.FontFamily = newValue.ToString();
+            validationEntry.Label.FontFamily = newValue?.ToString();
         }
 
         private static void LabelHorizontalOptionsChanged(BindableObject bindable, object oldValue, object newValue)
