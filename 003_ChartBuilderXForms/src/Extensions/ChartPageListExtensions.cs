@@ -17,7 +17,8 @@ namespace ChartBuilder.XForms.Extensions
             {
                 foreach (var page in pages)
                 {
-                    combinedList.AddRange(page.Sections);
+                    if (page.Sections != null)
+                        combinedList.AddRange(page.Sections);
                 }
             }
 
