@@ -29,7 +29,7 @@ namespace ChartBuilder.XForms.Extensions
             {
                 // Invariant upper-casing makes the result independent of culture-specific casing
                 // rules, such as the Turkish dotted I.
-                translatedText = translatedText.ToUpperInvariant();
+                translatedText = translatedText?.ToUpperInvariant();
             }
 
             return translatedText;
