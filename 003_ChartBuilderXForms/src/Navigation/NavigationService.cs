@@ -160,6 +160,10 @@ namespace ChartBuilder.XForms.Navigation
                     if (!modalNavigation && _modalNavigation != null)
                     {
                         App.Logger().Warn($"Navigating to {navigationRoute}, but modal stack wasn't disposed");
+                        if (RootNavigation.ModalStack.Count > 0)
+                        {
+                            await PopModalAsync();
+                        }
                         DisposeModelNavigation();
                     }
 
