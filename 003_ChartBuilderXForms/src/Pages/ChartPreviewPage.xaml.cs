@@ -129,6 +129,8 @@ namespace ChartBuilder.XForms.Pages
             ViewModel.UpdateActiveChart(true);
 
             _lastRenderSectionWidth = FormsApp.SectionWidth;
+            ViewModel.PropertyChanged -= ViewModel_PropertyChanged;
+            ViewModel.PropertyChanged += ViewModel_PropertyChanged;
             App.Messenger.Register<ScreenCaptureDetectedMessage>(this, OnScreenCaptureDetected);
             App.Messenger.Register<MeasuredChartsUpdatedMessage>(this, HandleMeasuredChartsUpdated);
             App.Messenger.Register<ActivateSongSectionRequestMessage>(this, HandleActivateSongSectionRequest);
@@ -140,7 +142,6 @@ namespace ChartBuilder.XForms.Pages
             App.NotifyUserOnApiFailure = true;
             ViewModel.IsPopoverMenuOpen = false;
             ViewModel.UpdateActiveChart(false);
-            ViewModel.Dispose();
 
             App.Messenger.Unregister<ScreenCaptureDetectedMessage>(this, OnScreenCaptureDetected);
             App.Messenger.Unregister<MeasuredChartsUpdatedMessage>(this, HandleMeasuredChartsUpdated);
@@ -221,7 +222,7 @@ namespace ChartBuilder.XForms.Pages
         private async void ChartContainer_SizeChanged(object sender, EventArgs e)
         {
             if (_pageOrientationUpdated) return;
-            UpdateZoomAndChartPages();
+            await UpdateZoomAndChartPages();
         }
 
         private async Task UpdateZoomAndChartPages()
@@ -237,11 +238,8 @@ namespace ChartBuilder.XForms.Pages
                 return;
             }
 
-            await Task.Run(async () =>
-            {
-                await Task.Delay(300);
-                SetChartPages(false);
-            });
+            await Task.Delay(300);
+            await SetChartPages(false);
         }
 
         /// <summary>
