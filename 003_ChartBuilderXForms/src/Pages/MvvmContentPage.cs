@@ -72,6 +72,8 @@ namespace ChartBuilder.XForms.Pages
 
         private IViewModel _viewModel;
 
+        private Task _lifecycleTask = Task.CompletedTask;
+
         public IViewModel ViewModel 
         { 
             get => _viewModel; 
@@ -122,10 +124,19 @@ namespace ChartBuilder.XForms.Pages
             DetectDeviceOrientationChange();
             ViewModel.IsActive = true;
             ViewModel.RegisterEvents();
-            Task.Run(async () =>
+            var pendingTask = _lifecycleTask;
+            _lifecycleTask = Task.Run(async () =>
             {
-                await ViewModel.InitializeAsync(NavigationArgs);
-                ViewModelInitialized();
+                try
+                {
+                    await pendingTask;
+                    await ViewModel.InitializeAsync(NavigationArgs);
+                    ViewModelInitialized();
+                }
+                catch (System.Exception ex)
+                {
+                    App.Logger().Error(ex, $"{GetType().Name}.InitializeAsync failed");
+                }
             });
         }
 
@@ -141,7 +152,19 @@ namespace ChartBuilder.XForms.Pages
             ViewModel.UnregisterEvents();
             ViewModel.IsActive = false;
 
-            Task.Run(ResetViewModel);
+            var pendingTask = _lifecycleTask;
+            _lifecycleTask = Task.Run(async () =>
+            {
+                try
+                {
+                    await pendingTask;
+                    await ResetViewModel();
+                }
+                catch (System.Exception ex)
+                {
+                    App.Logger().Error(ex, $"{GetType().Name}.ResetAsync failed");
+                }
+            });
         }
 
         protected override void OnSizeAllocated(double width, double height)
