@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
  using ChartBuilder.Core;
  using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
@@ -33,7 +34,9 @@ namespace ChartBuilder.XForms.Pages
             {
                 try
                 {
-                    PopupNavigation.Instance.PopAllAsync(true);
+                    PopupNavigation.Instance.PopAllAsync(true).ContinueWith(
+                        t => App.Logger().Error(t.Exception, "Error trying to close the popup"),
+                        TaskContinuationOptions.OnlyOnFaulted);
                 }
                 catch (Exception e)
                 {
