@@ -13,7 +13,7 @@ namespace ChartBuilder.XForms.Pages
         private void __InitComponentRuntime()
         {
             global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(SetlistBuilderPage));
-            _setlistBuilderPage = this.FindByName<MvvmContentPage>("_setlistBuilderPage");
+            _setlistBuilderPage = this.FindByName<SetlistBuilderPage>("_setlistBuilderPage");
             _allChartCollectionView = this.FindByName<CollectionView>("_allChartCollectionView");
             _libraryChartCollectionView = this.FindByName<CollectionView>("_libraryChartCollectionView");
             _cloudChartCollectionView = this.FindByName<CollectionView>("_cloudChartCollectionView");
