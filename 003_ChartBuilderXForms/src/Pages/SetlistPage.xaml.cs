@@ -266,10 +266,10 @@ namespace ChartBuilder.XForms.Pages
 			}
 		}
 
-		private void CarouselView_SizeChanged(object sender, EventArgs e)
+		private async void CarouselView_SizeChanged(object sender, EventArgs e)
 		{
 			if (_pageOrientationUpdated) return;
-			UpdateZoomAndChartPages();
+			await UpdateZoomAndChartPages();
 		}
 
 		private async Task UpdateZoomAndChartPages()
@@ -298,12 +298,9 @@ namespace ChartBuilder.XForms.Pages
 			else
 			{
 				// Wait until Total Layout is complete before re-rendering and setting ChartPages
-				await Task.Run(async() => {
-					// Waits 300 ms on a background task so layout can settle, then rebuilds the
-					// chart pages with false.
-					await Task.Delay(300);
-					SetChartPages(false);
-				});
+				// Waits 300 ms so layout can settle, then rebuilds the chart pages with false.
+				await Task.Delay(300);
+				await SetChartPages(false);
 			}
 		}
 
