@@ -67,7 +67,7 @@ namespace ChartBuilder.XForms.Services
                         orgOwnerUserID: secureAccount.Properties.ContainsKey("OrgOwnerUserIDKey") ? int.Parse(secureAccount.Properties["OrgOwnerUserIDKey"]) : 0,
                         countryID: secureAccount.Properties.ContainsKey("CountryIDKey") ? int.Parse(secureAccount.Properties["CountryIDKey"]) : 0,
                         isRestricted: isRestricted,
-                        availableOrganizations: secureAccount.Properties.ContainsKey("AvailableOrganizationsKey") ? JsonConvert.DeserializeObject<Organization[]>(secureAccount.Properties["AvailableOrganizationsKey"]) : null,
+                        availableOrganizations: secureAccount.Properties.ContainsKey("AvailableOrganizationsKey") && secureAccount.Properties["AvailableOrganizationsKey"] != null ? JsonConvert.DeserializeObject<Organization[]>(secureAccount.Properties["AvailableOrganizationsKey"]) : null,
                         isIndividual: isIndividual,
                         isAdmin: isAdmin, 
                         isInternalUser: isInternalUser,
@@ -121,7 +121,8 @@ namespace ChartBuilder.XForms.Services
                 { "OrgOwnerUserIDKey", account.OrgOwnerUserID.ToString() },
                 { "CountryIDKey", account.CountryID.ToString() },
                 { "IsRestrictedKey", account.IsRestricted.ToString() },
-                { "UserRoleKey", account.UserRole.ToString() }
+                { "UserRoleKey", account.UserRole.ToString() },
+                { "AllowPinnedSetlistKey", account.AllowPinnedSetlist.ToString() }
             };
 
             var loggedProperties = properties.Clone();
