@@ -84,10 +84,12 @@ namespace ChartBuilder.XForms.Utility
             convertedBlock.Width = Math.Max(convertedBlock.MeasuredChord.Width + convertedBlock.MeasuredMeasureNote.Width,
                                             convertedBlock.MeasuredLyric.Width);
 
-            // The lyric stacks under the taller of chord and note. For example, lyric 20, chord 15
-            // and note 12 give a height of 35.
+            // The lyric stacks under the tallest of chord, note and, in Chart charts, the chord
+            // padding used for its offset below. For example, lyric 20, chord 15 and note 12 give
+            // a height of 35 when the padding is at most 15.
             convertedBlock.Height = convertedBlock.MeasuredLyric.Height +
-                                    Math.Max(convertedBlock.MeasuredChord.Height, convertedBlock.MeasuredMeasureNote.Height);
+                                    Math.Max(chartType == ChartType.ChordsOverLyrics ? minimumChordHeight : 0f,
+                                        Math.Max(convertedBlock.MeasuredChord.Height, convertedBlock.MeasuredMeasureNote.Height));
 
             // Lyric charts reserve no chord row. Other types push the lyric down at least
             // minimumChordHeight, even when the chord is empty.
