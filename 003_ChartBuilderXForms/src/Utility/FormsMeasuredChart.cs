@@ -69,7 +69,7 @@ namespace ChartBuilder.XForms.Utility
 
             if (chartCustomizations.ChartLayout.Type == Core.Enum.ChartLayout.Paging)
             {
-                var copyright = chart.ResolveCopyrightText(FormsApp.ChartCustomizations);
+                var copyright = chart.ResolveCopyrightText(chartCustomizations);
                 if (!string.IsNullOrWhiteSpace(copyright) && flattenedFormsMeasuredSections.Any())
                 {
                     var copyrightSection = new FormsCopyrightSection(copyright);
