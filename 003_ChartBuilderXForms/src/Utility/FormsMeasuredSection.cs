@@ -71,7 +71,7 @@ namespace ChartBuilder.XForms.Utility
             foreach (var measuredLine in MeasuredLines)
             {
                 var measuredLineHeight = measuredLine.Height + chartMeasurements.LineSpacing;
-                if (currentSectionHeight + subPartSectionHeight + measuredLineHeight < maxHeight && (subpartSectionLinesToDisplay + 1) != MeasuredLines.Count)
+                if (currentSectionHeight + subPartSectionHeight + measuredLineHeight < maxHeight)
                 {
                     subPartSectionHeight = subPartSectionHeight + measuredLineHeight;
                     subpartSectionLinesToDisplay++;
@@ -150,7 +150,7 @@ namespace ChartBuilder.XForms.Utility
                 }
             }
 
-            if (section.Lines.Count > 0)
+            if (measuredLines.Count > 0)
             {
                 // Removes the spacing added after the last line. In the example above the height
                 // becomes 78, so the section ends at the bottom of its last line.
