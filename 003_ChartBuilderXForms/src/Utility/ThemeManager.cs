@@ -1,8 +1,8 @@
 /*
  * Switches the app between dark and light resource dictionaries and tracks both the user's chosen
  * setting and the theme actually shown. ChangeTheme resolves System to the operating-system theme
- * and swaps the merged dictionary. Only when a swap happened does it save the setting, update
- * CurrentTheme, notify the status bar and broadcast a theme-changed message. InitializeAsync loads
+ * and swaps the merged dictionary. It always saves the setting and updates CurrentTheme; only when a
+ * swap happened does it notify the status bar and broadcast a theme-changed message. InitializeAsync loads
  * the saved setting and applies it. A system theme change reapplies System when that is the user's
  * setting.
  */
@@ -30,7 +30,7 @@ namespace ChartBuilder.XForms.Utility
         public ApplicationTheme CurrentTheme { get; private set; }
 
         /// <summary>
-        /// The setting from the last successful swap, which may be System.
+        /// The setting last chosen, which may be System.
         /// </summary>
         public ApplicationTheme UserThemeSetting { get; private set; }
 
@@ -73,11 +73,20 @@ namespace ChartBuilder.XForms.Utility
                 }
 
                 // No swap means the requested dictionary was already merged or no theme dictionary
-                // was found. In that case nothing is saved, broadcast or sent to the status bar.
+                // was found. In that case the setting is still saved and recorded, but nothing is
+                // broadcast or sent to the status bar.
                 if (themeApplied)
                 {
                     await UpdateThemeAsync(theme);
                     _statusBarService.UpdateTheme(theme);
+                }
+                else
+                {
+                    await _accountSettingsService.SaveApplicationThemeAsync(theme);
+                    UserThemeSetting = theme;
+                    CurrentTheme = theme == ApplicationTheme.System
+                        ? _environmentService.GetOperatingSystemTheme()
+                        : theme;
                 }
             });
         }
