@@ -354,7 +354,7 @@ namespace ChartBuilder.XForms.ViewModels
         private void HandleLocaleChangedMessage(LocaleChangedMessage message)
         {
             CreateMenuItems();
-            AddMenuItems();
+            InitializeState();
         }
 
         private async void HandleNavigateToDemoSetlistMessage(NavigateToDemoSetlistMessage message)
