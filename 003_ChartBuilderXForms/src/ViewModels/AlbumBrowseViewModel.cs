@@ -95,8 +95,10 @@ namespace ChartBuilder.XForms.ViewModels
                     ShowEmptyView = Albums.Count == 0;
                 });
             }
-
-            ShowEmptyView = Albums.Count == 0;
+            else
+            {
+                ShowEmptyView = Albums.Count == 0;
+            }
         }
 
         private async void ViewAlbum(Album album)
