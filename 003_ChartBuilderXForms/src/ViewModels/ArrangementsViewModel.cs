@@ -39,7 +39,7 @@ namespace ChartBuilder.XForms.ViewModels
         public event Action ShowLoadingRequested;
         public event Action HideLoadingRequested;
 
-        public ObservableCollection<ArrangementOptionViewModel> ArrangementOptions { get; set; } = new ObservableCollection<ArrangementOptionViewModel>();
+        public ObservableCollection<ArrangementOptionViewModel> ArrangementOptions { get; set => Set(ref field, value); } = new ObservableCollection<ArrangementOptionViewModel>();
         //placing the ArrangementOptions(also used for UI) into the dictionary, but still storing older ArrangementOptions list
         private IDictionary<int, ObservableCollection<ArrangementOptionViewModel>> _arrangementOptions { get; set; } = new Dictionary<int, ObservableCollection<ArrangementOptionViewModel>>();
         //arrangement options will be lists and not observable objects.
@@ -214,7 +214,7 @@ namespace ChartBuilder.XForms.ViewModels
 
                 if (!success)
                 {
-                    await App.UserNotifier.ShowOptionsDialogAsync(AppResources.ArrangementSyncFailureTitleText, AppResources.ArrangementSyncFailureMessageText, "OK");
+                    await App.UserNotifier.ShowOptionsDialogAsync(AppResources.ArrangementSyncFailureMessageText, AppResources.ArrangementSyncFailureTitleText, "OK");
 
                     App.Logger().Error($"Error updating arrangement id: {SelectedArrangement.ID}");
                 }
@@ -337,6 +337,9 @@ namespace ChartBuilder.XForms.ViewModels
 
         private async Task SetArrangements(SetlistChart[] charts)
         {
+            if (_initializationTaskCompletionSource.Task.IsCompleted)
+                _initializationTaskCompletionSource = new TaskCompletionSource<bool>();
+
             try
             {
                 await _mutex.WaitAsync();
@@ -372,6 +375,7 @@ namespace ChartBuilder.XForms.ViewModels
             catch(Exception ex)
             {
                 App.Logger().Error(ex, "Error setting Arrangements");
+                _initializationTaskCompletionSource.TrySetResult(true);
             }
             finally
             {
@@ -463,7 +467,7 @@ namespace ChartBuilder.XForms.ViewModels
             {
                 IsRefreshingArrangements = true;
 
-                var arrangementListResult = await _arrangementsService.GetListAsync(_libraryID,SelectedArrangement.ID,SelectedArrangement.Title,SelectedArrangement.Version, true);
+                var arrangementListResult = await _arrangementsService.GetListAsync(_libraryID, SelectedArrangement?.ID ?? DEFAULT_ARRANGEMENT_OPTION_ID, SelectedArrangement?.Title ?? AppResources.DefaultText, SelectedArrangement?.Version ?? DEFAULT_ARRANGEMENT_VERSION, true);
 
                 if(arrangementListResult.IsSuccess)
                 {
@@ -475,7 +479,7 @@ namespace ChartBuilder.XForms.ViewModels
                     
                     _arrangementOptions[_libraryID] = ArrangementOptions = ConvertArrangementListItemsToArrangementOptionViewModels(listItems);
 
-                    App.Messenger.Send(new ArrangementsUpdatedMessage(listItems, SelectedArrangement.ID));
+                    App.Messenger.Send(new ArrangementsUpdatedMessage(listItems, SelectedArrangement?.ID ?? DEFAULT_ARRANGEMENT_OPTION_ID));
 
                     //This will cause us to reload our title from the cloud (it might have been changed).
                     //The version being off might mean this is newer than what we currently have, but the user can decide
@@ -492,7 +496,7 @@ namespace ChartBuilder.XForms.ViewModels
                     }
 
                     //Check to see if the selected arrangement was deleted by sync (changed from setlist detail page)
-                    if (SelectedArrangement.ID != DEFAULT_ARRANGEMENT_OPTION_ID && 
+                    if (SelectedArrangement is object && SelectedArrangement.ID != DEFAULT_ARRANGEMENT_OPTION_ID && 
                             !_chartArrangements[_libraryID].Exists(x => x.ID == SelectedArrangement.ID))
                     {
                         var selectDefault = ArrangementOptions.First(x => x.ID == DEFAULT_ARRANGEMENT_OPTION_ID);
@@ -658,9 +662,12 @@ namespace ChartBuilder.XForms.ViewModels
                 }
                 else
                 {
-                    SelectArrangement(_previouslySelectedArrangement);
+                    if (_previouslySelectedArrangement is object)
+                    {
+                        SelectArrangement(_previouslySelectedArrangement);
 
-                    App.Messenger.Send(new ArrangementUpdatedMessage(_previouslySelectedArrangement.ID, _previouslySelectedArrangement.Title, ArrangementUpdatedMessage.ChangeType.Selected));
+                        App.Messenger.Send(new ArrangementUpdatedMessage(_previouslySelectedArrangement.ID, _previouslySelectedArrangement.Title, ArrangementUpdatedMessage.ChangeType.Selected));
+                    }
 
                     await App.UserNotifier.ShowOptionsDialogAsync(AppResources.GenericErrorMessageText, AppResources.GenericErrorTitleText, "OK");
 
