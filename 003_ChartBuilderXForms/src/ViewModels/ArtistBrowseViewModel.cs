@@ -84,8 +84,10 @@ namespace ChartBuilder.XForms.ViewModels
                     ShowEmptyView = Artists.Count == 0;
                 });
             }
-
-            ShowEmptyView = Artists.Count == 0;
+            else
+            {
+                ShowEmptyView = Artists.Count == 0;
+            }
         }
 
         private async Task ViewArtistAsync(Artist artist)
