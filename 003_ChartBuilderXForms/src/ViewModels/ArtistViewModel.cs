@@ -219,6 +219,10 @@ namespace ChartBuilder.XForms.ViewModels
                     _songPageNumber = songsResult.PageNumber;
                     _totalSongPages = songsResult.TotalPages;
                 }
+                else if (!refreshAll)
+                {
+                    _songPageNumber--;
+                }
             }
             finally
             {
@@ -273,6 +277,10 @@ namespace ChartBuilder.XForms.ViewModels
 
                     _albumPageNumber = albumsResult.PageNumber;
                     _totalAlbumPages = albumsResult.TotalPages;
+                }
+                else if (!refreshAll)
+                {
+                    _albumPageNumber--;
                 }
             }
             finally
