@@ -302,7 +302,7 @@ namespace ChartBuilder.XForms.ViewModels
 				// No search text, load discovery data
 				await GetDiscoveryDataAsync();
 			}
-			else if (SearchText != searchText)
+			else if (SearchText != searchText || !loadMore)
 			{
                 IsBusy = false;
 				await SearchAllAsync(searchText);

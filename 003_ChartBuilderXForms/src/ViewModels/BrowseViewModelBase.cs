@@ -138,7 +138,14 @@ namespace ChartBuilder.XForms.ViewModels
 
             if (!string.IsNullOrWhiteSpace(searchText))
             {
-                await SearchAsync(searchText);
+                if (searchText == existingSearch)
+                {
+                    await CallFetchRecordsAsync(loadMore: false);
+                }
+                else
+                {
+                    await SearchAsync(searchText);
+                }
             }
             else
             {
