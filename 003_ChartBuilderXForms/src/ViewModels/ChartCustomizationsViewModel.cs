@@ -327,6 +327,11 @@ namespace ChartBuilder.XForms.ViewModels
             // value.
             if (_initializing || _propertyChanges.Count == 0) return;
 
+            // A new list replaces the old one on the calling thread because the sent message still
+            // holds a reference to it and later changes must not touch it.
+            var changes = _propertyChanges;
+            _propertyChanges = new List<string>();
+
             // Runs off the calling thread; callers return before the save finishes.
             Task.Run(async () =>
            {
@@ -342,17 +347,13 @@ namespace ChartBuilder.XForms.ViewModels
                FormsApp.ChartCustomizations.IsSongMapEnabled = IsSongMapEnabled;
                FormsApp.ChartCustomizations.IsRehearsalMixPlayerEnabled = IsRehearsalMixPlayerEnabled;
 
-               foreach (var property in _propertyChanges) Core.App.Logger().Trace($"Chart Customization Property: {property} has changed!");
+               foreach (var property in changes) Core.App.Logger().Trace($"Chart Customization Property: {property} has changed!");
 
-               // Still checked because _propertyChanges can change between the call and this
-               // background work.
-               if (_propertyChanges.Count > 0)
+               // Works on the list taken when the save started.
+               if (changes.Count > 0)
                {
                    await _chartCustomizationService.SaveAsync(FormsApp.ChartCustomizations);
-                   Core.App.Messenger.Send(new FormsChartCustomizationsChangedMessage(FormsApp.ChartCustomizations, _propertyChanges));
-                   // A new list replaces the old one because the sent message still holds a
-                   // reference to it.
-                   _propertyChanges = new List<string>();
+                   Core.App.Messenger.Send(new FormsChartCustomizationsChangedMessage(FormsApp.ChartCustomizations, changes));
                }
            });
         }
@@ -393,13 +394,12 @@ namespace ChartBuilder.XForms.ViewModels
             if (!_initializing)
             {
                 // A property already listed is removed once it matches the saved value again; an
-                // unlisted one is added without checking valueHasChanged, since setters call this
-                // only after a real change.
+                // unlisted one is added only when it differs from the saved value.
                 if (_propertyChanges.Contains(propertyName))
                 {
                     if (!valueHasChanged) _propertyChanges.Remove(propertyName);
                 }
-                else _propertyChanges.Add(propertyName);
+                else if (valueHasChanged) _propertyChanges.Add(propertyName);
             }
         }
         #endregion
