@@ -301,7 +301,10 @@ namespace ChartBuilder.XForms.ViewModels {
             if (_initializing)
                 return;
             if (_propertyChanges.Count == 0) return;
+            var changes = _propertyChanges;
+            _propertyChanges = new List<string>();
             Task.Run(async () => {
+                try {
                 FormsApp.ChartCustomizations.ApplyingChanges = true;
                 FormsApp.ChartCustomizations.ChordDisplay = _chordDisplay.AsChartFilterSetting();
                 FormsApp.ChartCustomizations.ChartType = _chartType.AsChartFilterSetting();
@@ -315,13 +318,15 @@ namespace ChartBuilder.XForms.ViewModels {
                 FormsApp.ChartCustomizations.IsRehearsalMixPlayerEnabled = IsRehearsalMixPlayerEnabled;
                 FormsApp.ChartCustomizations.IsPdfThemeMatchingEnabled = IsPdfThemeMatchingEnabled;
 
-                foreach (var propertyName in _propertyChanges) {
+                foreach (var propertyName in changes) {
                     App.Logger().Trace($"Chart Customization Property: {propertyName} has changed!");
                 }
-                if (_propertyChanges.Count > 0) { 
+                if (changes.Count > 0) { 
                     await _chartCustomizationService.SaveAsync(FormsApp.ChartCustomizations);
-                    App.Messenger.Send(new FormsChartCustomizationsChangedMessage(FormsApp.ChartCustomizations, _propertyChanges, true));
-                    _propertyChanges = new List<string>();
+                    App.Messenger.Send(new FormsChartCustomizationsChangedMessage(FormsApp.ChartCustomizations, changes, true));
+                }
+                } catch (Exception ex) {
+                    App.Logger().Error(ex, "Saving chart customizations failed");
                 }
             });
         }
@@ -376,7 +381,7 @@ namespace ChartBuilder.XForms.ViewModels {
                 if (!valueHasChanged) {
                     _propertyChanges.Remove(propertyName);
                 }
-            } else {
+            } else if (valueHasChanged) {
                 _propertyChanges.Add(propertyName);
             }
         }
