@@ -627,7 +627,7 @@ namespace ChartBuilder.XForms.ViewModels
             }
 
             if (shouldTransposeChart || shouldApplyMeasuredChart)
-                RemeasureChart(shouldTransposeChart, shouldApplyMeasuredChart, message.Customizations.ChordDisplay.Type);
+                RemeasureChart(shouldApplyMeasuredChart, shouldTransposeChart, message.Customizations.ChordDisplay.Type);
             else if (message.CustomizationPropertyNames.Contains(nameof(ChartCustomizations.IsPdfThemeMatchingEnabled)))
                 UpdatePdfTheme();
 
