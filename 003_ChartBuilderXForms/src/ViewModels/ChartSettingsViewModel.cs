@@ -136,14 +136,14 @@ namespace ChartBuilder.XForms.ViewModels
             var pdfChartAvailable = false;
 
             ObservableCollection<ISelectableOption<int>> chartSelections;
+            ObservableCollection<ISelectableOption<int>> originalChartSelections;
             ISelectableOption<int> chartSelection;
 
             if (pdfs.Any())
             {
                 pdfChartAvailable = true;
 
-                if (!Connectivity.IsConnected)
-                    pdfs = pdfs.Where(x => x.IsDownloaded);
+                bool IsAvailable(ChartSelectionOption o) => Connectivity.IsConnected || o.Type != ChartSelectionType.PDF || o.IsDownloaded;
 
                 var newSelections = pdfs.Select(p => new ChartSelectionOption(p.ID, p.Title, false, p.IsDownloaded, ChartSelectionType.PDF))
                                         .ToList();
@@ -154,7 +154,7 @@ namespace ChartBuilder.XForms.ViewModels
                 newSelections.Add(chordPro);
 
                 //Select the selection that matches the previously selected one to the chart
-                var matchingSelection = newSelections.FirstOrDefault(o => o.Value == selectedID);
+                var matchingSelection = newSelections.FirstOrDefault(o => o.Value == selectedID && IsAvailable(o));
                 //If there's no selection yet, that means this is a fresh chart; in this case, we want to 
                 //show the default selection the first time
                 if (matchingSelection == null)
@@ -171,13 +171,15 @@ namespace ChartBuilder.XForms.ViewModels
                 }
 
                 _lastSelectedChartSelectionOption = matchingSelection;
-                chartSelections = newSelections.Cast<ISelectableOption<int>>().AsObservableCollection();
+                originalChartSelections = newSelections.Cast<ISelectableOption<int>>().AsObservableCollection();
+                chartSelections = newSelections.Where(IsAvailable).Cast<ISelectableOption<int>>().AsObservableCollection();
                 chartSelection = matchingSelection;
             }
             else
             {
                 pdfChartAvailable = false;
                 chartSelections = new ObservableCollection<ISelectableOption<int>>();
+                originalChartSelections = chartSelections;
                 chartSelection = ChartSelectionOption.Select;
             }
 
@@ -188,7 +190,7 @@ namespace ChartBuilder.XForms.ViewModels
             {
                 PdfChartAvailable = pdfChartAvailable;
                 ChartSelections = chartSelections;
-                _originalChartSelections = chartSelections;
+                _originalChartSelections = originalChartSelections;
                 ChartSelection = chartSelection;
 
                 if (_chartSettings != null && _chartSettings.ChartSelectionID != chartSelection.Value)
@@ -419,7 +421,7 @@ namespace ChartBuilder.XForms.ViewModels
                     OnArrangementChanged();
                     RaisePropertyChanged(nameof(Arrangement));
 
-                    foreach (var a in Arrangements) a.IsSelected = a == value;
+                    foreach (var a in Arrangements) a.IsSelected = a == _arrangement;
                 }
             }
         }
@@ -664,7 +666,7 @@ namespace ChartBuilder.XForms.ViewModels
                 var shouldSave = false;
                 int? selectedChartSelectionID = null;
 
-                if (ChartSelection.Value >= 0 && _lastSelectedChartSelectionOption.Value != ChartSelection.Value)
+                if (ChartSelection.Value >= 0 && _lastSelectedChartSelectionOption?.Value != ChartSelection.Value)
                 {
                     shouldSave = true;
                     selectedChartSelectionID = _chartSettings.ChartSelectionID = ChartSelection.Value;
