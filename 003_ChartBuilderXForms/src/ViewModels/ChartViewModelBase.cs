@@ -609,6 +609,7 @@ namespace ChartBuilder.XForms.ViewModels
             ArrangementsViewModel.PopupOpenRequested -= PopupOpenRequested;
             ArrangementsViewModel.PopupCloseRequested -= PopupCloseRequested;
 
+            MessengerInstance.Unregister<ApplicationThemeChangedMessage>(this, OnApplicationThemeChanged);
             MessengerInstance.Unregister<HighlightSectionMessage>(this, HandleHighlightSectionMessage);
             MessengerInstance.Unregister<LoopSectionMessage>(this, HandleLoopSectionMessage);
             MessengerInstance.Unregister<RehearsalMixPlayerToggleUpdatedMessage>(this, HandleRehearsalMixToggleUpdated);
@@ -729,7 +730,7 @@ namespace ChartBuilder.XForms.ViewModels
 
             if (ChartPages != null && ChartPages.Count > 0 && CurrentChartPagePosition < ChartPages.Count)
             {
-                var currentPage = ChartPages.FirstOrDefault(p => p.ChartID == chart.ID);
+                var currentPage = ChartPages.FirstOrDefault(p => p.ChartID == chart?.ID);
                 if (currentPage is ScrolledChartPage scrolledPdfPage && string.IsNullOrEmpty(scrolledPdfPage.ChartFooter))
                 {
                     scrolledPdfPage.ChartFooter = ChartFooter;
@@ -1179,11 +1180,12 @@ namespace ChartBuilder.XForms.ViewModels
                 do
                 {
                     var files = await ChartService.GetPdfChartFilesAsync(selectedPdf.ID, 33, progress);
-                    if (files == null || !files.Any() && IsActive)
+                    if (files == null || !files.Any())
                     {
-                        var result = await
-                            App.UserNotifier.ShowOptionsDialogAsync(AppResources.PdfErrorText,
-                                AppResources.PdfErrorTitle, AppResources.RetryText, AppResources.CancelText);
+                        var result = IsActive
+                            ? await App.UserNotifier.ShowOptionsDialogAsync(AppResources.PdfErrorText,
+                                AppResources.PdfErrorTitle, AppResources.RetryText, AppResources.CancelText)
+                            : null;
                         if (result == AppResources.RetryText)
                         {
                             retry = true;
@@ -1437,7 +1439,7 @@ namespace ChartBuilder.XForms.ViewModels
                         }
 
                         var sectionsPlusBuffer = sectionHeight + titleSpacingHeight + sectionBottomPadding;
-                        if (sectionsPlusBuffer > maxHeight)
+                        if (sectionsPlusBuffer > maxHeight && heightScrolled > 0)
                         {
                             // Roll back the last iteration of the loop to get the current song name placed properly
                             // when multiple pages are required due to height of the notes.
