@@ -201,8 +201,8 @@ namespace ChartBuilder.XForms.ViewModels
             _initialized = true;
             _closeRequested = false;
             RegisterForMessages();
-            await FetchMappedDevicesAsync();
             await RefreshDeviceListAsync();
+            await FetchMappedDevicesAsync();
 
             // the most recently added or paired device should be shown first
             if (Devices.Count > 0)
@@ -254,6 +254,7 @@ namespace ChartBuilder.XForms.ViewModels
                 PagePreviousMapping = null;
                 PageNextMapping = null;
                 SelectedDevice.Device.ClearMappings();
+                SaveSelectedDeviceMapping();
             }
         }
 
@@ -346,6 +347,10 @@ namespace ChartBuilder.XForms.ViewModels
 
         void UpdateSelectedDevice(NavigationDeviceDropdownOption device)
         {
+            if (_selectedDevice != null)
+            {
+                _selectedDevice.IsSelected = false;
+            }
             if (device != null)
             {
                 device.IsSelected = true;
