@@ -134,6 +134,10 @@ namespace ChartBuilder.XForms.ViewModels
                 selectedOrg.IsBusySelecting = false;
                 App.Logger().Error(ex, "Exception occurred selecting organization");
             }
+            finally
+            {
+                AllowPageToClose = true;
+            }
         }
 
         private async Task LoadOrganizationsAsync()
