@@ -76,7 +76,7 @@ namespace ChartBuilder.XForms.ViewModels
 
                 // Regex check
                 Match match = Regex.Match(IpAddress,
-                                          @"(\b25[0-5]|\b2[0-4][0-9]|\b[01]?[0-9][0-9]?)(\.(25[0-5]|2[0-4][0-9]|[01]?[0-9][0-9]?)){3}");
+                                          @"^(\b25[0-5]|\b2[0-4][0-9]|\b[01]?[0-9][0-9]?)(\.(25[0-5]|2[0-4][0-9]|[01]?[0-9][0-9]?)){3}(:\d+)?\z");
                 if (!match.Success)
                 {
                     IpAddressValidationText = AppResources.IPAddressValidationText;
