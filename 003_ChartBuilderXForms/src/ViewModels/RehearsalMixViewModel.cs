@@ -1102,7 +1102,7 @@ namespace ChartBuilder.XForms.ViewModels
             }
         }
 
-        private void TimerElapsed(object sender, ElapsedEventArgs e)
+        private void TimerElapsed(object sender, ElapsedEventArgs e) => Device.BeginInvokeOnMainThread(() =>
         {
             if (!_isSeeking)
                 IsPlaying = _audioPlayer.IsPlaying;
@@ -1113,7 +1113,7 @@ namespace ChartBuilder.XForms.ViewModels
             TimeFormatted = TimeSpan.FromMilliseconds(playheadPosition + _previewStartMillis).ToString(@"m\:ss");
             if (!_isSeeking && !_ignoreSectionUpdate && _currentSectionIndex != _audioPlayer.CurrentSectionIndex + _previewStartSectionIndex)
                 UpdateCurrentSection(_audioPlayer.CurrentSectionIndex + _previewStartSectionIndex);
-        }
+        });
 
         private async void OnAudioControlEvent(object sender, AudioControlsEvent e)
         {
@@ -1384,6 +1384,10 @@ namespace ChartBuilder.XForms.ViewModels
                                     IsReferenceTrack = true;
                                     IsUpMix = true;
                                 }
+                                else
+                                {
+                                    IsReferenceTrack = false;
+                                }
 
                                 _currentStem = GetStem(partIDToTarget.Value, _keyID);
                                 
@@ -1413,6 +1417,7 @@ namespace ChartBuilder.XForms.ViewModels
             {
                 App.Logger().Error(e, "Updating RMix failed");
                 HandleUpdateError();
+                IsBusy = false;
             }
         }
 
@@ -1432,6 +1437,7 @@ namespace ChartBuilder.XForms.ViewModels
 
         private void HandleUpdateError()
         {
+            _songDetails = null;
             ResetState();
             if (!App.Connectivity.IsConnected) ErrorState = RehearsalMixErrorState.Offline;
             else ErrorState = RehearsalMixErrorState.DownloadFailed;
