@@ -116,6 +116,7 @@ namespace ChartBuilder.XForms.ViewModels
 
         private async Task AddServiceTimeAsync()
         {
+            _selectedIndex = null;
             var args = new ServiceTimeDetailsPageNavigationArgs(
                 new TimeSpan(10, 0, 0), new TimeSpan(12, 0, 0), false, false).ToNavigationArgs();
             await FormsApp.Navigation.NavigateToAsync("serviceTimeDetails", args, true);
