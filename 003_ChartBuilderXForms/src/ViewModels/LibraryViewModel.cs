@@ -259,6 +259,10 @@ namespace ChartBuilder.XForms.ViewModels
                     _allCurrentPage = chartResult.PageNumber;
                     _allTotalPages = chartResult.TotalPages;
                 }
+                else if (loadMore)
+                {
+                    _allCurrentPage--;
+                }
             }
             finally
             {
@@ -308,6 +312,10 @@ namespace ChartBuilder.XForms.ViewModels
                     _cloudCurrentPage = cloudChartListResult.PageNumber;
                     _cloudTotalPages = cloudChartListResult.TotalPages;
                 }
+                else if (loadMore)
+                {
+                    _cloudCurrentPage--;
+                }
             }
             finally
             {
@@ -356,6 +364,10 @@ namespace ChartBuilder.XForms.ViewModels
 
                     _purchasedCurrentPage = purchasedChartListResult.PageNumber;
                     _purchasedTotalPages = purchasedChartListResult.TotalPages;
+                }
+                else if (loadMore)
+                {
+                    _purchasedCurrentPage--;
                 }
             }
             finally

@@ -439,6 +439,10 @@ namespace ChartBuilder.XForms.ViewModels
                         _allCurrentPage = chartResult.PageNumber;
                         _allTotalPages = chartResult.TotalPages;
                     }
+                    else if (loadMore)
+                    {
+                        _allCurrentPage--;
+                    }
                 }
             }
             finally
@@ -496,6 +500,10 @@ namespace ChartBuilder.XForms.ViewModels
                         _cloudCurrentPage = cloudChartListResult.PageNumber;
                         _cloudTotalPages = cloudChartListResult.TotalPages;
                     }
+                    else if (loadMore)
+                    {
+                        _cloudCurrentPage--;
+                    }
                 }
             }
             finally
@@ -551,6 +559,10 @@ namespace ChartBuilder.XForms.ViewModels
 
                         _libraryCurrentPage = libraryChartListResult.PageNumber;
                         _libraryTotalPages = libraryChartListResult.TotalPages;
+                    }
+                    else if (loadMore)
+                    {
+                        _libraryCurrentPage--;
                     }
                 }
             }
@@ -713,13 +725,13 @@ namespace ChartBuilder.XForms.ViewModels
 #pragma warning disable S1066
             return _isInitialized
                 && (ShowAllSongs
-                    && AllSongs.Count == 0
+                    && (AllSongs?.Count ?? 0) == 0
                     && !IsAllSongsRefreshing
                     || ShowLibraryCharts
-                    && LibraryCharts.Count == 0
+                    && (LibraryCharts?.Count ?? 0) == 0
                     && !IsLibraryChartsRefreshing
                     || ShowCloudCharts
-                    && CloudCharts.Count == 0
+                    && (CloudCharts?.Count ?? 0) == 0
                     && !IsCloudChartsRefreshing);
 #pragma warning restore S1066
         }
