@@ -476,6 +476,11 @@ namespace ChartBuilder.XForms.ViewModels
             catch(Exception ex)
             {
                 App.Logger().Error(ex, "Failed to fetch service type list");
+                if (ServiceTimes == null && Setlist == null)
+                {
+                    ServiceTimes = new ObservableCollection<ServiceTime>();
+                    UpdateServiceTimesText();
+                }
             }
             finally
             {
@@ -665,6 +670,13 @@ namespace ChartBuilder.XForms.ViewModels
 
                     await App.UserNotifier.ShowNotificationDialogAsync(AppResources.SetlistSavedText, "res:addedCheckmark.svg", 1000);
                 }
+                else
+                {
+                    await App.UserNotifier.ShowOptionsDialogAsync(
+                        AppResources.CreateSetlistErrorText,
+                        AppResources.FailedText, "OK");
+                    return;
+                }
 
                 await CloseAsync();
             }
@@ -694,6 +706,13 @@ namespace ChartBuilder.XForms.ViewModels
                             App.Messenger.Send(new SetlistUpdatedMessage(setlistResult.Payload));
                         }
                     }
+                }
+                else
+                {
+                    await App.UserNotifier.ShowOptionsDialogAsync(
+                        AppResources.CreateSetlistErrorText,
+                        AppResources.FailedText, "OK");
+                    return;
                 }
 
                 await App.UserNotifier.ShowNotificationDialogAsync(AppResources.SetlistSavedText, "res:addedCheckmark.svg", 1000);
