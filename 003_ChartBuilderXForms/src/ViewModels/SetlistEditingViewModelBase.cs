@@ -210,6 +210,7 @@ namespace ChartBuilder.XForms.ViewModels
 		internal async Task ReOrderSetlistSongAsync(int oldIndex, int newIndex)
 		{
 			var previousItems = SetlistSongs.ToList();
+			var previousOrders = previousItems.Select(x => x.Order).ToList();
 
 			SetlistSongs.Move(oldIndex, newIndex);
 			for (var i = 1; i <= SetlistSongs.Count; i++)
@@ -225,6 +226,10 @@ namespace ChartBuilder.XForms.ViewModels
 				var result = await SetlistService.ReorderSetlistAsync(Setlist.ID, SetlistSongs.ToList());
 				if (!result.IsSuccess)
 				{
+					for (var i = 0; i < previousItems.Count; i++)
+					{
+						previousItems[i].Order = previousOrders[i];
+					}
 					SetlistSongs = previousItems.AsObservableCollection();
 				}
 			}
