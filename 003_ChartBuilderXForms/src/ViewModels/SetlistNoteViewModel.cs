@@ -236,7 +236,11 @@ namespace ChartBuilder.XForms.ViewModels
 
 					await App.UserNotifier.ShowNotificationDialogAsync(AppResources.SetlistSavedText, "res:addedCheckmark.svg", 1000);
 				}
+				else
+					await App.UserNotifier.ShowOptionsDialogAsync(AppResources.GenericErrorMessageText, AppResources.GenericErrorTitleText, AppResources.OKText, "");
 			}
+			else
+				await App.UserNotifier.ShowOptionsDialogAsync(AppResources.GenericErrorMessageText, AppResources.GenericErrorTitleText, AppResources.OKText, "");
 		}
 
 		async Task UpdateSetlistAsync()
@@ -251,6 +255,8 @@ namespace ChartBuilder.XForms.ViewModels
 			{
 				await App.UserNotifier.ShowNotificationDialogAsync(AppResources.SetlistUpdatedText, "res:addedCheckmark.svg", 1000);
 			}
+			else
+				await App.UserNotifier.ShowOptionsDialogAsync(AppResources.GenericErrorMessageText, AppResources.GenericErrorTitleText, AppResources.OKText, "");
 		}
 
 		#endregion
