@@ -1517,17 +1517,23 @@ namespace ChartBuilder.XForms.ViewModels
             }
         }
 
-        async void SetlistUpdateTimer_Elapsed(object sender, ElapsedEventArgs e)
+        void SetlistUpdateTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            _setlistUpdateCountdown--;
-            UpdateSetlistMessageText = string.Format(AppResources.SetlistAutoUpdateText, _setlistUpdateCountdown);
-
-            if (_setlistUpdateCountdown == 0)
+            Device.BeginInvokeOnMainThread(async () =>
             {
-                DisposeSetlistCountdownTimer();
-                _updateAvailable = true;
-                await UpdateSetlistAsync();
-            }
+                if (_setlistUpdateTimer == null || !ReferenceEquals(sender, _setlistUpdateTimer))
+                    return;
+
+                _setlistUpdateCountdown--;
+                UpdateSetlistMessageText = string.Format(AppResources.SetlistAutoUpdateText, _setlistUpdateCountdown);
+
+                if (_setlistUpdateCountdown == 0)
+                {
+                    DisposeSetlistCountdownTimer();
+                    _updateAvailable = true;
+                    await UpdateSetlistAsync();
+                }
+            });
         }
 
         void CancelSetlistUpdateCountdown()
