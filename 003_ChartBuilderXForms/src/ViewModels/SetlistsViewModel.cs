@@ -462,10 +462,10 @@ namespace ChartBuilder.XForms.ViewModels
         _allSetlistList = _allSetlistList.Where(s => !s.Reported).ToList();
 
       _currentOptionSetlistList = _allSetlistList.Where(s =>
-          (s.SetlistDate.Date >= selectedOption.StartDate.Date &&
-          s.SetlistDate.Date <= selectedOption.EndDate.Date &&
-          !s.SetlistDeletedInCloud) ||
-          s.IsPinned).ToList();
+          ((s.SetlistDate.Date >= selectedOption.StartDate.Date &&
+          s.SetlistDate.Date <= selectedOption.EndDate.Date) ||
+          s.IsPinned) &&
+          !s.SetlistDeletedInCloud).ToList();
 
 
       Search();
