@@ -93,6 +93,7 @@ namespace ChartBuilder.XForms.Views
         private void Connectivity_ConnectivityChanged(object sender, ConnectivityChangedEventArgs e)
         {
             OnPropertyChanged(nameof(ShowOfflineMessage));
+            OnPropertyChanged(nameof(ShowRequestChart));
         }
 
         private void ChartPage_Disposed(object sender, EventArgs e)
