@@ -65,6 +65,13 @@ namespace ChartBuilder.XForms.Views
         {
             base.OnBindingContextChanged();
 
+            if (_chartViewModel != null)
+            {
+                _chartViewModel.PropertyChanged -= ViewModel_PropertyChanged;
+                _chartViewModel.AnnotationsViewModel.PropertyChanged -= AnnotationsViewModelOnPropertyChanged;
+                _chartViewModel.ArrangementsViewModel.PropertyChanged -= ArrangementsViewModelOnPropertyChanged;
+            }
+
             if (BindingContext is IChartViewModel chartViewModel)
             {
                 _chartViewModel = chartViewModel;
