@@ -11,7 +11,6 @@ namespace ChartBuilder.XForms.Views
             {
                 if (LogicTrigger == value) return;
                 SetValue(LogicTriggerProperty,value);
-                OnLogicTriggerChanged();
                 OnPropertyChanged();
             }
         }
@@ -32,7 +31,7 @@ namespace ChartBuilder.XForms.Views
         propertyName: nameof(LogicTrigger),
         returnType: typeof(bool),
         defaultValue: null,
-        declaringType: typeof(SectionView),
+        declaringType: typeof(LogicTriggerContentView),
         defaultBindingMode: BindingMode.OneWay,
         propertyChanged: OnLogicTriggerChanged);
     }
