@@ -164,6 +164,7 @@ namespace ChartBuilder.XForms.Views
         {
             SKPath path = GetTextAnnotationPath(textAnnotation, startY);
             bool result = path.Bounds.Contains(x, y);
+            path.Dispose();
 
             return result;
         }
@@ -181,6 +182,7 @@ namespace ChartBuilder.XForms.Views
             SKPath path = GetTextAnnotationPath(textAnnotation, 0);
             float width = path.Bounds.Width / TransformedCanvasWidth;
             float height = path.Bounds.Height / TransformedCanvasHeight;
+            path.Dispose();
 
             return (width, height);
         }
@@ -200,6 +202,7 @@ namespace ChartBuilder.XForms.Views
             double x = textAnnotation.Position.X * Width * FormsApp.ScreenDensity;
             double y = textAnnotation.Position.Y * Height * FormsApp.ScreenDensity - startY;
             SKPath path = textPaint.GetTextPath(textAnnotation.Text, (float)x, (float)y);
+            textPaint.Dispose();
 
             return path;
         }
