@@ -17,7 +17,7 @@ namespace ChartBuilder.XForms.Views
         #region Properties
 
         public static readonly BindableProperty ContentHeightProperty =
-            BindableProperty.Create(nameof(ContentHeight), typeof(double), typeof(PdfScrolledView), 578.60, BindingMode.TwoWay);
+            BindableProperty.Create(nameof(ContentHeight), typeof(double), typeof(PdfPagedView), 578.60, BindingMode.TwoWay);
 
         public double ContentHeight
         {
@@ -48,7 +48,7 @@ namespace ChartBuilder.XForms.Views
         protected override void OnParentSet()
         {
             base.OnParentSet();
-            _chartViewModel = Parent.BindingContext as IChartViewModel;
+            _chartViewModel = Parent?.BindingContext as IChartViewModel;
         }
         #endregion
 
