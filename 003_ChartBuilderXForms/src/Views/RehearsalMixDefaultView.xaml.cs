@@ -8,7 +8,7 @@ namespace ChartBuilder.XForms.Views
         public static readonly BindableProperty IsExpandedProperty = BindableProperty.Create(
             nameof(IsExpanded),
             typeof(bool),
-            typeof(RehearsalMixPhoneView),
+            typeof(RehearsalMixDefaultView),
             null,
             BindingMode.TwoWay,
             null,
