@@ -85,6 +85,8 @@ namespace ChartBuilder.XForms.Views
 
             if (BindingContext is IRehearsalMixViewModel vm)
             {
+                if (_viewModel != null)
+                    _viewModel.PropertyChanged -= ViewModel_PropertyChanged;
                 _viewModel = vm;
                 _viewModel.PropertyChanged += ViewModel_PropertyChanged;
                 UpdateWaveform();
@@ -149,19 +151,28 @@ namespace ChartBuilder.XForms.Views
                         SKRectI.Create(referenceStartX, 0, referenceSliceWidth, targetHeight));
 
                     if (bitmapSubset.IsEmpty)
+                    {
+                        bitmapSubset.Dispose();
                         continue;
+                    }
 
                     var sectionPercent = (double)section.LengthMillis / _viewModel.ArrangementDurationMillis;
                     var targetSliceWidth = (int)(targetWidth * sectionPercent);
                     var resizedSubset = bitmapSubset.Resize(new SKSizeI(targetSliceWidth, targetHeight), SKFilterQuality.High);
                     if (resizedSubset != null)
+                    {
+                        bitmapSubset.Dispose();
                         bitmapSubset = resizedSubset;
+                    }
 
                     canvas.DrawBitmap(bitmapSubset, offset, 0);
 
                     offset += bitmapSubset.Width;
+                    bitmapSubset.Dispose();
                 }
             }
+
+            originalBitmap.Dispose();
 
             Device.BeginInvokeOnMainThread(() => _waveform.Source = (SKBitmapImageSource)outputBitmap);
         }
