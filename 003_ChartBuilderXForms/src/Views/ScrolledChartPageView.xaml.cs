@@ -195,8 +195,8 @@ namespace ChartBuilder.XForms.Views
 
                             if (!isForward)
                             {
-                                if (_isAndroid && !_sectionListView.FirstVisibleIndexCompletelyVisible
-                                    || !_sectionCollectionView.FirstVisibleIndexCompletelyVisible)
+                                if (_isAndroid ? !_sectionListView.FirstVisibleIndexCompletelyVisible
+                                    : !_sectionCollectionView.FirstVisibleIndexCompletelyVisible)
                                 {
                                     scrollIndex += 1;
                                 }
