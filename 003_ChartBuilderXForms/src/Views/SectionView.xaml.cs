@@ -208,11 +208,11 @@ namespace ChartBuilder.XForms.Views
 			int? setlistSongSectionID = null;
 
 			if (section.SetlistSongSectionID != section.ID)
-				setlistSongSectionID = section.ID;
+				setlistSongSectionID = section.SetlistSongSectionID;
 
 			// The doubleTapped flag lets the receiver tell the two gestures apart, and the message
 			// also carries the section's looping state.
-			App.Messenger.Send(new RehearsalMixSectionPushMessage(section.ID, setlistSongSectionID.Value, section.IsLooping, doubleTapped));
+			App.Messenger.Send(new RehearsalMixSectionPushMessage(section.ID, setlistSongSectionID ?? section.ID, section.IsLooping, doubleTapped));
 		}
 	}
 }
