@@ -14,7 +14,7 @@ namespace ChartBuilder.XForms.Views
         }
 
         public static BindableProperty CloseCommandProperty = BindableProperty.Create(nameof(CloseCommand), typeof(ICommand),
-                typeof(PageHeaderView), null, BindingMode.OneTime);
+                typeof(SetlistBuilderHeaderView), null, BindingMode.OneTime);
 
         public ICommand CloseCommand
         {
@@ -29,7 +29,7 @@ namespace ChartBuilder.XForms.Views
         }
 
         public static BindableProperty ShowCloseButtonProperty = BindableProperty.Create(nameof(ShowCloseButton), typeof(bool),
-                typeof(PageHeaderView), true, BindingMode.OneTime);
+                typeof(SetlistBuilderHeaderView), true, BindingMode.OneTime);
 
         public bool ShowCloseButton
         {
