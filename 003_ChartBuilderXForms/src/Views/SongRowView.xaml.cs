@@ -9,15 +9,21 @@ namespace ChartBuilder.XForms.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SongRowView : SongView
     {
-        public static BindableProperty IsAddingProperty = BindableProperty.Create(nameof(IsAdding), typeof(bool), typeof(SongView), false, BindingMode.TwoWay);
-        public static BindableProperty IsAddedProperty = BindableProperty.Create(nameof(IsAdded), typeof(bool), typeof(SongView), false, BindingMode.TwoWay);
+        public static BindableProperty IsAddingProperty = BindableProperty.Create(nameof(IsAdding), typeof(bool), typeof(SongRowView), false, BindingMode.TwoWay);
+        public static BindableProperty IsAddedProperty = BindableProperty.Create(nameof(IsAdded), typeof(bool), typeof(SongRowView), false, BindingMode.TwoWay);
         public static BindableProperty ArtistTapCommandProperty = BindableProperty.Create(nameof(ArtistTapCommand), typeof(ICommand), typeof(SongRowView), null, BindingMode.TwoWay);
 
         private bool _isArtistTapActive;
+        private int _narrowArtistColumn;
+        private int _narrowArtistRow;
+        private double _narrowArtistWidth;
 
         public SongRowView() : base()
         {
             InitializeComponent();
+            this._narrowArtistColumn = Grid.GetColumn(this._artistNameLabel);
+            this._narrowArtistRow = Grid.GetRow(this._artistNameLabel);
+            this._narrowArtistWidth = this._artistNameLabel.WidthRequest;
         }
 
         public bool IsAdding
@@ -74,6 +80,13 @@ namespace ChartBuilder.XForms.Views
                 Grid.SetRow(this._artistNameLabel, 0);
                 this._artistNameLabel.WidthRequest = 250;
                 this._isArtistTapActive = true;
+            }
+            else
+            {
+                Grid.SetColumn(this._artistNameLabel, this._narrowArtistColumn);
+                Grid.SetRow(this._artistNameLabel, this._narrowArtistRow);
+                this._artistNameLabel.WidthRequest = this._narrowArtistWidth;
+                this._isArtistTapActive = false;
             }
         }
 
