@@ -16,13 +16,23 @@ namespace ChartBuilder.XForms.Views
         {
             InitializeComponent();
 
-            Application.Current.RequestedThemeChanged += async (s, a) =>
-            {
-                await Task.Delay(300);
-                var bcontext = stackLayout.BindingContext;
-                stackLayout.BindingContext = null;
-                stackLayout.BindingContext = bcontext;
-            };
+            Application.Current.RequestedThemeChanged += OnRequestedThemeChanged;
+        }
+
+        private async void OnRequestedThemeChanged(object s, AppThemeChangedEventArgs a)
+        {
+            await Task.Delay(300);
+            var bcontext = stackLayout.BindingContext;
+            stackLayout.BindingContext = null;
+            stackLayout.BindingContext = bcontext;
+        }
+
+        protected override void OnParentSet()
+        {
+            base.OnParentSet();
+            Application.Current.RequestedThemeChanged -= OnRequestedThemeChanged;
+            if (Parent != null)
+                Application.Current.RequestedThemeChanged += OnRequestedThemeChanged;
         }
 
         IAnnotationsViewModel _viewModel { get; set; }
