@@ -94,7 +94,7 @@ namespace ChartBuilder.XForms.Droid.Audio
 
                 var stateBuilder = new PlaybackStateCompat.Builder()
                     .SetState(isPlaying ? PlaybackStateCompat.StatePlaying : PlaybackStateCompat.StatePaused, 
-                            (long)(elapsedSeconds) * 1000, playbackSpeed)
+                            (long)(elapsedSeconds * 1000), playbackSpeed)
                     .SetActions(PlaybackStateCompat.ActionPlay | PlaybackStateCompat.ActionPause 
                     | PlaybackStateCompat.ActionSkipToNext | PlaybackStateCompat.ActionSkipToPrevious);
 
