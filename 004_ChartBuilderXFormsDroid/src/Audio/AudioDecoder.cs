@@ -66,10 +66,12 @@ namespace ChartBuilder.XForms.Droid.Audio
                         _timesToFillBuffer++;
 
                     Preferences.Set(TIMES_TO_FILL_BUFFER_KEY, _timesToFillBuffer);
+                    handlerThread.QuitSafely();
                     onComplete(bytes);
                 },
                 onError: () =>
                 {
+                    handlerThread.QuitSafely();
                     _extractor.SeekTo(0, MediaExtractorSeekTo.PreviousSync);
 
                     if (_optimizingTimesToFillBuffer)
