@@ -32,7 +32,7 @@ namespace ChartBuilder.XForms.Droid.Audio
 
         private void HandleIntent(Intent intent)
         {
-            switch (intent.Action)
+            switch (intent?.Action)
             {
                 case "action_play":
                     _audioControls.OnAudioControlEvent(AudioControlsEventType.Play);
