@@ -36,7 +36,7 @@ namespace ChartBuilder.XForms.Droid.Controls
 
             if (e.NewElement == null) return;
 
-            SetBackgroundAttributes(true);
+            SetBackgroundAttributes(!(Element is CustomEntry validationEntry && validationEntry.ShowValidationBorder));
 
             if (Element is CustomEntry entry)
             {
