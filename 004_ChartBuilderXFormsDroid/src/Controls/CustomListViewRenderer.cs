@@ -64,11 +64,25 @@ namespace ChartBuilder.XForms.Droid.Controls
         protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.ListView> e)
         {
             base.OnElementChanged(e);
+            if (e.OldElement != null && Control != null)
+            {
+                Control.Scroll -= Control_Scroll;
+            }
             if (e.NewElement != null && Control != null)
             {
                 UpdateSelectionMode();
+                Control.Scroll -= Control_Scroll;
                 Control.Scroll += Control_Scroll;
             }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && Control != null)
+            {
+                Control.Scroll -= Control_Scroll;
+            }
+            base.Dispose(disposing);
         }
 
         private void Control_Scroll(object sender, AbsListView.ScrollEventArgs e)
