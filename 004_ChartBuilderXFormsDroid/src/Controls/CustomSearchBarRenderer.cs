@@ -20,6 +20,8 @@ namespace ChartBuilder.XForms.Droid.Controls
         protected override void OnElementChanged(ElementChangedEventArgs<SearchBar> e)
         {
             base.OnElementChanged(e);
+            if (e.NewElement == null)
+                return;
             UpdateIconColor();
             UpdateBackgroundColor();
         }
