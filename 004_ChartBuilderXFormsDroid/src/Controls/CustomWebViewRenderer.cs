@@ -61,7 +61,7 @@ namespace ChartBuilder.XForms.Droid.Controls
             {
                 Control.RemoveJavascriptInterface("chartbuilder");
                 Control.SetWebViewClient(null);
-                WebView.Cleanup();
+                (e.OldElement as CustomWebView)?.Cleanup();
             }
 
             if (e.NewElement != null)
@@ -76,14 +76,20 @@ namespace ChartBuilder.XForms.Droid.Controls
 
             if (Control != null)
             {
-                Control.Touch += (touchSender, touch) =>
+                Control.Touch -= OnControlTouch;
+                if (e.NewElement != null)
                 {
-                    HandlePanEvent(touch.Event);
-                    // Left unhandled so the web view still scrolls and still delivers the touch to
-                    // the page.
-                    touch.Handled = false;
-                };
+                    Control.Touch += OnControlTouch;
+                }
             }
+        }
+
+        private void OnControlTouch(object touchSender, Android.Views.View.TouchEventArgs touch)
+        {
+            HandlePanEvent(touch.Event);
+            // Left unhandled so the web view still scrolls and still delivers the touch to
+            // the page.
+            touch.Handled = false;
         }
 
         private void HandlePanEvent(MotionEvent motionEvent)
