@@ -207,7 +207,7 @@ namespace ChartBuilder.XForms.Droid.Controls
 			}
 
 			float x = initial.GetX();
-			bool isContentSmallerThanScreenWidth = _scaledContentWidth <= Width;
+			bool isContentSmallerThanScreenWidth = GetContentWidth() * GetValuesFromDrawingMatrix()[0] <= Width;
 			// Check if the user is swiping right from the left edge.
 			if (_isSwipingHorizontally && distanceX < 0)
 			{
@@ -464,8 +464,8 @@ namespace ChartBuilder.XForms.Droid.Controls
 			float minFocusY = minScaleFocus.y;
 
 			// Apply double tap focus for zoom in
-			_focusX = Math.Clamp(e.GetX(), minFocusX, maxFocusX);
-			_focusY = Math.Clamp(e.GetY(), minFocusY, maxFocusY);
+			_focusX = Math.Max(minFocusX, Math.Min(e.GetX(), maxFocusX));
+			_focusY = Math.Max(minFocusY, Math.Min(e.GetY(), maxFocusY));
 
 			// Animate scale change from 1 to the maximum scale setting
 			float currentScale = 1;
@@ -610,7 +610,7 @@ namespace ChartBuilder.XForms.Droid.Controls
 
 			// Don't allow horizontal scaling down into empty space (small scale values on the drawing matrix).
 			// Check if the content is smaller than the full content width, and adjust scaling if needed.
-			if (_scaledContentWidth < Width)
+			if (GetContentWidth() * scale < Width)
 			{
 				float leftMargin = (Width - scaledCanvasWidth) / 2f;
 				distance = leftMargin - currentTranslation;
