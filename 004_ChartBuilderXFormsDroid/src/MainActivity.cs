@@ -47,6 +47,7 @@ namespace ChartBuilder.XForms.Droid
         // Keyed by intent action. The receivers are built once and reused across resume and pause
         // cycles.
         private Dictionary<string, BroadcastReceiver> _statusBarReceivers { get; } = new Dictionary<string, BroadcastReceiver>();
+        private BroadcastReceiver _localeReceiver;
 
         protected override void OnCreate(Bundle savedInstanceState)
         {
@@ -82,7 +83,8 @@ namespace ChartBuilder.XForms.Droid
 
             // The locale receiver stays registered for the activity's lifetime and is not tied to
             // pause and resume.
-            RegisterReceiver(new LocaleBroadcastReceiver(), new IntentFilter(Intent.ActionLocaleChanged));
+            _localeReceiver = new LocaleBroadcastReceiver();
+            RegisterReceiver(_localeReceiver, new IntentFilter(Intent.ActionLocaleChanged));
 
             SimpleIoc.Default.GetInstance<INavigationDeviceManager>().ConnectToDefaultDevicesAsync();
 
@@ -141,6 +143,16 @@ namespace ChartBuilder.XForms.Droid
         protected override void OnDestroy()
         {
             _statusBarService.Destroy();
+
+            AppDomain.CurrentDomain.UnhandledException -= CurrentDomainOnUnhandledException;
+            System.Threading.Tasks.TaskScheduler.UnobservedTaskException -= TaskSchedulerOnUnobservedTaskException;
+            AndroidEnvironment.UnhandledExceptionRaiser -= AndroidEnvironmentUnhandledExceptionRaiser;
+
+            if (_localeReceiver != null)
+            {
+                UnregisterReceiver(_localeReceiver);
+                _localeReceiver = null;
+            }
 
             base.OnDestroy();
         }
