@@ -3,7 +3,7 @@
  * the system MIDI service to open that device. When the open listener fires, the manager opens the
  * device's output port 0 and attaches the note receiver, which filters out bursts and forwards
  * each remaining message to the notifier taken from the IoC container. Disconnecting detaches the
- * receiver from the port but leaves the device open.
+ * receiver from the port and closes the port and the device.
  */
 using System;
 using System.Linq;
@@ -56,10 +56,18 @@ namespace ChartBuilder.XForms.Droid.Managers
 		public override void DisconnectDevices()
 		{
 			_outputPort?.Disconnect(_noteReceiver);
+			_outputPort?.Close();
+			_outputPort = null;
+			_device?.Close();
+			_device = null;
 		}
 
 		public void HandleDeviceOpened(MidiDevice device)
 		{
+			if (device == null)
+			{
+				return;
+			}
 			_device = device;
 			_outputPort = (MidiOutputPort)_device.OpenOutputPort(0);
 			_outputPort.Connect(_noteReceiver);
