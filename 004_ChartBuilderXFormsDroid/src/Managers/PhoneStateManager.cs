@@ -129,6 +129,7 @@ namespace ChartBuilder.XForms.Droid.Managers
         {
             if (signalStrength is null)
             {
+                _lastLevel = -1;
                 _statusBarService.UpdateCellular(-1);
                 return;
             }
