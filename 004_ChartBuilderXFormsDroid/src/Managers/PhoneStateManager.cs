@@ -73,11 +73,15 @@ namespace ChartBuilder.XForms.Droid.Managers
 
                     if ((int)Build.VERSION.SdkInt >= 31) // Build.VERSION_CODES.S
                     {
-                        _callback = new TelephonySignalStrengthCallback(UpdateSignalStrength);
-                        // The main executor delivers the callbacks on the UI thread.
-                        _telephonyManager.RegisterTelephonyCallback(Platform.CurrentActivity.MainExecutor, _callback);
+                        if (_callback is null)
+                        {
+                            var callback = new TelephonySignalStrengthCallback(UpdateSignalStrength);
+                            // The main executor delivers the callbacks on the UI thread.
+                            _telephonyManager.RegisterTelephonyCallback(Platform.CurrentActivity.MainExecutor, callback);
+                            _callback = callback;
+                        }
                     }
-                    else
+                    else if (_listener is null)
                     {
                         _listener = new PhoneSignalStrengthListener(UpdateSignalStrength);
                         // ServiceState is requested along with signal strength so the listener can

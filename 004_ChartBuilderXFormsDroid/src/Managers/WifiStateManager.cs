@@ -67,8 +67,12 @@ namespace ChartBuilder.XForms.Droid.Managers
 						.AddCapability(NetCapability.NotVpn)!
 						.Build();
 
-					_callback = new WifiCallback(OnWifiChanged);
-					_connectivityManager.RegisterNetworkCallback(request, _callback);
+					if (_callback is null)
+					{
+						var callback = new WifiCallback(OnWifiChanged);
+						_connectivityManager.RegisterNetworkCallback(request, callback);
+						_callback = callback;
+					}
 				}
 				else
 				{
