@@ -49,6 +49,12 @@ namespace ChartBuilder.XForms.Droid.Services
             App.Logger().Trace($"Showing notification: {message} title:{title} options:{{{string.Join(",",options.Select(o=>$"{o.caption}:{o.style}"))}}}");
 
             _device.BeginInvokeOnMainThread(() => {
+                if (Platform.CurrentActivity == null)
+                {
+                    App.Logger().Warn("Unable to show dialog - no current activity");
+                    dismiss(string.Empty);
+                    return;
+                }
                 var theme = FormsApp.CurrentTheme == ApplicationTheme.Light ? Resource.Style.ClassicAlertDialog_Light : Resource.Style.ClassicAlertDialog;
 				var builder = new AlertDialog.Builder(Platform.CurrentActivity, theme)
 									  .SetTitle(title)
