@@ -23,11 +23,16 @@ namespace ChartBuilder.XForms.Droid.Services
 
             var renderer = new PdfRenderer(ParcelFileDescriptor.Open(new Java.IO.File(pdf), ParcelFileMode.ReadOnly));  
 
+            try
+            {
             for (var i = 0; i < renderer.PageCount; i++)
             {
                 PdfRenderer.Page page = renderer.OpenPage(i); 
 
-                Bitmap bitmap = Bitmap.CreateBitmap(page.Width, page.Height, Bitmap.Config.Argb8888);
+                Bitmap bitmap = null;
+                try
+                {
+                bitmap = Bitmap.CreateBitmap(page.Width, page.Height, Bitmap.Config.Argb8888);
                 bitmap.EraseColor(Color.White);
                 page.Render(bitmap, null, null, PdfRenderMode.ForDisplay);
 
@@ -47,11 +52,19 @@ namespace ChartBuilder.XForms.Droid.Services
 
                     images.Add(imgFilePath);
                 }
+                }
+                finally
+                {
+                    bitmap?.Recycle();
 
                 page.Close();                           
+                }
             }
-
-            renderer.Close();
+            }
+            finally
+            {
+                renderer.Close();
+            }
 
             return images;
         }
