@@ -72,6 +72,7 @@ namespace Chordinator.Core.Domain
             }
             switch (note)
             {
+                case "/":
                 case @"\":
                     return RhythmNote.Quarter;
                 case "^" when !isTriplet:
