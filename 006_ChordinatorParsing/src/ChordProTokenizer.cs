@@ -75,7 +75,7 @@ namespace Chordinator.Parsing
                 case '\r':
                 case '\f':
                     IncrementIndex(1, true);
-                    return ParseToken();
+                    return HasNextToken() ? ParseToken() : null;
                 case '\n':
                     if(Last >= 0)
                     {

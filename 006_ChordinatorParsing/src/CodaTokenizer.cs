@@ -26,7 +26,8 @@ namespace Chordinator.Parsing
                 case ' ':
 					throw new UnexpectedCharacterException(NextChar, IndexWithinLine);
                 default:
-                    base.ParseToken();
+                    if (base.ParseToken() == null)
+                        return null;
                     break;
             }
 
