@@ -27,6 +27,7 @@ namespace Chordinator.Parsing
             }
 
             var tokenizer = new CodaTokenizer(coda.ToCharArray());
+            Token lastToken = null;
             while (tokenizer.HasNextToken())
             {
                 Token token = null;
@@ -37,12 +38,18 @@ namespace Chordinator.Parsing
                     {
                         continue;
                     }
+                    lastToken = token;
 
                     switch (token.Type)
                     {
                         case TokenType.Bar:
                             if (currentChord != null)
                             {
+                                if (currentMeasure == null)
+                                {
+                                    currentMeasure = new CodaMeasure();
+                                    currentLine.Measures.Add(currentMeasure);
+                                }
                                 currentMeasure.AddNote(token.Position, null, currentChord, false);
                                 currentChord = null;
                             }
@@ -109,6 +116,17 @@ namespace Chordinator.Parsing
                 {
                     throw BuildException(currentLine.LineNumber, coda, e);
                 }
+            }
+
+            if (currentChord != null)
+            {
+                if (currentMeasure == null)
+                {
+                    currentMeasure = new CodaMeasure();
+                    currentLine.Measures.Add(currentMeasure);
+                }
+                currentMeasure.AddNote(lastToken.Position, null, currentChord, false);
+                currentChord = null;
             }
 
             if (currentLine.Measures.Count > 0)
