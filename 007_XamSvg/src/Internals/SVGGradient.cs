@@ -55,7 +55,7 @@ namespace XamSvg.Internals
 
 				mSvgAttributes.GetFloatOrPercent("x1", true, 0f, out x1);
 				mSvgAttributes.GetFloatOrPercent("y1", true, 0f, out y1);
-				mSvgAttributes.GetFloatOrPercent("x2", true, 0f, out x2);
+				mSvgAttributes.GetFloatOrPercent("x2", true, 1f, out x2);
 				mSvgAttributes.GetFloatOrPercent("y2", true, 0f, out y2);
 
 				if (!useUserSpace)
