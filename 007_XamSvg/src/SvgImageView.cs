@@ -592,9 +592,8 @@ namespace XamSvg
             else
                 LoadDrawables();
 
-            // When async, everything in here, including SetImageDrawable and UpdateDrawable, runs
-            // on the worker thread; only the relayout in InvalidateIfNeeded is posted back to the
-            // UI thread.
+            // When async, the drawables are built on the worker thread; storing them, including
+            // SetImageDrawable and UpdateDrawable, is posted back to the UI thread.
             void LoadDrawables()
             {
                 var result = FinishInitInternal(context, cancel);
@@ -611,8 +610,23 @@ namespace XamSvg
                         result = Tuple.Create<Drawable, SvgPictureDrawable, SvgPictureDrawable>(errorImage, null, null);
                 }
 
-                if (!cancel.IsCancellationRequested && result != null)
+                if (result != null)
                 {
+                    if (Looper.MyLooper() == Looper.MainLooper)
+                        ApplyResult();
+                    else
+                        Post(ApplyResult);
+                }
+
+                void ApplyResult()
+                {
+                    if (cancel.IsCancellationRequested)
+                    {
+                        result.Item1?.Dispose();
+                        result.Item2?.Dispose();
+                        result.Item3?.Dispose();
+                        return;
+                    }
                     // The variants are stored before the main drawable, because SetImageDrawable
                     // calls ConfigureBounds, which in the non-None fill modes also sets their
                     // bounds.
@@ -662,7 +676,11 @@ namespace XamSvg
                 if (image == null && Site?.DesignMode == true && !string.IsNullOrWhiteSpace(svg) && !cancel.IsCancellationRequested)
                     image = SvgFactory.GetDrawableForDesigner(context, svg, Width, Height, cancel, colorMap, FillMode, viewportTransform);
 
-                if (image == null || cancel.IsCancellationRequested) return null;
+                if (image == null || cancel.IsCancellationRequested)
+                {
+                    image?.Dispose();
+                    return null;
+                }
 
                 // Only SvgPictureDrawable carries the trace flag and id; other drawable types are
                 // used as they are.
@@ -681,7 +699,12 @@ namespace XamSvg
                         : SvgFactory.GetDrawable(context, svgRawResourceId, cancel, colorMapSelected, FillMode, viewportTransform);
                     // Cancellation during a variant load discards the main image as well, so a
                     // partial set is never returned.
-                    if (cancel.IsCancellationRequested) return null;
+                    if (cancel.IsCancellationRequested)
+                    {
+                        image.Dispose();
+                        selectedImage?.Dispose();
+                        return null;
+                    }
                     if (selectedImage != null)
                     {
                         selectedImage.TraceEnabled = TraceEnabled;
@@ -693,7 +716,13 @@ namespace XamSvg
                     disabledImage = !string.IsNullOrWhiteSpace(svg)
                         ? SvgFactory.GetDrawable(context, svg, cancel, colorMapDisabled, FillMode, viewportTransform)
                         : SvgFactory.GetDrawable(context, svgRawResourceId, cancel, colorMapDisabled, FillMode, viewportTransform);
-                    if (cancel.IsCancellationRequested) return null;
+                    if (cancel.IsCancellationRequested)
+                    {
+                        image.Dispose();
+                        selectedImage?.Dispose();
+                        disabledImage?.Dispose();
+                        return null;
+                    }
                     if (disabledImage != null)
                     {
                         disabledImage.TraceEnabled = TraceEnabled;
@@ -939,16 +968,16 @@ namespace XamSvg
                 // gl is the horizontal offset within the padded box: half the free width in the
                 // first branch, all of it in the second, and none otherwise. With vwidth 300 and a
                 // scaled width of 200, that is 50 or 100.
-                if (Gravity.HasFlag(GravityFlags.CenterHorizontal))
+                if ((Gravity & GravityFlags.HorizontalGravityMask) == GravityFlags.CenterHorizontal)
                     gl = (int)Math.Round((vwidth - width) / 2);
-                else if (Gravity.HasFlag(GravityFlags.Right) || (Gravity.HasFlag(GravityFlags.End) && LayoutDirection == LayoutDirection.Ltr) || (Gravity.HasFlag(GravityFlags.Start) && LayoutDirection == LayoutDirection.Rtl))
+                else if ((Gravity & GravityFlags.RelativeHorizontalGravityMask) == GravityFlags.Right || (Gravity.HasFlag(GravityFlags.End) && LayoutDirection == LayoutDirection.Ltr) || (Gravity.HasFlag(GravityFlags.Start) && LayoutDirection == LayoutDirection.Rtl))
                     gl = (int)Math.Round(vwidth - width);
                 else
                     gl = 0;
                 int gt;
 
                 // gt works the same way vertically: half the free height, all of it, or none.
-                if (Gravity.HasFlag(GravityFlags.CenterVertical))
+                if ((Gravity & GravityFlags.VerticalGravityMask) == GravityFlags.CenterVertical)
                     gt = (int)Math.Round((vheight - height) / 2);
                 else if (Gravity.HasFlag(GravityFlags.Bottom))
                     gt = (int)Math.Round(vheight - height);
@@ -963,9 +992,9 @@ namespace XamSvg
             {
                 // All three drawables get the same bounds in this branch, so switching state in
                 // OnDraw does not move the picture.
-                imageDrawable.SetBounds(leftPadding, PaddingTop, vwidth, vheight);
-                ImageSelectedDrawable?.SetBounds(leftPadding, PaddingTop, vwidth, vheight);
-                ImageDisabledDrawable?.SetBounds(leftPadding, PaddingTop, vwidth, vheight);
+                imageDrawable.SetBounds(leftPadding, PaddingTop, leftPadding + vwidth, PaddingTop + vheight);
+                ImageSelectedDrawable?.SetBounds(leftPadding, PaddingTop, leftPadding + vwidth, PaddingTop + vheight);
+                ImageDisabledDrawable?.SetBounds(leftPadding, PaddingTop, leftPadding + vwidth, PaddingTop + vheight);
             }
             logger.Trace(() => $"svg{svgId} ConfigureBounds {vwidth}x{vheight}", traceEnabled);
         }
