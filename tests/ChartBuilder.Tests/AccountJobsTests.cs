@@ -270,6 +270,10 @@ namespace ChartBuilder.Tests
             Assert.Contains(AppFixture.OnMainThread(() => Application.Current.Resources.MergedDictionaries.ToList()), d => d is DarkTheme);
             Do(vm.SelectThemeCommand, ApplicationTheme.System);
             Assert.Contains(AppFixture.OnMainThread(() => Application.Current.Resources.MergedDictionaries.ToList()), d => d is LightTheme);
+            // Light chosen while System already shows it is kept too
+            Do(vm.SelectThemeCommand, ApplicationTheme.Light);
+            await Until(() => Get<IThemeManager>().UserThemeSetting == ApplicationTheme.Light);
+            Assert.Equal(ApplicationTheme.Light, await AppFixture.Run(() => Get<IAccountSettingsService>().GetApplicationThemeAsync()));
         }
 
         [Fact]
@@ -303,6 +307,10 @@ namespace ChartBuilder.Tests
 
             Assert.True(await AppFixture.Run(() => flags.HasShownNotificationAsync(UserNotification.WhatsNew, NotificationContext.Application)));
             Assert.False(await AppFixture.Run(() => flags.HasShownNotificationAsync(UserNotification.DemoSetlist)));
+
+            // a flag cleared again, as a renewed subscription clears its expiry notice's, is not shown
+            await AppFixture.Run(async () => { await flags.SetFlagForNotificationAsync(UserNotification.WhatsNew, false, null, NotificationContext.Application); return 0; });
+            Assert.False(await AppFixture.Run(() => flags.HasShownNotificationAsync(UserNotification.WhatsNew, NotificationContext.Application)));
         }
 
         [Fact]

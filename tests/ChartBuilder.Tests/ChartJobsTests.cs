@@ -208,6 +208,9 @@ namespace ChartBuilder.Tests
                 Environment.SetEnvironmentVariable("CHARTBUILDER_SERVER", "http://127.0.0.1:1");
                 check();
                 await AnswerDialogAsync(AppResources.ErrorCheckingForChartUpdatesText, AppResources.OKText);
+                // offline, a chart asked for in any version is the one kept on the device
+                var kept = await AppFixture.Run(() => Get<IChartService>().GetChartAsync(vm.CurrentChart.OriginalChart.ChartLanguageID));
+                Assert.True(kept.IsSuccess && kept.Payload != null);
             }
             finally
             {

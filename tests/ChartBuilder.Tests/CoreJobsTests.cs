@@ -47,6 +47,11 @@ namespace ChartBuilder.Tests
             Assert.Equal("Morning has broken", string.Concat(verse.Lines[0].Blocks.Select(b => b.Lyric)).Trim());
             var slash = chart.Sections[1].Lines[0].Blocks.Select(b => b.Chord).Last(c => c != null);
             Assert.Equal(("D", "F#"), (slash.Root, slash.Bass));
+
+            // a section that ends in a carriage return reads as one without it
+            var endsInReturn = ChartInG();
+            endsInReturn.Sections[1].ChordPro += "\r";
+            Assert.Equal(chart.Sections[1].Lines[0].Blocks.Select(b => b.Lyric), new DtoParsingService(null).ParseChart(endsInReturn).Sections[1].Lines[0].Blocks.Select(b => b.Lyric));
         }
 
         [Fact]

@@ -130,6 +130,17 @@ namespace ChartBuilder.Tests
                 return 0;
             });
             await Until(() => vm.SelectedAnnotationOption == null);
+
+            // a set kept on the device for the chart's other language is neither listed nor deleted with this language's
+            var otherLanguage = new ChartAnnotation
+            {
+                ID = 5000, ContentID = chart.SongID, ChartLanguageID = chart.ChartLanguageID + 1, ContentType = ChartContentType.DralalioChart,
+                Title = "Other language", IsMigrated = true,
+            };
+            await Get<IAnnotationRepository>().SaveAsync(otherLanguage, ContextType.User);
+            var listed = await AppFixture.Run(() => Get<IAnnotationService>().GetAnnotationListAsync(chart.SongID, chart.ChartLanguageID, ChartContentType.DralalioChart));
+            Assert.DoesNotContain(listed.Payload, a => a.ID == 5000);
+            Assert.True(await Get<IAnnotationRepository>().ExistsAsync(5000, ContextType.User));
         }
 
         [Fact]

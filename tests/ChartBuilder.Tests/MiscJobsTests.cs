@@ -281,6 +281,9 @@ namespace ChartBuilder.Tests
             Assert.Contains(await AppFixture.Run(() => Get<INavigationDeviceManager>().GetMappedDevicesAsync()), d => saved(d));
             AppFixture.OnMainThread(() => { vm.ResetMappingCommand.Execute(null); return 0; });
             Assert.Null(vm.SongNextMapping);
+            for (var i = 0; i < 100 && (await AppFixture.Run(() => Get<INavigationDeviceManager>().GetMappedDevicesAsync())).Any(saved); i++)
+                await Task.Delay(50);
+            Assert.DoesNotContain(await AppFixture.Run(() => Get<INavigationDeviceManager>().GetMappedDevicesAsync()), d => saved(d));
         }
 
         [Fact]
