@@ -1,6 +1,0 @@
-namespace ChartBuilder.XForms.Pages
-{
-    public partial class SetlistDetailsPage : MvvmContentPage
-    {
-    }
-}
