@@ -8,7 +8,7 @@ namespace ChartBuilder.XForms.Views
 {
     public partial class ArrangementsView : Grid
     {
-        private sealed partial class zk
+        private sealed partial class EditableArrangementTemplate
         {
             internal ArrangementsView root;
 

@@ -17,7 +17,7 @@ namespace ChartBuilder.XForms.Views
         private ArrangementsView _arrangementsView;
         private StackLayout _arrangementsList;
 
-        private object LoadEditableTemplate() => new zk { root = this }.LoadDataTemplate();
+        private object LoadEditableTemplate() => new EditableArrangementTemplate { root = this }.LoadDataTemplate();
 
         private object LoadUneditableTemplate() => CreateArrangementRowTemplate().CreateContent();
 
