@@ -26,7 +26,7 @@ namespace ChartBuilder.Core.Services
             }
             catch (Exception ex)
             {
-                App.Logger().Error(ex, string.Format("Exception occurred getting chart settings for chart ID [{0}]", id), Array.Empty<object>());
+                App.Logger().Error(ex, string.Format("Exception occurred getting chart settings for chart ID [{0}]", id));
             }
             return settings;
         }
@@ -35,7 +35,7 @@ namespace ChartBuilder.Core.Services
         {
             if (settings != null)
             {
-                App.Logger().Trace(string.Format("save chart settings for chart[{0}] key[{1}] capo[{2}]", settings.ChartID, settings.CurrentKey, settings.CurrentCapoKey), Array.Empty<object>());
+                App.Logger().Trace(string.Format("save chart settings for chart[{0}] key[{1}] capo[{2}]", settings.ChartID, settings.CurrentKey, settings.CurrentCapoKey));
                 await _chartSettingsRepository.SaveAsync(settings, _context);
             }
         }

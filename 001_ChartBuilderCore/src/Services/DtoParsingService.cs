@@ -102,7 +102,7 @@ namespace ChartBuilder.Core.Services
                     }
                     catch (MalformedChordProException e)
                     {
-                        App.Logger().Error(e, string.Format("ChordPro Error char[{0}] for cloud chart ID[{1}] CPro[{2}]", e.UnexpectedCharacter, chart.ID, source.ChordPro), Array.Empty<object>());
+                        App.Logger().Error(e, string.Format("ChordPro Error char[{0}] for cloud chart ID[{1}] CPro[{2}]", e.UnexpectedCharacter, chart.ID, source.ChordPro));
                         section.Lines = ResolveMalformedChordPro(e, source.ChordPro);
                     }
                 }
@@ -183,7 +183,7 @@ namespace ChartBuilder.Core.Services
                 }
                 catch (MalformedChordProException ex)
                 {
-                    App.Logger().Error(ex, string.Format("ChordPro Error char[{0}] for SID[{1}] CPro[{2}]", ex.UnexpectedCharacter, dto.SongID, sourceSection.ChordPro), Array.Empty<object>());
+                    App.Logger().Error(ex, string.Format("ChordPro Error char[{0}] for SID[{1}] CPro[{2}]", ex.UnexpectedCharacter, dto.SongID, sourceSection.ChordPro));
                     lines = ResolveMalformedChordPro(ex, sourceSection.ChordPro);
                 }
                 List<ChordProLine> linesCoda;
@@ -193,7 +193,7 @@ namespace ChartBuilder.Core.Services
                 }
                 catch (MalformedChordProException ex2)
                 {
-                    App.Logger().Error(ex2, $"CodaError char[{ex2.UnexpectedCharacter}] for SID[{dto.SongID}] Coda[{sourceSection.Coda}]", Array.Empty<object>());
+                    App.Logger().Error(ex2, $"CodaError char[{ex2.UnexpectedCharacter}] for SID[{dto.SongID}] Coda[{sourceSection.Coda}]");
                     linesCoda = ResolveMalformedChordPro(ex2, sourceSection.Coda);
                 }
                 destinationSection.Lines.AddRange(lines);
@@ -202,7 +202,7 @@ namespace ChartBuilder.Core.Services
             }
             if (dto.Languages == null && !dto.IsPlaceholder)
             {
-                App.Logger().Warn(string.Format("Expected a chart {0} to have a languages collection! {1}", dto.Title, dto.ChartLanguageID), Array.Empty<object>());
+                App.Logger().Warn(string.Format("Expected a chart {0} to have a languages collection! {1}", dto.Title, dto.ChartLanguageID));
             }
             if (dto.Languages != null)
             {
@@ -222,7 +222,7 @@ namespace ChartBuilder.Core.Services
                     }
                 }
             }
-            App.Logger().Trace("Parsed [" + dto.Title + "]", Array.Empty<object>());
+            App.Logger().Trace("Parsed [" + dto.Title + "]");
             return chart;
         }
 
@@ -237,7 +237,7 @@ namespace ChartBuilder.Core.Services
         {
             if (dto == null)
             {
-                App.Logger().Error("DtoParsingService.ParseSong: dto is null", Array.Empty<object>());
+                App.Logger().Error("DtoParsingService.ParseSong: dto is null");
                 return null;
             }
             ChartBuilder.Core.Domain.Song song = new ChartBuilder.Core.Domain.Song()
@@ -283,7 +283,7 @@ namespace ChartBuilder.Core.Services
                     }
                     else
                     {
-                        App.Logger().Error(string.Format("Song ID {0} contains a null language value", dto.ID), Array.Empty<object>());
+                        App.Logger().Error(string.Format("Song ID {0} contains a null language value", dto.ID));
                     }
                 }
             }
