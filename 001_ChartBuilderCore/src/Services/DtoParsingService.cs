@@ -271,8 +271,7 @@ namespace ChartBuilder.Core.Services
             {
                 song.ShowPlaceholder = !dto.HasChartAvailable || song.Status != SongStatus.Released || !_accountProvider.CurrentAccount.SubscriptionState.HasActiveSubscription();
             }
-            var num = dto.Languages?.Count ?? 0;
-            if (num > 0)
+            if (dto.Languages?.Count > 0)
             {
                 foreach (var language in dto.Languages)
                 {
