@@ -10,7 +10,7 @@ namespace ChartBuilder.Core.Messages
             HeaderMessage = headerMessage;
             Message = message;
 
-            TotalProgress = Math.Abs(totalCount) < 0.00001 ? 0 : currentProgress / totalCount;
+            TotalProgress = Math.Abs(totalCount) < Constants.EPSILON ? 0 : currentProgress / totalCount;
         }
 
         public bool Show { get; }
