@@ -78,7 +78,7 @@ namespace ChartBuilder.XForms.Pages
                     HeightRequest = 15,
                     HorizontalOptions = LayoutOptions.End,
                     IsVisible = false,
-                    Source = (ImageSource)((IMarkupExtension)new ImageSourceExtension { Source = "checkmark.svg" }).ProvideValue(null),
+                    Source = (ImageSource)new ImageSourceExtension { Source = "checkmark.svg" }.ProvideValue(null),
                     VerticalOptions = LayoutOptions.Center,
                     WidthRequest = 15
                 };

@@ -100,7 +100,7 @@ namespace ChartBuilder.XForms.Pages
                 Margin = new Thickness(16, 0, 0, 5),
                 FontFamily = "BoldFont",
                 FontSize = 22,
-                Text = (string)((IMarkupExtension)new TranslateExtension { Text = "TopSongsText" }).ProvideValue(null)
+                Text = (string)new TranslateExtension { Text = "TopSongsText" }.ProvideValue(null)
             };
             topSongsLabel.SetDynamicResource(Label.TextColorProperty, "LabelTextColor");
             allSongsContent.Children.Add(topSongsLabel);
@@ -190,9 +190,9 @@ namespace ChartBuilder.XForms.Pages
             // Empty state
             var emptyStateView = new EmptyStateView
             {
-                EmptyTitleText = (string)((IMarkupExtension)new TranslateExtension { Text = "NoResultsFoundTitleText" }).ProvideValue(null),
-                ImageSource = (ImageSource)((IMarkupExtension)new ImageSourceExtension { Source = "empty.svg" }).ProvideValue(null),
-                OfflineText = (string)((IMarkupExtension)new TranslateExtension { Text = "OfflineEmptySetlistsMessageText" }).ProvideValue(null)
+                EmptyTitleText = (string)new TranslateExtension { Text = "NoResultsFoundTitleText" }.ProvideValue(null),
+                ImageSource = (ImageSource)new ImageSourceExtension { Source = "empty.svg" }.ProvideValue(null),
+                OfflineText = (string)new TranslateExtension { Text = "OfflineEmptySetlistsMessageText" }.ProvideValue(null)
             };
             Grid.SetRow(emptyStateView, 4);
             emptyStateView.SetBinding(EmptyStateView.EmptyTextProperty, "EmptyViewDetailText");

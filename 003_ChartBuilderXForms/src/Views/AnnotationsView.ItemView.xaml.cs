@@ -48,7 +48,7 @@ namespace ChartBuilder.XForms.Views
                 FillColor = (Color)FindResource("White"),
                 HeightRequest = 20d,
                 HorizontalOptions = LayoutOptions.Center,
-                Source = (ImageSource)((IMarkupExtension)new ImageSourceExtension { Source = "removeOutlined.svg" }).ProvideValue(null),
+                Source = (ImageSource)new ImageSourceExtension { Source = "removeOutlined.svg" }.ProvideValue(null),
                 VerticalOptions = LayoutOptions.End,
                 WidthRequest = 20d
             };
@@ -59,7 +59,7 @@ namespace ChartBuilder.XForms.Views
                 FontSize = 14d,
                 HorizontalOptions = LayoutOptions.Center,
                 LineBreakMode = LineBreakMode.NoWrap,
-                Text = (string)((IMarkupExtension)new TranslateExtension { Text = "RemoveText" }).ProvideValue(null),
+                Text = (string)new TranslateExtension { Text = "RemoveText" }.ProvideValue(null),
                 TextColor = (Color)FindResource("White")
             };
             Grid.SetRow(removeLabel, 1);

@@ -35,7 +35,7 @@ namespace ChartBuilder.XForms.Views
                     WidthRequest = 20.0,
                     HorizontalOptions = LayoutOptions.Center,
                     VerticalOptions = LayoutOptions.End,
-                    Source = (ImageSource)((IMarkupExtension)new ImageSourceExtension { Source = "removeOutlined.svg" }).ProvideValue(null)
+                    Source = (ImageSource)new ImageSourceExtension { Source = "removeOutlined.svg" }.ProvideValue(null)
                 };
 
                 var removeLabel = new Label
@@ -43,7 +43,7 @@ namespace ChartBuilder.XForms.Views
                     FontSize = 14.0,
                     HorizontalOptions = LayoutOptions.Center,
                     LineBreakMode = LineBreakMode.NoWrap,
-                    Text = (string)((IMarkupExtension)new TranslateExtension { Text = "RemoveText" }).ProvideValue(null),
+                    Text = (string)new TranslateExtension { Text = "RemoveText" }.ProvideValue(null),
                     TextColor = (Color)FindResource("White")
                 };
                 Grid.SetRow(removeLabel, 1);

@@ -242,12 +242,12 @@ namespace ChartBuilder.XForms.Views
 
         private static string Translate(string key)
         {
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
 
         private static ImageSource LoadImage(string source)
         {
-            return (ImageSource)((IMarkupExtension)new ImageSourceExtension { Source = source }).ProvideValue(null);
+            return (ImageSource)new ImageSourceExtension { Source = source }.ProvideValue(null);
         }
 
         private static Binding CreateChartBinding(string path)
