@@ -8,7 +8,7 @@ namespace ChartBuilder.Core.Analytics
 {
   public class AppCenterAnalytics : IAppAnalytics
   {
-    private const int MaximumPropertyCount = 20;
+    private const int MaximumPropertyCount = Constants.Analytics.APP_CENTER_PROPERTY_LIMIT;
 
     /// <inheritdoc />
     public async Task<bool> IsEnabledAsync()
