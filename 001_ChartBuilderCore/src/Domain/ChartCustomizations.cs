@@ -205,9 +205,9 @@ namespace ChartBuilder.Core.Domain
             
             // An over-long summary is only logged as a warning, and the full string is still
             // returned.
-            if (s.Length > 125)
+            if (s.Length > Constants.Analytics.APP_CENTER_PROPERTY_CHAR_LIMIT)
             {
-                App.Logger().Warn($"Chart Settings Short summary should not be more than {125} characters in length");
+                App.Logger().Warn($"Chart Settings Short summary should not be more than {Constants.Analytics.APP_CENTER_PROPERTY_CHAR_LIMIT} characters in length");
             }
 
             return s;
