@@ -46,7 +46,7 @@ namespace ChartBuilder.Core.Services
 
             if (DateTime.Now < _lastInternetCheck.AddSeconds(CONNECTION_CHECK_INTERVAL_SECONDS))
             {
-                App.Logger().Trace($"Returning previous connection status: {_hasInternetConnection}", Array.Empty<object>());
+                App.Logger().Trace($"Returning previous connection status: {_hasInternetConnection}");
                 return _hasInternetConnection;
             }
 
@@ -57,13 +57,13 @@ namespace ChartBuilder.Core.Services
 
             try
             {
-                App.Logger().Trace("Checking connection status", Array.Empty<object>());
+                App.Logger().Trace("Checking connection status");
                 var response = await _httpClient.Value.SendAsync(new HttpRequestMessage(HttpMethod.Head, ApiResourceString.ConnectionCheck));
                 _hasInternetConnection = response.IsSuccessStatusCode;
             }
             catch (Exception e)
             {
-                App.Logger().Error(e, "Error trying to determine connection status", Array.Empty<object>());
+                App.Logger().Error(e, "Error trying to determine connection status");
             }
 
             _pendingInternetCheck = null;
@@ -73,7 +73,7 @@ namespace ChartBuilder.Core.Services
 
         private void Connectivity_ConnectivityChanged(object sender, ConnectivityChangedEventArgs e)
         {
-            App.Logger().Trace($"Connectivity Changed. Current network access: {e.NetworkAccess}", Array.Empty<object>());
+            App.Logger().Trace($"Connectivity Changed. Current network access: {e.NetworkAccess}");
             ConnectivityChanged?.Invoke(this, e);
         }
     }
