@@ -49,9 +49,8 @@ namespace ChartBuilder.Core.Services
 
             try
             {
-                var tmp = capoListResult.Payload.Where(c => keysResult.Payload.Any(x => x.Name.ToUpperInvariant() == c.OriginalKey.ToUpperInvariant())).Distinct(_originalKeyComparer);
-
-                _capoTable = tmp.ToDictionary(kvp => keysResult.Payload.First(x => x.Name.ToUpperInvariant() == kvp.OriginalKey.ToUpperInvariant()), kvp => capoListResult.Payload.Where(arg => arg.OriginalKey == kvp.OriginalKey).ToList());
+                _capoTable = capoListResult.Payload.Where(c => keysResult.Payload.Any(x => x.Name.ToUpperInvariant() == c.OriginalKey.ToUpperInvariant())).Distinct(_originalKeyComparer)
+                    .ToDictionary(kvp => keysResult.Payload.First(x => x.Name.ToUpperInvariant() == kvp.OriginalKey.ToUpperInvariant()), kvp => capoListResult.Payload.Where(arg => arg.OriginalKey == kvp.OriginalKey).ToList());
             }
             catch (Exception ex)
             {
