@@ -1,4 +1,4 @@
-// Stand-ins for the Android head's audio (004): the rehearsal-mix download and decoding, a player with no sound card, the media controls.
+// Stand-ins for the Android head's audio (ChartBuilder.XForms.Droid): the rehearsal-mix download and decoding, a player with no sound card, the media controls.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

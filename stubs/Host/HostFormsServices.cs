@@ -1,4 +1,4 @@
-// Stand-ins for the Android head's UI services (004): dialogs on the text screen, the status bar as a line of text, fonts from this machine.
+// Stand-ins for the Android head's UI services (ChartBuilder.XForms.Droid): dialogs on the text screen, the status bar as a line of text, fonts from this machine.
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;

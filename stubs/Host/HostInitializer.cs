@@ -1,4 +1,4 @@
-// Stand-in for the Android head's AndroidInitializer (004): registers this machine's platform services, then the core ones.
+// Stand-in for the Android head's AndroidInitializer (ChartBuilder.XForms.Droid): registers this machine's platform services, then the core ones.
 using System.Linq;
 using ChartBuilder.Core;
 using ChartBuilder.Core.API;

@@ -1,4 +1,4 @@
-// Stand-ins for the Android head's device services (004): this machine as a phone, with its data folder and culture, and no app store, pedals or MIDI ports.
+// Stand-ins for the Android head's device services (ChartBuilder.XForms.Droid): this machine as a phone, with its data folder and culture, and no app store, pedals or MIDI ports.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -44,7 +44,7 @@ namespace ChartBuilder.Host
 
         public ApplicationTheme GetOperatingSystemTheme() => ApplicationTheme.Light;
 
-        // The Android head's assets (004_ChartBuilderXFormsDroid/Assets, file:///android_asset/ there), copied beside the program.
+        // The Android head's assets (ChartBuilder.XForms.Droid/Assets, file:///android_asset/ there), copied beside the program.
         public string GetResourceFolderPath() => new Uri(Path.Combine(AppContext.BaseDirectory, "Assets") + Path.DirectorySeparatorChar).AbsoluteUri;
     }
 

@@ -1,4 +1,4 @@
-// Stands in for 004's CustomWebViewRenderer: the platform's web view shows a local page as its text and links, and a tapped
+// Stands in for ChartBuilder.XForms.Droid's CustomWebViewRenderer: the platform's web view shows a local page as its text and links, and a tapped
 // chartbuilder:// link goes to the app as the renderer's client hands it on (an ACTION_VIEW intent that the single-instance
 // activity passes to SendOnAppLinkRequestReceived).
 using System;

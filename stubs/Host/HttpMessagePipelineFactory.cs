@@ -1,4 +1,4 @@
-// Stand-in for the Android head's HTTP pipeline (004): every request of the app goes to the stand-in server at CHARTBUILDER_SERVER (default http://127.0.0.1:5080).
+// Stand-in for the Android head's HTTP pipeline (ChartBuilder.XForms.Droid): every request of the app goes to the stand-in server at CHARTBUILDER_SERVER (default http://127.0.0.1:5080).
 using System;
 using System.Net.Http;
 using System.Threading;

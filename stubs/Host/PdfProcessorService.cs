@@ -1,4 +1,4 @@
-// Stand-in for the Android head's PDF renderer (004): pdftoppm (Debian's poppler-utils) draws each page; without it, each page is a blank image of the page's size.
+// Stand-in for the Android head's PDF renderer (ChartBuilder.XForms.Droid): pdftoppm (Debian's poppler-utils) draws each page; without it, each page is a blank image of the page's size.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

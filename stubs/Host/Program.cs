@@ -1,4 +1,4 @@
-// The start of the app on this machine, as 004's MainActivity does it on Android.
+// The start of the app on this machine, as ChartBuilder.XForms.Droid's MainActivity does it on Android.
 using System;
 using System.Threading.Tasks;
 using ChartBuilder.Core;
