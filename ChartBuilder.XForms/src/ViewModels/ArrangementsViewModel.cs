@@ -39,7 +39,7 @@ namespace ChartBuilder.XForms.ViewModels
         public event Action ShowLoadingRequested;
         public event Action HideLoadingRequested;
 
-        public ObservableCollection<ArrangementOptionViewModel> ArrangementOptions { get; set => Set(ref field, value); } = new ObservableCollection<ArrangementOptionViewModel>();
+        public ObservableCollection<ArrangementOptionViewModel> ArrangementOptions { get; set; } = new ObservableCollection<ArrangementOptionViewModel>();
         //placing the ArrangementOptions(also used for UI) into the dictionary, but still storing older ArrangementOptions list
         private IDictionary<int, ObservableCollection<ArrangementOptionViewModel>> _arrangementOptions { get; set; } = new Dictionary<int, ObservableCollection<ArrangementOptionViewModel>>();
         //arrangement options will be lists and not observable objects.
