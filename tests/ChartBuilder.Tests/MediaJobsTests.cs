@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using ChartBuilder.Core.Annotations;
 using ChartBuilder.Core.Data;
 using ChartBuilder.Core.Domain;
 using ChartBuilder.Core.Enum;
@@ -90,6 +91,26 @@ namespace ChartBuilder.Tests
                 return ((Grid)view.Content).Children.OfType<SKCanvasView>().Single();
             });
 
+            // a view laid out before its annotations are bound paints nothing
+            await AppFixture.Run(() => { ((Grid)new AnnotationDrawingView().Content).Children.OfType<SKCanvasView>().Single().Layout(new Rectangle(0, 0, 100, 100)); return Task.FromResult(0); });
+            // the text tool taps only this chart's texts: one with the same section in another chart is left alone
+            var elsewhere = new TextAnnotation("Coda", 20, new Coordinate(100, 100), "#000000", chart.Sections.First().ID, chart.SongID + 1);
+            AppFixture.OnMainThread(() =>
+            {
+                var tool = vm.SelectedTool;
+                vm.AddAnnotation(elsewhere);
+                vm.SelectedTool = DrawingTool.TextEntry;
+                canvas.SendTouch(new SKTouchEventArgs(1, SKTouchAction.Pressed, new SKPoint(110, 95), true));
+                canvas.SendTouch(new SKTouchEventArgs(1, SKTouchAction.Released, new SKPoint(110, 95), false));
+                vm.DeleteAnnotation(elsewhere);
+                vm.SelectedTool = tool;
+                return 0;
+            });
+            Assert.False(elsewhere.IsHidden);
+            // a path kept as SVG path data is scaled as a path of points is
+            using (var svgPath = new DrawingPath { SvgPathData = "M0 0 L10 10" }.ToSKPath(2, 3))
+                Assert.Equal(new SKRect(0, 0, 20, 30), svgPath.Bounds);
+
             AppFixture.OnMainThread(() =>
             {
                 canvas.SendTouch(new SKTouchEventArgs(1, SKTouchAction.Pressed, new SKPoint(10, 10), true));
@@ -160,6 +181,16 @@ namespace ChartBuilder.Tests
             var kept = await Until(() => Get<IAnnotationRepository>().GetAsync(uploaded.ID, ContextType.User).Result);
             Assert.False(kept.HasLocalChanges);
             Assert.False(await Get<IAnnotationRepository>().ExistsAsync(-1, ContextType.User));
+
+            // a chart page shown before its chart has loaded takes the sync's message
+            var loading = (AnnotationsViewModel)SimpleIoc.Default.GetInstanceWithoutCaching<IAnnotationsViewModel>();
+            await AppFixture.Run(() =>
+            {
+                loading.RegisterEvents();
+                ChartBuilder.Core.App.Messenger.Send(new AnnotationsSyncedMessage(new[] { uploaded.ID }));
+                loading.UnregisterEvents();
+                return Task.FromResult(0);
+            });
         }
 
         [Fact]

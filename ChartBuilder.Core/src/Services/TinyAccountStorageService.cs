@@ -84,7 +84,7 @@ namespace ChartBuilder.Core.Services
                                  ? Int32.Parse(account.Properties["CountryIDKey"])
                                  : 0,
                         isRestricted: isRestricted,
-                        availableOrganizations: account.Properties.ContainsKey("AvailableOrganizationsKey")
+                        availableOrganizations: account.Properties.ContainsKey("AvailableOrganizationsKey") && account.Properties["AvailableOrganizationsKey"] != null
                                      ? JsonConvert.DeserializeObject<Organization[]>(account.Properties["AvailableOrganizationsKey"])
                                      : null,
                         isIndividual: isIndividual,
@@ -160,6 +160,7 @@ namespace ChartBuilder.Core.Services
                 { "IsRestrictedKey", account.IsRestricted.ToString() },
                 { "OrgOwnerUserIDKey", JsonConvert.SerializeObject(account.OrgOwnerUserID) },
                 { "UserRoleKey", account.UserRole.ToString() },
+                { "AllowPinnedSetlistKey", account.AllowPinnedSetlist.ToString() },
             };
 
             var loggedProperties = dataToSave.Clone();

@@ -1599,6 +1599,9 @@ namespace ChartBuilder.XForms.ViewModels
 
 		private void HandleAnnotationsSyncedMessage(AnnotationsSyncedMessage message)
 		{
+			if (AnnotationOptions == null)
+				return;
+
 			// This could be a bit expensive if there are a lot of things syncing
 			foreach (AnnotationOptionViewModel option in AnnotationOptions)
 			{

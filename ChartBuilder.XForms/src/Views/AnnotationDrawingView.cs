@@ -219,6 +219,8 @@ namespace ChartBuilder.XForms.Views
         {
             var canvas = surface.Canvas;
             canvas.Clear();
+            if (AnnotationsViewModel == null)
+                return;
 
             foreach (var annotation in AnnotationsViewModel.Annotations)
             {
@@ -274,7 +276,7 @@ namespace ChartBuilder.XForms.Views
                     _addedMoveUndo = false;
 
                     _selectedTextAnnotation = AnnotationsViewModel.Annotations
-                        .Where(a => a.SectionID == AnnotationID && a.DrawingTool == DrawingTool.TextEntry).Cast<TextAnnotation>()
+                        .Where(a => a.SectionID == AnnotationID && a.ContentID == ContentID && a.DrawingTool == DrawingTool.TextEntry).Cast<TextAnnotation>()
                         .Where(a => TextAnnotationOverlaps(a, x, y, scale, startY))
                         .FirstOrDefault();
 

@@ -35,12 +35,13 @@ namespace ChartBuilder.Core.Annotations
         {
             var skPath = new SKPath();
 
-            // Stored SVG path data takes priority over the point list, and it is parsed without
-            // xScale or yScale, so only point-built paths are scaled here.
+            // Stored SVG path data takes priority over the point list; it is scaled by xScale and
+            // yScale as the points are.
             if (!string.IsNullOrEmpty(path.SvgPathData))
             {
                 skPath.Dispose();
                 skPath = SKPath.ParseSvgPathData(path.SvgPathData);
+                skPath.Transform(SKMatrix.CreateScale(xScale, yScale));
             }
             else if (path.Points.Count > 0)
             {
